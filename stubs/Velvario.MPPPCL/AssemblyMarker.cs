@@ -1,0 +1,1 @@
+namespace Velvario.MPPPCL { internal static class AssemblyMarker { } }

@@ -1,1 +1,0 @@
-namespace Velvario.MPPPCL { internal static class AssemblyMarker { } }

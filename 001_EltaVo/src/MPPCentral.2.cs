@@ -8,8 +8,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
-using Microsoft.IdentityModel.Protocols.WSTrust;
-using Microsoft.IdentityModel.Protocols.WSIdentity;
 using System.ServiceModel;
 using System.Web.Services.Protocols;
 

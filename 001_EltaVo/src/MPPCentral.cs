@@ -49,7 +49,7 @@ namespace EltaVo
         private PSIProject.Project WSProject;
         private LoginForms WSLoginForms;
         private LoginWindows WSLoginWindows;
-        private Resource WSResource;
+        private PSIResource.Resource WSResource;
         private WinProj WSWinProj;
         ProjectContext CSOMProject;
 

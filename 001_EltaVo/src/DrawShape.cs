@@ -516,8 +516,8 @@ namespace EltaVo
                 {
                     return;
                 }
-                Color back = Color.FromArgb(255, Color.FromArgb(StyleValue(style, "backColor", -2102281)));
-                Color fore = Color.FromArgb(255, Color.FromArgb(StyleValue(style, "color", -16777216)));
+                Color back = Color.FromArgb(255, Color.FromArgb(style.BackColor));
+                Color fore = Color.FromArgb(255, Color.FromArgb(style.Color));
                 Rectangle textArea;
                 if (milestone)
                 {
@@ -570,7 +570,7 @@ namespace EltaVo
                 }
                 TextRenderingHint hint = g.TextRenderingHint;
                 g.TextRenderingHint = TextRenderingHint.SingleBitPerPixelGridFit;
-                using (Font font = TimelineFont(StyleValue<TextStyleEx>(style, "textStyle", null)))
+                using (Font font = TimelineFont(style.TextStyle))
                 using (SolidBrush brush = new SolidBrush(fore))
                 using (StringFormat format = new StringFormat(StringFormat.GenericDefault))
                 {
@@ -589,30 +589,6 @@ namespace EltaVo
                     }
                 }
                 g.TextRenderingHint = hint;
-            }
-
-            /// <summary>
-            /// Reads what the style was made from (back colour, text colour, text style). The
-            /// stand-in library does not declare these members yet, so they are looked up by name
-            /// (field or property, any case); a style without them gives the timeline's defaults.
-            /// </summary>
-            private static T StyleValue<T>(BarStyleTimeline style, string name, T fallback)
-            {
-                if (style == null)
-                {
-                    return fallback;
-                }
-                const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance |
-                    System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic |
-                    System.Reflection.BindingFlags.IgnoreCase;
-                System.Reflection.PropertyInfo property = style.GetType().GetProperty(name, any);
-                object value = property != null ? property.GetValue(style, null) : null;
-                if (property == null)
-                {
-                    System.Reflection.FieldInfo field = style.GetType().GetField(name, any);
-                    value = field != null ? field.GetValue(style) : null;
-                }
-                return value is T ? (T)value : fallback;
             }
 
             private static Font TimelineFont(TextStyleEx text)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
@@ -842,19 +843,10 @@ namespace Velvario.MPPPCL.Mpp
                 if (resource.ParentFile == null) resource.ParentFile = this;
                 PrepareResource(resource);
             }
-            List<Task> ordered = new List<Task>();
-            foreach (Task task in AllTasks)
-            {
-                ordered.Add(task);
-            }
-            // Stable sort by ID.
-            Task[] byId = ordered.ToArray();
-            int[] keys = new int[byId.Length];
-            int[] positions = new int[byId.Length];
-            for (int i = 0; i < byId.Length; i++) { keys[i] = byId[i].ID; positions[i] = i; }
-            Array.Sort(positions, (a, b) => keys[a] != keys[b] ? keys[a].CompareTo(keys[b]) : a.CompareTo(b));
+            // Tasks in ID order (a stable sort: equal IDs keep their order).
+            List<Task> byId = AllTasks.Cast<Task>().OrderBy(t => t.ID).ToList();
             AllTasks.Clear();
-            foreach (int i in positions) AllTasks.Add(byId[i]);
+            foreach (Task task in byId) AllTasks.Add(task);
 
             TasksIDs = new Support.Collections.SortedList();
             TasksUniqueIDs = new Support.Collections.SortedList();
@@ -863,10 +855,17 @@ namespace Velvario.MPPPCL.Mpp
                 if (!TasksUniqueIDs.ContainsKey(task.UniqueID)) TasksUniqueIDs.Add(task.UniqueID, task);
                 if (!TasksIDs.ContainsKey(task.ID)) TasksIDs.Add(task.ID, task);
             }
-            BuildOutline();
             ProjectTask = TasksUniqueIDs[0] as Task;
+            BuildOutline();
             BuildAssignmentLists();
 
+            UpdateProjectDates();
+            RaiseLoadProgressChanged(100);
+        }
+
+        // The project's start and finish from its tasks when unset, the earliest start, a title.
+        internal void UpdateProjectDates()
+        {
             DateTime start = DateTime.MaxValue, finish = DateTime.MinValue;
             foreach (Task task in AllTasks)
             {
@@ -883,7 +882,6 @@ namespace Velvario.MPPPCL.Mpp
             {
                 ProjectHeader.ProjectTab = System.IO.Path.GetFileNameWithoutExtension(Project ?? "");
             }
-            RaiseLoadProgressChanged(100);
         }
 
         // Parents and children from the outline levels in ID order (level 1 tasks are children of the project summary task),
@@ -898,55 +896,22 @@ namespace Velvario.MPPPCL.Mpp
             }
         }
 
+        // Outline numbers for tasks without one: the parent's number and the place among its children ("2.1").
         void NumberOutline(Support.Collections.ArrayList tasks)
         {
-            Dictionary<Task, int> counters = new Dictionary<Task, int>(ReferenceComparer<Task>.Instance);
             int top = 0;
             foreach (Task task in tasks)
             {
-                if (task.IsNull || !string.IsNullOrEmpty(task.OutlineNumber))
-                {
-                    if (!task.IsNull && task.ParentTask != null)
-                    {
-                        int n;
-                        counters.TryGetValue(task.ParentTask, out n);
-                        counters[task.ParentTask] = n + 1;
-                    }
-                    else if (!task.IsNull && task.UniqueID != 0)
-                    {
-                        top++;
-                    }
-                    continue;
-                }
-                if (task.UniqueID == 0 && task.OutlineLevel == 0)
-                {
-                    task.OutlineNumber = "0";
-                    continue;
-                }
+                if (task.IsNull) continue;
                 Task parent = task.ParentTask;
-                if (parent == null || (parent.UniqueID == 0 && parent.OutlineLevel == 0))
-                {
-                    if (parent != null)
-                    {
-                        int n;
-                        counters.TryGetValue(parent, out n);
-                        counters[parent] = n + 1;
-                        task.OutlineNumber = (n + 1).ToString(CultureInfo.InvariantCulture);
-                    }
-                    else
-                    {
-                        top++;
-                        task.OutlineNumber = top.ToString(CultureInfo.InvariantCulture);
-                    }
-                }
-                else
-                {
-                    int n;
-                    counters.TryGetValue(parent, out n);
-                    counters[parent] = n + 1;
-                    task.OutlineNumber = (parent.OutlineNumber ?? "") + "." + (n + 1).ToString(CultureInfo.InvariantCulture);
-                }
+                bool topLevel = parent == null || (parent.UniqueID == 0 && parent.OutlineLevel == 0);
+                if (task.UniqueID == 0 && task.OutlineLevel == 0) continue;
+                if (topLevel && parent == null) top++;
+                if (!string.IsNullOrEmpty(task.OutlineNumber)) continue;
+                int place = parent == null ? top : parent.ChildTasks.IndexOf(task) + 1;
+                task.OutlineNumber = (topLevel ? "" : (parent.OutlineNumber ?? "") + ".") + place.ToString(CultureInfo.InvariantCulture);
             }
+            if (ProjectTask != null && string.IsNullOrEmpty(ProjectTask.OutlineNumber)) ProjectTask.OutlineNumber = "0";
         }
 
         // AllResourceAssignments and AssignmentsByAssignID from the tasks' assignments.

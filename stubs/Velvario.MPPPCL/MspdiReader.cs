@@ -52,6 +52,7 @@ namespace Velvario.MPPPCL.Mpp
 
             file.PostProcessing();
             MspdiSchedule.Complete(file);
+            file.UpdateProjectDates();
             file.RaiseLoadProgressChanged(100);
         }
 

@@ -2150,11 +2150,11 @@ namespace Velvario.MPPPCL.Mpp
             bar.End_Shape = StyleNames.Parse<BarEndShapes>((string)b.Attribute("End"), 0);
             bar.End_Type = StyleNames.Parse<BarEndTypes>((string)b.Attribute("EndType"), 0);
             bar.End_Color = BarColor(b, "EndColor", rgb);
-            bar.Bar_Left = Int(b, "Left", 0);
-            bar.Bar_Right = Int(b, "Right", 0);
-            bar.Bar_Top = Int(b, "Top", 0);
-            bar.Bar_Bottom = Int(b, "Bottom", 0);
-            bar.Bar_Inside = Int(b, "Inside", 0);
+            bar.Bar_Left = Int(b, "Left", ViewHelpers.NoField);
+            bar.Bar_Right = Int(b, "Right", ViewHelpers.NoField);
+            bar.Bar_Top = Int(b, "Top", ViewHelpers.NoField);
+            bar.Bar_Bottom = Int(b, "Bottom", ViewHelpers.NoField);
+            bar.Bar_Inside = Int(b, "Inside", ViewHelpers.NoField);
             return bar;
         }
 

@@ -814,18 +814,13 @@ namespace Velvario.MPPPCL.Mpp
             }
         }
 
+        /// <summary>Records how far loading has got (percent).</summary>
         public void RaiseLoadProgressChanged(int p0) {
             LoadProgress = Math.Max(0, Math.Min(100, p0));
-            EventHandler handler = LoadProgressChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
 
         /// <summary>Load progress in percent (RaiseLoadProgressChanged).</summary>
         internal int LoadProgress { get; private set; }
-        internal event EventHandler LoadProgressChanged;
 
         /// <summary>
         /// Completes a file after its tasks, resources and assignments were read or built: task
@@ -980,6 +975,29 @@ namespace Velvario.MPPPCL.Mpp
 
         /// <summary>The rows of the last comparison (Compare).</summary>
         internal Support.Collections.ArrayList CompareRows { get; set; }
+
+        static readonly Dictionary<string, Table> compareTables = new Dictionary<string, Table>();
+
+        /// <summary>
+        /// The comparison table of that name ("Compare Entry" ...) made by Compare, or null. Its
+        /// columns depend only on the table compared, so all files share it.
+        /// </summary>
+        internal static Table FindCompareTable(string name)
+        {
+            lock (compareTables)
+            {
+                Table table;
+                return name != null && compareTables.TryGetValue(name, out table) ? table : null;
+            }
+        }
+
+        internal static void AddCompareTable(Table table)
+        {
+            lock (compareTables)
+            {
+                compareTables[table.Name] = table;
+            }
+        }
 
         /// <summary>
         /// Compares this file with an earlier version: the Task Sheet view gets one row per task

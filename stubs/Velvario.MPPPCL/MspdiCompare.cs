@@ -97,6 +97,7 @@ namespace Velvario.MPPPCL.Mpp
                 if (t != null && t.Name == table.Name) file.Tables.RemoveAt(i);
             }
             file.Tables.Add(table);
+            MPPFile.AddCompareTable(table);
             file.CompareRows = rows;
 
             ViewData sheet;

@@ -341,18 +341,6 @@ namespace Velvario.MPPPCL.Mpp
             }
         }
 
-        internal static int IndexOf(MspdiField[] fields, string xml)
-        {
-            for (int i = 0; i < fields.Length; i++)
-            {
-                if (fields[i].Xml == xml)
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
         // Custom field property kinds by name prefix (Text1, Number3, Flag5, Cost2, Duration1, Date4, Start2, Finish2, OutlineCode1).
         internal static MspdiKind CustomKind(string property)
         {
@@ -479,36 +467,6 @@ namespace Velvario.MPPPCL.Mpp
         internal static bool IsNoDate(DateTime d)
         {
             return d.Year < 1900 || d.Year > 2100;
-        }
-
-        // Minutes of one unit of a duration format code (3 m, 5 h, 7 d, 9 w, 11 mo; even codes elapsed; +32 estimated).
-        internal static double FormatUnitMinutes(MPPFile file, int format)
-        {
-            int f = format >= 35 ? format - 32 : format;
-            switch (f)
-            {
-                case 3: case 4: return 1;
-                case 5: case 6: return 60;
-                case 7: return file.MinutesPerDay;
-                case 8: return 1440;
-                case 9: return file.MinutesPerWeek;
-                case 10: return 7 * 1440;
-                case 11: return file.MinutesPerDay * file.DaysPerMonth;
-                case 12: return 30 * 1440;
-                default: return file.MinutesPerDay;
-            }
-        }
-
-        internal static bool IsElapsedFormat(int format)
-        {
-            int f = format >= 35 ? format - 32 : format;
-            return f == 4 || f == 6 || f == 8 || f == 10 || f == 12 || f == 20;
-        }
-
-        internal static bool IsPercentFormat(int format)
-        {
-            int f = format >= 35 ? format - 32 : format;
-            return f == 19 || f == 20;
         }
 
         // ---- values read back from the value classes (only for values changed or made in memory) ----

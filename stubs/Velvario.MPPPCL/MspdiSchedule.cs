@@ -1,8 +1,8 @@
-// Part of the stand-in for the maker's library (Velvario.MPPPCL): completes a plan read from MSPDI with what the file leaves out
-// (dates of unscheduled tasks, summary roll-ups, early/late dates, slack and the critical path).
+// Part of the stand-in for the maker's library (Velvario.MPPPCL): completes a plan read from MSPDI with what the file leaves out.
 using System;
 using System.Collections.Generic;
 
+// (Dates of unscheduled tasks, summary roll-ups, early/late dates, slack and the critical path.)
 namespace Velvario.MPPPCL.Mpp
 {
     internal sealed class MspdiSchedule
@@ -54,19 +54,61 @@ namespace Velvario.MPPPCL.Mpp
 
         // ---- working time ----
 
+        // Working minutes from the origin to the start of each day after it (cumulative[k] is day origin + k).
+        readonly List<double> cumulative = new List<double> { 0 };
+        const int MaxDays = 366 * 50;
+
+        double DayStart(int day)
+        {
+            while (cumulative.Count <= day && cumulative.Count < MaxDays)
+            {
+                DateTime d = origin.AddDays(cumulative.Count - 1);
+                cumulative.Add(cumulative[cumulative.Count - 1] + calendar.WorkingMinutes(d, d.AddDays(1)));
+            }
+            return cumulative[Math.Min(day, cumulative.Count - 1)];
+        }
+
         double W(DateTime d)
         {
-            return d >= origin ? calendar.WorkingMinutes(origin, d) : -calendar.WorkingMinutes(d, origin);
+            if (d < origin)
+            {
+                return -calendar.WorkingMinutes(d, origin);
+            }
+            int day = (int)(d.Date - origin).TotalDays;
+            if (day >= MaxDays - 1)
+            {
+                return calendar.WorkingMinutes(origin, d);
+            }
+            return DayStart(day) + calendar.WorkingMinutes(d.Date, d);
+        }
+
+        // The moment w working minutes after the origin; a start moves on to the next working time.
+        DateTime At(double w, bool start)
+        {
+            if (w < 0)
+            {
+                return origin.AddMinutes(w);
+            }
+            // The last day whose start is before w (at w for a start), then the rest within that day.
+            int lo = 0, hi = 1;
+            while (DayStart(hi) < w && hi < MaxDays - 1) hi *= 2;
+            hi = Math.Min(hi, cumulative.Count - 1);
+            while (lo < hi)
+            {
+                int mid = (lo + hi + 1) / 2;
+                if (start ? DayStart(mid) <= w : DayStart(mid) < w) lo = mid; else hi = mid - 1;
+            }
+            return calendar.AddWorkingMinutes(origin.AddDays(lo), w - DayStart(lo), start);
         }
 
         DateTime StartAt(double w)
         {
-            return w >= 0 ? calendar.AddWorkingMinutes(origin, w, true) : origin.AddMinutes(w);
+            return At(w, true);
         }
 
         DateTime FinishAt(double w)
         {
-            return w >= 0 ? calendar.AddWorkingMinutes(origin, w, false) : origin.AddMinutes(w);
+            return At(w, false);
         }
 
         // A lag in working minutes: elapsed lags by the share of working time in a week, percent lags of the predecessor's duration.

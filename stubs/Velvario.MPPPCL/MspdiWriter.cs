@@ -1,5 +1,4 @@
 // Part of the stand-in for the maker's library (Velvario.MPPPCL): writes an MPPFile as Microsoft Project XML (MSPDI).
-// A file that was read keeps its elements; only values that changed (or were computed) are written over them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 
+// (A file that was read keeps its elements; only values that changed or were computed are written over them.)
 namespace Velvario.MPPPCL.Mpp
 {
     internal static class MspdiWriter
@@ -28,8 +28,10 @@ namespace Velvario.MPPPCL.Mpp
             ReplaceList(root, "Calendars", calendars);
 
             List<XElement> tasks = new List<XElement>();
+            HashSet<Task> written = new HashSet<Task>(ReferenceComparer<Task>.Instance);
             foreach (Task t in file.AllTasks)
             {
+                if (!written.Add(t)) continue;
                 tasks.Add(TaskElement(file, t));
             }
             ReplaceList(root, "Tasks", tasks);
@@ -44,7 +46,7 @@ namespace Velvario.MPPPCL.Mpp
             List<XElement> assignments = new List<XElement>();
             foreach (ResourceAssignment ra in file.AllResourceAssignments)
             {
-                if (ra.Task != null) assignments.Add(AssignmentElement(file, ra));
+                if (ra.Task != null && written.Contains(ra.Task)) assignments.Add(AssignmentElement(file, ra));
             }
             ReplaceList(root, "Assignments", assignments);
             return root;

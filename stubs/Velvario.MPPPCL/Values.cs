@@ -32,7 +32,7 @@ namespace Velvario.MPPPCL.Mpp
     public enum MPPEarnedValueMethodEnum { PERCENT_COMPLETE = 0 }
 
     /// <summary>Resource types as the code numbers them: 0 work, 1 material.</summary>
-    public enum MPPResourceTypeEnum { Work = 0, Material = 1, MATERIAL = Material, MaterialResource = Material, tyMaterial = Material }
+    public enum MPPResourceTypeEnum { Work = 0, Material = 1, Cost = 2, MATERIAL = Material, MaterialResource = Material, tyMaterial = Material }
 
     /// <summary>Task status, valued as Microsoft Project's Status field.</summary>
     public enum MPPStatusTypeEnum { Complete = 0, OnSchedule = 1, Late = 2, FutureTask = 3 }
@@ -842,7 +842,7 @@ namespace Velvario.MPPPCL.Mpp
 
         public override string ToString()
         {
-            return ValueText.Coded((int)ResourceType, file, "kFRMResSheet_Work", "kFRMResSheet_Material");
+            return ValueText.Coded((int)ResourceType, file, "kFRMResSheet_Work", "kFRMResSheet_Material", "kFRMResSheet_Cost");
         }
     }
 

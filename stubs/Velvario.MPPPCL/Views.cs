@@ -331,7 +331,11 @@ namespace Velvario.MPPPCL.Mpp
             Name = name ?? string.Empty;
             ResourceFlag = resourceFlag;
             GlobalXml global = MPPFile.Global;
-            Table source = global == null ? null : global.FindTable(Name, resourceFlag, lang);
+            Table source = MPPFile.FindCompareTable(Name);
+            if (source == null && global != null)
+            {
+                source = global.FindTable(Name, resourceFlag, lang);
+            }
             if (source == null && global != null && lang != null)
             {
                 string prefix = lang.ValueForKey("kCompare_Table");

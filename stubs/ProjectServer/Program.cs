@@ -80,7 +80,7 @@ namespace ProjectServerStandIn
         public static Settings Settings;
         public static PlanStore Plans;
 
-        private static int Main(string[] args)
+        private static void Main(string[] args)
         {
             Settings = Settings.Load(args);
             Plans = new PlanStore(Settings.Plans);

@@ -82,6 +82,15 @@ namespace Velvario.MPPPCL.Mpp
         internal string FieldName { get; set; }
     }
 
+    /// <summary>The custom field definitions of a file by field id; a missing id gives null.</summary>
+    public class CustomFieldList : global::Velvario.MPPPCL.Support.Collections.SortedList {
+        public new CustomField this[object key]
+        {
+            get { return (CustomField)base[key]; }
+            set { base[key] = value; }
+        }
+    }
+
     /// <summary>Default start and end of a working day; the set... properties are how the importers set them.</summary>
     public class DateTimeSettings {
         public System.DateTime DefaultEndTimeAsDate { get { return setDefaultEndTime; } }
@@ -269,8 +278,8 @@ namespace Velvario.MPPPCL.Mpp
             TasksUniqueIDs = new Support.Collections.SortedList();
             SubProjectsInfo = new Support.Collections.SortedList();
             ExternalLinkedTasks = new Support.Collections.SortedList();
-            Task_Custom_Fields = new Support.Collections.SortedList();
-            Resource_Custom_Fields = new Support.Collections.SortedList();
+            Task_Custom_Fields = new CustomFieldList();
+            Resource_Custom_Fields = new CustomFieldList();
             Task_Enterprise_Extra_Fields = new Support.Collections.ArrayList();
             Resource_Enterprise_Extra_Fields = new Support.Collections.ArrayList();
             Views = new Dictionary<string, ViewData>();
@@ -341,8 +350,8 @@ namespace Velvario.MPPPCL.Mpp
         /// <summary>ExternalLinkedTask by task ID (filled by the caller's link scan).</summary>
         public global::Velvario.MPPPCL.Support.Collections.SortedList ExternalLinkedTasks { get; set; }
         /// <summary>CustomField by field id (low 16 bits) of task custom fields with a definition in the file.</summary>
-        public global::Velvario.MPPPCL.Support.Collections.SortedList Task_Custom_Fields { get; set; }
-        public global::Velvario.MPPPCL.Support.Collections.SortedList Resource_Custom_Fields { get; set; }
+        public CustomFieldList Task_Custom_Fields { get; set; }
+        public CustomFieldList Resource_Custom_Fields { get; set; }
         /// <summary>Titles of enterprise fields by field id (none in MSPDI files read here).</summary>
         public global::Velvario.MPPPCL.Support.Collections.ArrayList Task_Enterprise_Extra_Fields { get; set; }
         public global::Velvario.MPPPCL.Support.Collections.ArrayList Resource_Enterprise_Extra_Fields { get; set; }

@@ -1,4 +1,4 @@
-// Namespaces that the code imports with no type of them in use.
+// Part of the stand-in for the maker's library (Velvario.MPPPCL): namespaces that the code imports with no type of them in use.
 namespace Velvario.MPPPCL { internal class __NsMarker_MPPPCL {} }
 namespace Velvario.MPPPCL.CloudStorage { internal class __NsMarker {} }
 namespace Velvario.MPPPCL.Data { internal class __NsMarker {} }

@@ -552,7 +552,7 @@ namespace Velvario.Web.Print.Resource_Graph
                 // Without a resource the double line is drawn where the scale reads 100.
                 double percentMax = 100;
                 if (res != null)
-                    percentMax = res.MaxUnits.Percent;
+                    percentMax = (double)res.MaxUnits.Percent;
 
                 unit.DrawWhiteBackground(g);
                 unit.DrawHeader(g, hDate, hPoint, hWidth, hHeight, IsPrinting, peakUnits, mFile.OptionsViewDate);

@@ -49,15 +49,7 @@ namespace EltaVo
         /// <summary>The document's content in a MemoryStream at position 0.</summary>
         public Stream GetDocument(string path)
         {
-            HttpWebRequest request = Request(path, "GET");
-            using (WebResponse response = request.GetResponse())
-            using (Stream body = response.GetResponseStream())
-            {
-                MemoryStream copy = new MemoryStream();
-                body.CopyTo(copy);
-                copy.Position = 0;
-                return copy;
-            }
+            return StreamUtils.Download(Request(path, "GET"));
         }
 
         /// <summary>

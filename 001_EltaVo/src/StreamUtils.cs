@@ -78,6 +78,12 @@ namespace EltaVo
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
             request.UseDefaultCredentials = true;
+            return Download(request);
+        }
+
+        /// <summary>The response's body read whole into a MemoryStream at position 0.</summary>
+        internal static Stream Download(WebRequest request)
+        {
             using (WebResponse response = request.GetResponse())
             using (Stream body = response.GetResponseStream())
             {

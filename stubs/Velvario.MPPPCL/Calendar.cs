@@ -287,30 +287,11 @@ namespace Velvario.MPPPCL.Mpp
     /// A date range that works differently from the normal week: non-working, or working with
     /// its own hours (8:00-12:00 and 13:00-17:00 when none are given).
     /// </summary>
-    public class MPXCalendarException
+    public class MPXCalendarException : MPXCalendarHours
     {
-        internal readonly List<TimeSpan[]> Intervals = new List<TimeSpan[]>();
-
         public DateTime FromDate { get; set; }
         public DateTime ToDate { get; set; }
         public bool IsWorking { get; set; }
-
-        public DateTime FromTime1 { get { return MPXCalendar.TimeAt(Intervals, 0, false); } set { MPXCalendar.SetTimeAt(Intervals, 0, false, value); } }
-        public DateTime ToTime1 { get { return MPXCalendar.TimeAt(Intervals, 0, true); } set { MPXCalendar.SetTimeAt(Intervals, 0, true, value); } }
-        public DateTime FromTime2 { get { return MPXCalendar.TimeAt(Intervals, 1, false); } set { MPXCalendar.SetTimeAt(Intervals, 1, false, value); } }
-        public DateTime ToTime2 { get { return MPXCalendar.TimeAt(Intervals, 1, true); } set { MPXCalendar.SetTimeAt(Intervals, 1, true, value); } }
-
-        public void SetInterval(DateTime from, DateTime to, IntervalType type)
-        {
-            MPXCalendar.SetIntervalAt(Intervals, MPXCalendar.IntervalIndex(type), from, to);
-        }
-
-        /// <summary>Adds one more working interval (times of day).</summary>
-        internal void AddInterval(TimeSpan from, TimeSpan to)
-        {
-            Intervals.Add(MPXCalendar.MakeInterval(DateTime.MinValue.Add(from), DateTime.MinValue.Add(to)));
-            Intervals.Sort((a, b) => a[0].CompareTo(b[0]));
-        }
 
         /// <summary>
         /// Whether the exception covers the day of the given date. A ToDate exactly at midnight

@@ -626,30 +626,24 @@ namespace Velvario.MPPPCL.Mpp
         // ---- lookups ----
 
         public global::Velvario.MPPPCL.Mpp.Task getTaskByUniqueID(int p0) {
-            Task task = TasksUniqueIDs == null ? null : TasksUniqueIDs[p0] as Task;
-            if (task != null)
-            {
-                return task;
-            }
-            foreach (Task t in AllTasks)
-            {
-                if (t.UniqueID == p0)
-                {
-                    return t;
-                }
-            }
-            return null;
+            return FindTask(TasksUniqueIDs, p0, t => t.UniqueID);
         }
 
         public global::Velvario.MPPPCL.Mpp.Task getTaskByID(int p0) {
-            Task task = TasksIDs == null ? null : TasksIDs[p0] as Task;
+            return FindTask(TasksIDs, p0, t => t.ID);
+        }
+
+        /// <summary>The task under that key in the index, else the first task whose key matches.</summary>
+        Task FindTask(Support.Collections.SortedList index, int key, Func<Task, int> keyOf)
+        {
+            Task task = index == null ? null : index[key] as Task;
             if (task != null)
             {
                 return task;
             }
             foreach (Task t in AllTasks)
             {
-                if (t.ID == p0)
+                if (keyOf(t) == key)
                 {
                     return t;
                 }

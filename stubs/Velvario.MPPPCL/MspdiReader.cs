@@ -545,7 +545,7 @@ namespace Velvario.MPPPCL.Mpp
             // MSPDI types: 0 material, 1 work, 2 cost (or IsCostResource); the library's: 0 work, 1 material.
             int xmlType = MspdiFields.ParseInt(MspdiFields.Text(e, "Type")) ?? 1;
             if (MspdiFields.ParseBool(MspdiFields.Text(e, "IsCostResource"))) xmlType = 2;
-            r.Type = new MPPResourceType(file, xmlType == 0 ? (int)MPPResourceTypeEnum.Material : xmlType == 2 ? 2 : (int)MPPResourceTypeEnum.Work);
+            r.Type = new MPPResourceType(file, xmlType == 0 ? (int)MPPResourceTypeEnum.Material : xmlType == 2 ? (int)MPPResourceTypeEnum.Cost : (int)MPPResourceTypeEnum.Work);
             source.Values["Type"] = r.Type;
             int? calendarUid = MspdiFields.ParseInt(MspdiFields.Text(e, "CalendarUID"));
             MPXCalendar cal;

@@ -551,8 +551,8 @@ namespace Velvario.MPPPCL.Mpp
             if (Changed(source, "Type", r.Type) && r.Type != null)
             {
                 int code = (int)r.Type.ResourceType;
-                SetChild(e, "Type", (code == (int)MPPResourceTypeEnum.Material ? 0 : code == 2 ? 2 : 1).ToString(Inv), ResourceOrder);
-                SetChild(e, "IsCostResource", code == 2 ? "1" : (source == null ? null : "0"), ResourceOrder);
+                SetChild(e, "Type", (code == (int)MPPResourceTypeEnum.Material ? 0 : code == (int)MPPResourceTypeEnum.Cost ? 2 : 1).ToString(Inv), ResourceOrder);
+                SetChild(e, "IsCostResource", code == (int)MPPResourceTypeEnum.Cost ? "1" : (source == null ? null : "0"), ResourceOrder);
             }
             if (Changed(source, "ResourceCalendar", r.ResourceCalendar) && (source != null || r.ResourceCalendar != null))
             {

@@ -74,31 +74,15 @@ namespace Velvario.MPPPCL.Mpp
     /// it applies to (flags, see Task.CheckStyleGantt); Style_From / Style_To the fields (ids) the
     /// bar runs between; Style_Row the bar row; Bar_Type the kind of bar (2 = split); the shapes,
     /// types, patterns and colours as above (Color_RGB != 0: the colours are RGB values); Bar_Left
-    /// .. Bar_Inside the fields (ids, 0 = none) shown as text around the bar.
+    /// .. Bar_Inside the fields (ids, 65535 = none) shown as text around the bar.
     /// </summary>
-    public class BarStyleGanttChart
+    public class BarStyleGanttChart : BarStyleGanttChartEx
     {
-        public int Bar_Type { get; set; }
         public int Style_ShowForTasks { get; set; }
         public long Style_HideForTasks { get; set; }
         public int Style_From { get; set; }
         public int Style_To { get; set; }
         public int Style_Row { get; set; }
-        public int Start_Shape { get; set; }
-        public int Start_Type { get; set; }
-        public int Start_Color { get; set; }
-        public int Middle_Shape { get; set; }
-        public int Middle_Pattern { get; set; }
-        public int Middle_Color { get; set; }
-        public int End_Shape { get; set; }
-        public int End_Type { get; set; }
-        public int End_Color { get; set; }
-        public int Color_RGB { get; set; }
-        public int Bar_Left { get; set; }
-        public int Bar_Right { get; set; }
-        public int Bar_Top { get; set; }
-        public int Bar_Bottom { get; set; }
-        public int Bar_Inside { get; set; }
     }
 
     /// <summary>A bar style of one task (Format.BarStyles): replaces the view's style with the same Bar_Type.</summary>

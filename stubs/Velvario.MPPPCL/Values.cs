@@ -373,7 +373,12 @@ namespace Velvario.MPPPCL.Mpp
         /// <summary>The text of a coded value from a list of language keys (index = code).</summary>
         internal static string Coded(int code, MPPFile file, params string[] keys)
         {
-            return code >= 0 && code < keys.Length ? Text(LangOf(null, file), keys[code]) : code.ToString(CultureInfo.InvariantCulture);
+            return Coded(code, LangOf(null, file), keys);
+        }
+
+        internal static string Coded(int code, Lang lang, params string[] keys)
+        {
+            return code >= 0 && code < keys.Length ? Text(lang, keys[code]) : code.ToString(CultureInfo.InvariantCulture);
         }
 
         internal static ArrayList List(MPPFile file, params string[] keys)
@@ -901,8 +906,7 @@ namespace Velvario.MPPPCL.Mpp
 
         internal string ToString(Lang lang)
         {
-            string[] keys = { "kAccrue_Start", "kAccrue_Prorated", "kAccrue_Finish" };
-            return accrueType >= 0 && accrueType < keys.Length ? ValueText.Text(lang, keys[accrueType]) : accrueType.ToString(CultureInfo.InvariantCulture);
+            return ValueText.Coded(accrueType, lang, "kAccrue_Start", "kAccrue_Prorated", "kAccrue_Finish");
         }
 
         public override string ToString()

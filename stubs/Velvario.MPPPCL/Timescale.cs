@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
+// The site's timescale drawing (GanttUnit, DrawHeader, DrawBackground) steps dates and labels tiers with the arithmetic below.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Velvario.Web")]
+
 namespace Velvario.MPPPCL.Mpp
 {
     /// <summary>

@@ -239,19 +239,6 @@ namespace Velvario.MPPPCL.Mpp
             if (Show == 2) return new[] { middle, bottom };
             return new[] { middle };
         }
-
-        /// <summary>
-        /// Pixels per day of this timescale: one label of the bottom tier is
-        /// (unitSize &gt; 0 ? unitSize : the unit's base width) * Size / 100 pixels wide and spans
-        /// Count units of NominalDays each.
-        /// </summary>
-        internal double PixelsPerDay(int unitSize)
-        {
-            var bottom = BottomTier ?? new TimescaleTier();
-            int size = Size > 0 ? Size : 100;
-            double width = (unitSize > 0 ? unitSize : TimescaleMath.BaseWidth(bottom.Units)) * size / 100.0;
-            return width / bottom.SpanDays;
-        }
     }
 
     /// <summary>Stepping and aligning dates by tier units.</summary>

@@ -6,7 +6,6 @@ using System.Drawing;
 using Velvario.MPPPCL.Support;
 using Velvario.Web.Print.Gantt_Chart;
 using Velvario.Web.Print;
-using Velvario.Web.Print.Timeline;
 
 namespace Velvario.Web.Handlers
 {

@@ -36,7 +36,8 @@ namespace Velvario.Web.Print.Task_Usage
 
         /// <summary>
         /// Keys are the assignments with a resource name and the tasks, each mapped to its work
-        /// from start to finish; a task holds the work of its assignments and of its subtasks.
+        /// from start to finish; a task holds the work of its assignments (material
+        /// excepted, which is counted in its own units) and of its subtasks.
         /// </summary>
         public virtual Hashtable CreateColumn(DateTime start, DateTime finish)
         {
@@ -59,6 +60,10 @@ namespace Velvario.Web.Print.Task_Usage
                     }
                     MPXDuration duration = assignment.TPDList.GetDurationForInterval(start, finish);
                     columnData.Add(assignment, duration);
+                    if (assignment.Resource != null && assignment.Resource.Type.ResourceType == MPPResourceTypeEnum.Material)
+                    {
+                        continue;
+                    }
                     for (Task owner = task; owner != null && !owner.IsNull; owner = owner.ParentTask)
                     {
                         MPXDuration total = columnData[owner] as MPXDuration;

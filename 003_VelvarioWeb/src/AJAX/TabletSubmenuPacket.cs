@@ -12,6 +12,7 @@ namespace Velvario.Web.AJAX
     /// </summary>
     public class TabletSubmenuPacket : Packet
     {
+        public enum CalledFrom { TaskForm_ResourceForm, AssignmentForm }
         //File menu
         public string open;
         public string appearance;
@@ -68,7 +69,7 @@ namespace Velvario.Web.AJAX
         public FileOpenPacket openOptions;
         public Velvario.MPPPCL.Support.Collections.ArrayList tableNames;
 
-        public TabletSubmenuPacket(int flag)
+        public TabletSubmenuPacket(CalledFrom flag)
             : base()
         {
             Velvario.MPPPCL.Mpp.Lang lang = Utils.LoadLanguage();
@@ -110,7 +111,7 @@ namespace Velvario.Web.AJAX
             filterResByInProgress = Utils.LangValue(lang, "kFRMFilter_Filters_WorkIncomplete");
             filterResByOverallocated = Utils.LangValue(lang, "kFRMFilter_Filters_OverallocatedResources");
 
-            typeFlag = flag;
+            typeFlag = (int)flag;
             showSymbols = Utils.LangValue(lang, "kProject_Outline_ShowOutline");
             hideSymbols = Utils.LangValue(lang, "kProject_Outline_HideOutline");
             showAllSubtasks = Utils.LangValue(lang, "kProject_Outline_ShowAllSubtasks");

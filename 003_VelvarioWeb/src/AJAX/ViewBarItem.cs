@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Velvario.Web.SignalR;
 using Velvario.MPPPCL.Mpp;
 
 namespace Velvario.Web.AJAX

@@ -3,8 +3,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Security;
 using System.Xml;
-using Microsoft.IdentityModel.Protocols.WSTrust;
-using Microsoft.IdentityModel.SecurityTokenService;
+using System.IdentityModel.Protocols.WSTrust;
 
 namespace DorvaTix
 {

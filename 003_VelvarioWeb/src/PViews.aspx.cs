@@ -1419,7 +1419,7 @@ namespace Velvario.Web
                 var view = file.Views[viewName];
                 if (view.ItemsType == ClassType.Resource)
                 {
-                    returnView = new View.ResourceUsageView(date, file, view);
+                    returnView = new View.PResourceUsageView(date, file, view);
                 }
                 if (view.ItemsType == ClassType.Task)
                 {

@@ -279,7 +279,7 @@ namespace Velvario.Web
                 ViewData data = mppFile.Views[viewName];
                 if (data.ItemsType == ClassType.Resource)
                 {
-                    _result = new ResourceUsageView(p, mppFile, data);
+                    _result = new PResourceUsageView(p, mppFile, data);
                 }
                 if (data.ItemsType == ClassType.Task)
                 {

@@ -493,7 +493,7 @@ namespace Velvario.Web
 
                 if (viewData.ItemsType == ClassType.Resource)
                 {
-                    switchView = new ResourceUsageView(targetDate, mppFile, viewData);
+                    switchView = new PResourceUsageView(targetDate, mppFile, viewData);
                 }
                 if (viewData.ItemsType == ClassType.Task)
                 {

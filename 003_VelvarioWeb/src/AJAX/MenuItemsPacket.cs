@@ -3,7 +3,6 @@ using System.Web;
 using Velvario.MPPPCL;
 using Velvario.MPPPCL.Mpp;
 using Velvario.MPPPCL.Support.Collections;
-using AvailableScreens;
 using System.Configuration;
 
 namespace Velvario.Web.AJAX

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 
 using Velvario.MPPPCL.Mpp;
-using Velvario.PCL.UserAPI;
 using Velvario.Web.AJAX;
 using System.Collections.Generic;
 using System.Linq;

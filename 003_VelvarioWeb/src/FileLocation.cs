@@ -10,7 +10,7 @@ namespace Velvario.Web
 		public string fileUniqueId;
 		public string fileVersion;
 		public string user;
-		public enum FileLocationType { GoogleDrive, Dropbox, Box, OneDrive, Basecamp, URL, Upload, ProjectOnline, SharePoint, Unknown };
+		public enum FileLocationType { GoogleDrive, Dropbox, Box, OneDrive, Basecamp, URL, Upload, ProjectOnline, SharePoint, Unknown, Local };
 		public FileLocationType locationType = FileLocationType.Unknown;
 
 		public FileLocation()

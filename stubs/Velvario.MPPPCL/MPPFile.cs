@@ -125,14 +125,14 @@ namespace Velvario.MPPPCL.Mpp
         /// <summary>The task of the other file, null when that file could not be opened.</summary>
         internal Task RemoteTask { get; set; }
         /// <summary>The relation in this file, null for a link found only in the other file.</summary>
-        internal MPPRelation Relation { get; set; }
-        internal LinkType Type { get; set; }
+        public MPPRelation Relation { get; set; }
+        public LinkType Type { get; set; }
         /// <summary>True for a link that the other file has and this file doesn't yet.</summary>
-        internal bool IsNew { get; set; }
+        public bool IsNew { get; set; }
         /// <summary>This file's own task at the other end of the link.</summary>
         internal Task OwnTask { get; set; }
         /// <summary>Names of the fields (Name, Start, Finish, Duration, PercentComplete) where the placeholder differs.</summary>
-        internal List<string> Differences { get; private set; } = new List<string>();
+        public List<string> Differences { get; private set; } = new List<string>();
 
         /// <summary>Finds the other file's task again in a newer copy of that file and compares.</summary>
         public void RecomputeDifferences(global::Velvario.MPPPCL.Mpp.MPPFile p0) {

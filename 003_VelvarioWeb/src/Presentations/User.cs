@@ -43,7 +43,7 @@ namespace Velvario.Web.Presentations
         {
             get 
             {
-                MPPPCL.Mpp.Lang l = AJAX.Utils.LoadLanguage();
+                MPPPCL.Mpp.Lang l = Utils.LoadLanguage();
 
                 Packet packet = new Packet();
                 packet.Error = false;
@@ -53,7 +53,7 @@ namespace Velvario.Web.Presentations
                 if (CurrentFile.AllTasks.Count == 0)
                 {
                     packet.Error = true;
-                    packet.ErrorMessage = AJAX.Utils.LangValue(l  , "kShare_EmptyFile_ErrorMessage");
+                    packet.ErrorMessage = Utils.LangValue(l  , "kShare_EmptyFile_ErrorMessage");
                 }
 
                 return packet;

@@ -23,7 +23,6 @@ using Velvario.Web.Print.Resource_Usage;
 using Velvario.Web.Print.Task_Usage;
 using Velvario.Web.Print.Team_Planner;
 using Velvario.Web.Print.Timeline;
-using DorvaTix_PCL;
 
 namespace Velvario.Web
 {

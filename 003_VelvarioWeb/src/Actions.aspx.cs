@@ -3,10 +3,8 @@ using System.Collections;
 using Velvario.Web.Print;
 using Velvario.MPPPCL;
 using Velvario.MPPPCL.Support.Collections;                       //  ArrayList
-using Velvario.Web.Print.Common.Utility;
 using Velvario.Web.Print.Gantt_Chart;
 using Velvario.PrintEngine;
-using Velvario.Web.Print.Projects.Common.Utility;
 
 namespace Velvario.Web 
 {

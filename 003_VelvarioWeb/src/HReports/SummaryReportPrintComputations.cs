@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using Velvario.MPPPCL.Support.Collections;
-using Velvario.Web.Projects.Reports;
 
 namespace Velvario.Web.HReports
 {

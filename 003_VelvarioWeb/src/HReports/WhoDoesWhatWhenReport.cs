@@ -6,10 +6,6 @@ using System.Drawing.Drawing2D;
 
 using Velvario.PrintEngine;
 using Velvario.Web.Print;
-using Velvario.Web.Legacy;
-using Velvario.Web.Projects.Reports;
-using Velvario.Web.Controls;
-using Velvario.Web.Controls.SL;
 using Velvario.MPPPCL.Mpp;
 using Velvario.MPPPCL.Support.Collections;
 
@@ -177,7 +173,7 @@ namespace Velvario.Web.HReports
                 if (_computations == null)
                 {
                     Point m_Zoom = new Point(100, 100);
-                    if (PageSettings.Scaling == Scaling.AdjustTo)
+                    if (PageSettings.Scaling == ScalingType.AdjustTo)
                     {
                         m_Zoom = new Point(PageSettings.AdjustTo, PageSettings.AdjustTo);
                     }

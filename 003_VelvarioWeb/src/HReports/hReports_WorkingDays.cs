@@ -122,7 +122,7 @@ namespace Velvario.Web.HReports {
 			get {
 				if (this._computations == null) {
 					Point zoom = new Point(100, 100);
-					if (this.PageSettings.Scaling == ScalingMode.Percent)
+					if (this.PageSettings.Scaling == ScalingType.AdjustTo)
 						zoom = new Point(this.PageSettings.AdjustTo, this.PageSettings.AdjustTo);
 					this.PageSettings.PrintStart(ref this.AvailablePageSize);
 					this._computations = new WorkingDaysPrintComputations(this, zoom, this.PageSettings, this.AvailablePageSize);

@@ -274,7 +274,7 @@ namespace Velvario.Web
                     item.Type = link.Relation == null ? "FS" : link.Relation.Type.ToString();
                     item.Date = (predecessor ? task.Finish : task.Start).ToString();
                     item.Complete = task.PercentComplete == null ? "" : task.PercentComplete.ToString();
-                    item.Differeces = link.IsNew ? LangValue(file.Lang, "kFRMExternalLinks_New") : string.Join(", ", link.Differences.ToArray());
+                    item.Differeces = link.IsNew ? LangValue(file.Lang, "kFRMExternalLinks_NewLink") : string.Join(", ", link.Differences.ToArray());
                     if (predecessor)
                     {
                         predecessors.Add(item);
@@ -498,7 +498,7 @@ namespace Velvario.Web
             {
                 foreach (Column column in view.Table.Columns)
                 {
-                    if (column.TextWrapping)
+                    if (column.TextWrapping && column.Width > 0)
                     {
                         rows = Math.Max(rows, WrappedLines(task.GetTaskFieldText(column.FieldType, task.ParentFile.OptionsViewDate.Default, task.ParentFile.Lang), column.Width));
                     }
@@ -795,7 +795,25 @@ namespace Velvario.Web
                     System.Runtime.InteropServices.Marshal.Copy(line, 0, target.Scan0 + y * target.Stride, target.Stride);
                 }
                 gif.UnlockBits(target);
-                SaveImage(gif, stream, ImageFormat.Gif);
+                using (MemoryStream memory = new MemoryStream())
+                {
+                    gif.Save(memory, ImageFormat.Gif);
+                    byte[] data = memory.ToArray();
+                    // Encoders that drop the palette's transparency (Mono's) get the GIF89a
+                    // graphic control block naming entry 0 transparent, after the colour table.
+                    int at = 13 + ((data[10] & 0x80) != 0 ? 3 << ((data[10] & 7) + 1) : 0);
+                    if (transparent && data[at] != 0x21)
+                    {
+                        Encoding.ASCII.GetBytes("GIF89a").CopyTo(data, 0);
+                        stream.Write(data, 0, at);
+                        stream.Write(new byte[] { 0x21, 0xF9, 4, 1, 0, 0, 0, 0 }, 0, 8);
+                        stream.Write(data, at, data.Length - at);
+                    }
+                    else
+                    {
+                        memory.WriteTo(stream);
+                    }
+                }
             }
         }
 

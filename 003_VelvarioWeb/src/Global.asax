@@ -1,0 +1,1 @@
+<%@ Application Inherits="Velvario.Web.Global" Language="C#" %>

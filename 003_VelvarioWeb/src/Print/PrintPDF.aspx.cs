@@ -16,8 +16,6 @@ namespace Velvario.Web.Print
 	{
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			Response.ContentType = "application/pdf";
-			Response.BinaryWrite(PrintPage.MakePDF(this));
 		}
 
 		#region Web Form Designer generated code

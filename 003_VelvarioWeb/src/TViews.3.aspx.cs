@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Velvario.MPPPCL.Support.Collections;
 using Velvario.Web.AJAX;
-using Resources;
 using System.Web;
 using System.Web.Security;
 using System.Web.SessionState;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using EltaVo;
-using Velvario.IO;
 using Velvario.MPPPCL.Mpp;
 using Velvario.MPPPCL.Print;
 using Velvario.MPPPCL.Support.Collections;

@@ -19,13 +19,10 @@ using Velvario.Web.View;
 using Velvario.Web.Print.Gantt_Chart;
 using Velvario.Web.Print;
 using Velvario.Web.AJAX;
-using Velvario.MPP.Actions;
 using Velvario.MPPPCL.Mpp;
 
-using DM = EltaVo.DrawingMisc;
 using System.Web.Script.Serialization;
 using EltaVo;
-using UTF8Encoding = Velvario.HTTP.UTF8Encoding;
 using WebService = System.Web.Services.WebService;
 using ArrayList = Velvario.MPPPCL.Support.Collections.ArrayList;
 

@@ -8,13 +8,9 @@ using Velvario.Web.Print;
 using Velvario.Web.Print.Gantt_Chart;
 using Velvario.Web.View;
 using System.Drawing.Imaging;
-using Velvario.Web.Communicate;
 using System.Web.Configuration;
-using Velvario.Web.Print.Engine;
-using Velvario.Web.Print.Tree;
 using System.Web.Script.Services;
 using System.Web.Services;
-using PRINTER;
 using System.Data.SqlClient;
 using System.Net.Mail;
 

@@ -13,7 +13,6 @@ using System.Runtime.Serialization.Json;
 using System.Web;
 using System.Web.Services;
 using System.Windows.Forms;
-using View = Velvario.Web.View.View;
 namespace Velvario.Web
 {
     public partial class Views : System.Web.UI.Page

@@ -4,15 +4,13 @@ using System.Text;
 using System.Web;
 using Velvario.MPPPCL.Mpp;                            //  MPP file classes
 using Velvario.MPPPCL;
-using Velvario.Web.Print.Common.Utility;
 using Velvario.Web.Print;
 using Velvario.MPPPCL.CloudStorage;
 using Velvario.PrintEngine;
-using Velvario.Web.Print.Projects.Common.Utility;
 
 namespace Velvario.Web
 {
-	public class Views : System.Web.UI.Page
+	public partial class Views : System.Web.UI.Page
 	{
 		protected string jsTrialMessage = "";
 		protected string PageTitle = Global.ProductName;

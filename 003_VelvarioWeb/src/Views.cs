@@ -11,11 +11,8 @@ using System.Security.Policy;
 using Velvario.MPPPCL.Mpp;
 using Velvario.MPPPCL.Support.Collections;
 using Velvario.Web.AJAX;
-using Velvario.Web.Util;
 using Velvario.Web.View;
 using Velvario.Web.Presentations;
-using PrintEngine;
-using Utils = Velvario.Web.Support.Utils;
 #endregion
 
 namespace Velvario.Web

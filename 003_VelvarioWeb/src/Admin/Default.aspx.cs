@@ -23,7 +23,7 @@ namespace Velvario.Web.Admin
         private static readonly string[] ThemeValues = new string[] { "StandardRibbon" };
 
 		private AppSettings mAppSettings;
-        private Mpp.Lang mLang;
+        private Velvario.MPPPCL.Mpp.Lang mLang;
 
         protected string DefaultLanguage;
         protected string mOk, mCancel;

@@ -112,7 +112,7 @@ namespace Velvario.Web
 
         public static DateTime InstallDate()
         {
-            FileInfo fi = new FileInfo(HttpContext.Current.Server.MapPath("~\\bin\\VelvarioMPP_PCL.dll"));
+            FileInfo fi = new FileInfo(HttpContext.Current.Server.MapPath("~/bin/VelvarioMPP_PCL.dll"));
             if (!fi.Exists)
             {
                 fi = new FileInfo(HttpContext.Current.Server.MapPath("..\\bin\\VelvarioMPP_PCL.dll"));

@@ -17,8 +17,8 @@ namespace Velvario.Web.View
     {
         /// <summary>
         /// An empty path starts a new plan (the template's views, tables and filters, no tasks);
-        /// otherwise the plan of the session is kept when it is the one named, or the path is
-        /// opened. Errors go into the packet.
+        /// otherwise the path is opened (the session's plan when it is the one named). Errors go
+        /// into the packet.
         /// </summary>
         public static OpenFilePacket OpenFile(string path)
         {
@@ -28,16 +28,9 @@ namespace Velvario.Web.View
                 Lang lang = Utils.LoadLanguage();
                 MPPFile file;
                 if (string.IsNullOrEmpty(path))
-                {
-                    string template = MPPFile.AppPath + string.Format("\\start{0}.dat", lang.ShortLanguage);
-                    file = Utils.OpenMppFile(StreamUtils.GetReadStream(template), "Project1", string.Empty, lang);
-                }
+                    file = Utils.OpenMppFile(StreamUtils.GetReadStream(MPPFile.AppPath + string.Format("\\start{0}.dat", lang.ShortLanguage)), "Project1", string.Empty, lang);
                 else
-                {
-                    file = Utils.OpenMppFile(string.Empty, string.Empty, lang);
-                    if (file == null || file.mFileName != path)
-                        file = Utils.OpenMppFile(path, string.Empty, lang);
-                }
+                    file = Utils.OpenMppFile(path, string.Empty, lang);
 
                 // Made once the plan is in the session, so SessionExpired is false.
                 packet = new OpenFilePacket();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using EltaVo;
 using Velvario.MPPPCL.Mpp;
 
 namespace Velvario.Web.Print
@@ -135,15 +136,17 @@ namespace Velvario.Web.Print
             }
         }
 
-        /// <summary>The cells of an item's row at y = top; summary tasks in bold, the name indented by outline level.</summary>
+        /// <summary>
+        /// The cells of an item's row at y = top, in the view's text styles (TextStyles; automatic text
+        /// black, an automatic background none), the name indented by outline level.
+        /// </summary>
         public void DrawRow(Graphics g, object item, int top, int height)
         {
             Task task = item is ResourceAssignment ? ((ResourceAssignment)item).Task : item as Task;
             int level = task == null || task.IsNull || (item is ResourceAssignment && view.ItemsType == ClassType.Resource) ? 0
                 : task.OutlineLevel - (file.ProjectHeader.ShowProjectSummaryTask ? 0 : 1);
             level += item is ResourceAssignment ? 1 : 0;
-            bool bold = item is Task && task.Summary != null && task.Summary.Bool;
-            using (Font font = new Font("Arial", 8, bold ? FontStyle.Bold : FontStyle.Regular))
+            int automatic = MPPColors.GetColor(0, false).ToArgb();
             using (StringFormat format = new StringFormat())
             {
                 format.LineAlignment = StringAlignment.Center;
@@ -152,11 +155,23 @@ namespace Velvario.Web.Print
                 for (int i = 0; i < Shown; i++)
                 {
                     TColumn column = Columns[i];
+                    TextStyle style = TextStyles.GetStyle(item, view, column, i == 0);
+                    if (i > 0 && style.backColor != 0 && style.backColor != 16)
+                    {
+                        using (Brush back = new SolidBrush(ConvertMPP.Color(style.CellBackColor)))
+                        {
+                            g.FillRectangle(back, x, top, column.Width, height);
+                        }
+                    }
                     format.Alignment = column.Align;
                     format.FormatFlags = column.Wrap ? 0 : StringFormatFlags.NoWrap;
                     int indent = column.FieldType == (column.Type == ClassType.Task ? 14 : 1) ? 12 * Math.Max(0, level) : 0;
                     g.DrawRectangle(Pens.LightGray, x, top, column.Width - 1, height - 1);
-                    g.DrawString(CellText(item, column), font, Brushes.Black, new RectangleF(x + 2 + indent, top, column.Width - 4 - indent, height), format);
+                    using (Font font = ConvertMPP.Font(style.CellFont))
+                    using (Brush fore = new SolidBrush(style.CellColor.ToArgb() == automatic ? Color.Black : ConvertMPP.Color(style.CellColor)))
+                    {
+                        g.DrawString(CellText(item, column), font, fore, new RectangleF(x + 2 + indent, top, column.Width - 4 - indent, height), format);
+                    }
                     x += column.Width;
                 }
             }

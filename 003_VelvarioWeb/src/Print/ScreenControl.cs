@@ -166,7 +166,8 @@ namespace Velvario.Web.Print
         {
             Size size = usefulPageSize.Size;
             PageSettings.PrintStart(ref size);
-            body = size;
+            // PrintPage's body is 2 pixels lower still (the frame under the header and footer).
+            body = new Size(size.Width, size.Height - 2);
             pages = null;
         }
 

@@ -1,15 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data.Common;
+using System.Data.Odbc;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Web.UI;
+using System.Xml.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using EltaVo;
@@ -148,8 +153,8 @@ namespace Velvario.Web
         /// <summary>
         /// The plan at <paramref name="path"/>, kept in the session as "mppFile": an empty path (or
         /// the open plan's own name) gives the session's plan; "MSPCID=(n)" loads project n through
-        /// the session's Project Server connection; an upload id the uploaded file; otherwise a
-        /// file on the server or a web address.
+        /// the session's Project Server connection; "DSN=(n)name;..." project n of an allowed ODBC data
+        /// source; an upload id the uploaded file; otherwise a file on the server or a web address.
         /// </summary>
         public static MPPFile OpenMppFile(string path, string password, Lang lang)
         {
@@ -168,6 +173,11 @@ namespace Velvario.Web
                 central.LoadMSPCentral(file, id);
                 file.Project = central.GetProjectName(id);
                 return Opened(file);
+            }
+            if (path.StartsWith("DSN=(", StringComparison.Ordinal))
+            {
+                int close = path.IndexOf(')');
+                return OpenOdbcProject(path, int.Parse(path.Substring(5, close - 5), CultureInfo.InvariantCulture), "DSN=" + path.Substring(close + 1), password, lang);
             }
             Stream stream = HttpContext.Current == null ? null : HttpContext.Current.Application[path] as MemoryStream;
             if (stream == null && File.Exists(SitePath(Path.Combine("Files", "Mpp", path))))
@@ -287,6 +297,370 @@ namespace Velvario.Web
                     }
                 }
             }
+        }
+
+        #endregion
+
+        #region ODBC
+
+        /// <summary>
+        /// The data sources the settings allow, for the Open from ODBC dialog: their names and their
+        /// connection strings ("DSN=name").
+        /// </summary>
+        public static void FillSourcesList(ArrayList options, ArrayList dsn)
+        {
+            foreach (string name in AllowedSources())
+            {
+                options.Add(name);
+                dsn.Add("DSN=" + name);
+            }
+        }
+
+        /// <summary>True when the connection string names an allowed data source and it connects.</summary>
+        public static bool TestODBCConnection(string connectionString)
+        {
+            string allowed = AllowedConnection(connectionString);
+            if (allowed == null)
+            {
+                return false;
+            }
+            try
+            {
+                using (OdbcConnection connection = new OdbcConnection(allowed))
+                {
+                    connection.Open();
+                }
+                return true;
+            }
+            catch (OdbcException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Lists the projects that the data source holds in Microsoft Project's database layout
+        /// (MSP_PROJECTS) as OdbcEntryItems; false when the source isn't allowed or can't be read.
+        /// </summary>
+        public static bool GetODBCProjects(string connectionString, ArrayList projects)
+        {
+            string allowed = AllowedConnection(connectionString);
+            if (allowed == null)
+            {
+                return false;
+            }
+            try
+            {
+                using (OdbcConnection connection = new OdbcConnection(allowed))
+                {
+                    connection.Open();
+                    foreach (OdbcDataReader row in OdbcRows(connection, "SELECT PROJ_ID, PROJ_NAME, PROJ_PROP_AUTHOR, PROJ_LAST_SAVED FROM MSP_PROJECTS ORDER BY PROJ_NAME", null))
+                    {
+                        OdbcEntryItem item = new OdbcEntryItem();
+                        item.ID = MPPCentral.GetInt32(row, "PROJ_ID").ToString(CultureInfo.InvariantCulture);
+                        item.ProjectName = MPPCentral.GetText(row, "PROJ_NAME");
+                        item.Owner = MPPCentral.GetText(row, "PROJ_PROP_AUTHOR");
+                        item.LastUpdated = row["PROJ_LAST_SAVED"] is DateTime ? ((DateTime)row["PROJ_LAST_SAVED"]).ToString(CultureInfo.CurrentCulture) : "";
+                        projects.Add(item);
+                    }
+                }
+                return true;
+            }
+            catch (OdbcException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The data sources of this machine (cached in Application["DSN"]) that the settings allow:
+        /// every one with ODBC_USE "Yes", otherwise those named in ODBC_ALLOWED_DSN_LIST.
+        /// </summary>
+        static List<string> AllowedSources()
+        {
+            HttpApplicationState application = HttpContext.Current.Application;
+            System.Collections.SortedList sources = application["DSN"] as System.Collections.SortedList;
+            if (sources == null)
+            {
+                application["DSN"] = sources = new System.Collections.SortedList(StringComparer.OrdinalIgnoreCase);
+            }
+            lock (sources)
+            {
+                if (sources.Count == 0)
+                {
+                    ReadDataSources(sources);
+                }
+            }
+            bool all = string.Equals(application["ODBC_USE"] as string, "Yes", StringComparison.OrdinalIgnoreCase);
+            List<string> allowed = new List<string>(((application["ODBC_ALLOWED_DSN_LIST"] as string) ?? "").Split(','));
+            List<string> names = new List<string>();
+            foreach (string name in sources.Keys)
+            {
+                if (all || allowed.Exists(a => string.Equals(a.Trim(), name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    names.Add(name);
+                }
+            }
+            return names;
+        }
+
+        /// <summary>
+        /// The connection string when it names an allowed data source and gives nothing but a user
+        /// and password besides; otherwise null.
+        /// </summary>
+        static string AllowedConnection(string connectionString)
+        {
+            DbConnectionStringBuilder builder = new DbConnectionStringBuilder(true);
+            try
+            {
+                builder.ConnectionString = connectionString ?? "";
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+            object dsn;
+            foreach (string key in builder.Keys)
+            {
+                if (key != "dsn" && key != "uid" && key != "pwd")
+                {
+                    return null;
+                }
+            }
+            return builder.TryGetValue("dsn", out dsn) && AllowedSources().Exists(name => string.Equals(name, dsn as string, StringComparison.OrdinalIgnoreCase)) ? builder.ConnectionString : null;
+        }
+
+        [DllImport("odbc32.dll")]
+        static extern short SQLAllocHandle(short type, IntPtr input, out IntPtr handle);
+        [DllImport("odbc32.dll")]
+        static extern short SQLSetEnvAttr(IntPtr environment, int attribute, IntPtr value, int length);
+        [DllImport("odbc32.dll", EntryPoint = "SQLDataSourcesW", CharSet = CharSet.Unicode)]
+        static extern short SQLDataSources(IntPtr environment, ushort direction, StringBuilder name, short nameSize, out short nameLength, StringBuilder description, short descriptionSize, out short descriptionLength);
+        [DllImport("odbc32.dll")]
+        static extern short SQLFreeHandle(short type, IntPtr handle);
+
+        /// <summary>The user and system data sources of the driver manager: name to description.</summary>
+        static void ReadDataSources(System.Collections.SortedList sources)
+        {
+            const short SQL_HANDLE_ENV = 1, SQL_SUCCESS_WITH_INFO = 1;
+            const ushort SQL_FETCH_NEXT = 1;
+            IntPtr environment;
+            if (SQLAllocHandle(SQL_HANDLE_ENV, IntPtr.Zero, out environment) > SQL_SUCCESS_WITH_INFO)
+            {
+                return;
+            }
+            try
+            {
+                SQLSetEnvAttr(environment, 200, (IntPtr)3, 0); // SQL_ATTR_ODBC_VERSION: SQL_OV_ODBC3
+                StringBuilder name = new StringBuilder(256), description = new StringBuilder(1024);
+                short nameLength, descriptionLength;
+                while (SQLDataSources(environment, SQL_FETCH_NEXT, name, (short)name.Capacity, out nameLength, description, (short)description.Capacity, out descriptionLength) <= SQL_SUCCESS_WITH_INFO)
+                {
+                    sources[name.ToString()] = description.ToString();
+                }
+            }
+            finally
+            {
+                SQLFreeHandle(SQL_HANDLE_ENV, environment);
+            }
+        }
+
+        /// <summary>The rows of a query; a project id, when given, is its one parameter.</summary>
+        static IEnumerable<OdbcDataReader> OdbcRows(OdbcConnection connection, string sql, int? projectId)
+        {
+            using (OdbcCommand command = new OdbcCommand(sql, connection))
+            {
+                if (projectId.HasValue)
+                {
+                    command.Parameters.AddWithValue("@PROJ_ID", projectId.Value);
+                }
+                using (OdbcDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        yield return reader;
+                    }
+                }
+            }
+        }
+
+        static readonly XNamespace Mspdi = "http://schemas.microsoft.com/project";
+
+        // "COLUMN:Element[:kind]": the columns of the MSP_ tables read into Microsoft Project XML. Kinds: d tenths of a
+        // minute and w thousandths of a minute to a duration, c money to cents, t the time of day, f a duration format
+        // to a work format. A path (Baseline/Start) goes into a child element.
+        const string ProjectColumns = "PROJ_NAME:Name PROJ_PROP_TITLE:Title PROJ_PROP_SUBJECT:Subject PROJ_PROP_AUTHOR:Author "
+            + "PROJ_PROP_COMPANY:Company PROJ_PROP_MANAGER:Manager PROJ_CREATION_DATE:CreationDate PROJ_LAST_SAVED:LastSaved "
+            + "PROJ_INFO_SCHED_FROM:ScheduleFromStart PROJ_INFO_START_DATE:StartDate PROJ_INFO_FINISH_DATE:FinishDate "
+            + "PROJ_INFO_STATUS_DATE:StatusDate PROJ_OPT_FY_START_MONTH:FYStartDate PROJ_OPT_WEEK_START_DAY:WeekStartDay "
+            + "PROJ_OPT_CURRENCY_SYMBOL:CurrencySymbol PROJ_OPT_CURRENCY_DIGITS:CurrencyDigits PROJ_OPT_CURRENCY_POSITION:CurrencySymbolPosition "
+            + "PROJ_OPT_DEF_START_TIME:DefaultStartTime:t PROJ_OPT_DEF_FINISH_TIME:DefaultFinishTime:t PROJ_OPT_MINUTES_PER_DAY:MinutesPerDay "
+            + "PROJ_OPT_MINUTES_PER_WEEK:MinutesPerWeek PROJ_OPT_DAYS_PER_MONTH:DaysPerMonth PROJ_OPT_DEF_STD_RATE:DefaultStandardRate "
+            + "PROJ_OPT_DEF_OVT_RATE:DefaultOvertimeRate PROJ_OPT_DUR_ENTRY_FMT:DurationFormat PROJ_OPT_WORK_ENTRY_FMT:WorkFormat:f";
+        const string ResourceColumns = "RES_UID:UID RES_ID:ID RES_NAME:Name RES_TYPE:Type RES_INITIALS:Initials RES_MATERIAL_LABEL:MaterialLabel "
+            + "RES_CODE:Code RES_GROUP:Group RES_EMAIL:EmailAddress RES_MAX_UNITS:MaxUnits RES_AVAIL_FROM:AvailableFrom RES_AVAIL_TO:AvailableTo "
+            + "RES_ACCRUE_AT:AccrueAt RES_WORK:Work:w RES_ACT_WORK:ActualWork:w RES_STD_RATE:StandardRate RES_STD_RATE_FMT:StandardRateFormat "
+            + "RES_OVT_RATE:OvertimeRate RES_OVT_RATE_FMT:OvertimeRateFormat RES_COST_PER_USE:CostPerUse:c RES_COST:Cost:c "
+            + "RES_ACT_COST:ActualCost:c RES_RTF_NOTES:Notes";
+        const string TaskColumns = "TASK_UID:UID TASK_ID:ID TASK_NAME:Name TASK_TYPE:Type TASK_CREATION_DATE:CreateDate TASK_WBS:WBS "
+            + "TASK_OUTLINE_NUM:OutlineNumber TASK_OUTLINE_LEVEL:OutlineLevel TASK_PRIORITY:Priority TASK_START_DATE:Start "
+            + "TASK_FINISH_DATE:Finish TASK_DUR:Duration:d TASK_DUR_FMT:DurationFormat TASK_WORK:Work:w TASK_IS_EFFORT_DRIVEN:EffortDriven "
+            + "TASK_IS_MILESTONE:Milestone TASK_IS_SUMMARY:Summary TASK_FIXED_COST:FixedCost:c TASK_PCT_COMP:PercentComplete "
+            + "TASK_PCT_WORK_COMP:PercentWorkComplete TASK_COST:Cost:c TASK_ACT_START:ActualStart TASK_ACT_FINISH:ActualFinish "
+            + "TASK_ACT_DUR:ActualDuration:d TASK_ACT_COST:ActualCost:c TASK_ACT_WORK:ActualWork:w TASK_REM_DUR:RemainingDuration:d "
+            + "TASK_REM_WORK:RemainingWork:w TASK_CONSTRAINT_TYPE:ConstraintType TASK_CAL_UID:CalendarUID TASK_CONSTRAINT_DATE:ConstraintDate "
+            + "TASK_DEADLINE:Deadline TASK_RTF_NOTES:Notes TASK_BASE_START:Baseline/Start TASK_BASE_FINISH:Baseline/Finish "
+            + "TASK_BASE_DUR:Baseline/Duration:d TASK_BASE_DUR_FMT:Baseline/DurationFormat TASK_BASE_WORK:Baseline/Work:w TASK_BASE_COST:Baseline/Cost:c";
+        const string AssignmentColumns = "ASSN_UID:UID TASK_UID:TaskUID RES_UID:ResourceUID ASSN_START_DATE:Start ASSN_FINISH_DATE:Finish "
+            + "ASSN_ACT_START:ActualStart ASSN_ACT_FINISH:ActualFinish ASSN_UNITS:Units ASSN_WORK:Work:w ASSN_ACT_WORK:ActualWork:w "
+            + "ASSN_COST:Cost:c ASSN_ACT_COST:ActualCost:c ASSN_WORK_CONTOUR:WorkContour";
+
+        /// <summary>
+        /// Reads project <paramref name="projectId"/> of an allowed data source from Microsoft Project's
+        /// database layout (the MSP_ tables) into Microsoft Project XML, and opens that as the session's plan.
+        /// </summary>
+        static MPPFile OpenOdbcProject(string path, int projectId, string connectionString, string password, Lang lang)
+        {
+            string allowed = AllowedConnection(connectionString);
+            if (allowed == null)
+            {
+                throw new UnauthorizedAccessException("The data source is not allowed: " + connectionString.Split(';')[0]);
+            }
+            XElement root = new XElement(Mspdi + "Project");
+            XElement calendars = new XElement(Mspdi + "Calendars"), tasks = new XElement(Mspdi + "Tasks");
+            XElement resources = new XElement(Mspdi + "Resources"), assignments = new XElement(Mspdi + "Assignments");
+            Dictionary<int, XElement> calendarsByUid = new Dictionary<int, XElement>(), tasksByUid = new Dictionary<int, XElement>();
+            Dictionary<int, int> resourceCalendars = new Dictionary<int, int>();
+            string name = null, calendarName = null;
+            using (OdbcConnection connection = new OdbcConnection(allowed))
+            {
+                connection.Open();
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_PROJECTS WHERE PROJ_ID = ?", projectId))
+                {
+                    AddColumns(root, row, ProjectColumns);
+                    name = MPPCentral.GetText(row, "PROJ_NAME");
+                    calendarName = MPPCentral.GetText(row, "PROJ_INFO_CAL_NAME");
+                }
+                if (name == null)
+                {
+                    throw new ArgumentException("The data source has no project " + projectId + ".");
+                }
+                // Base calendars have a negative CAL_BASE_UID; a resource's calendar names it in RES_UID.
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_CALENDARS WHERE PROJ_ID = ? ORDER BY CAL_UID", projectId))
+                {
+                    int uid = MPPCentral.GetInt32(row, "CAL_UID");
+                    bool isBase = MPPCentral.GetInt32(row, "CAL_BASE_UID") < 0;
+                    XElement calendar = AddColumns(new XElement(Mspdi + "Calendar"), row, "CAL_UID:UID CAL_NAME:Name CAL_BASE_UID:BaseCalendarUID");
+                    calendar.Add(new XElement(Mspdi + "IsBaseCalendar", isBase ? 1 : 0), new XElement(Mspdi + "WeekDays"));
+                    calendars.Add(calendarsByUid[uid] = calendar);
+                    if (!(row["RES_UID"] is DBNull))
+                    {
+                        resourceCalendars[MPPCentral.GetInt32(row, "RES_UID")] = uid;
+                    }
+                    if (isBase && MPPCentral.GetText(row, "CAL_NAME") == calendarName && root.Element(Mspdi + "CalendarUID") == null)
+                    {
+                        root.Add(new XElement(Mspdi + "CalendarUID", uid));
+                    }
+                }
+                // Week days 1 (Sunday) to 7 and exceptions (0, a date range), with up to five working times.
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_CALENDAR_DATA WHERE PROJ_ID = ? ORDER BY CAL_UID, CD_UID", projectId))
+                {
+                    XElement day = AddColumns(new XElement(Mspdi + "WeekDay"), row, "CD_DAY_OR_EXCEPTION:DayType CD_WORKING:DayWorking CD_FROM_DATE:TimePeriod/FromDate CD_TO_DATE:TimePeriod/ToDate");
+                    XElement times = new XElement(Mspdi + "WorkingTimes"), calendar;
+                    for (int i = 1; i <= 5 && !(row["CD_FROM_TIME" + i] is DBNull); i++)
+                    {
+                        times.Add(AddColumns(new XElement(Mspdi + "WorkingTime"), row, "CD_FROM_TIME" + i + ":FromTime:t CD_TO_TIME" + i + ":ToTime:t"));
+                    }
+                    day.Add(times);
+                    if (calendarsByUid.TryGetValue(MPPCentral.GetInt32(row, "CAL_UID"), out calendar))
+                    {
+                        calendar.Element(Mspdi + "WeekDays").Add(day);
+                    }
+                }
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_RESOURCES WHERE PROJ_ID = ? ORDER BY RES_ID", projectId))
+                {
+                    XElement resource = AddColumns(new XElement(Mspdi + "Resource"), row, ResourceColumns);
+                    int calendarUid;
+                    if (resourceCalendars.TryGetValue(MPPCentral.GetInt32(row, "RES_UID"), out calendarUid))
+                    {
+                        resource.Add(new XElement(Mspdi + "CalendarUID", calendarUid));
+                    }
+                    resources.Add(resource);
+                }
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_TASKS WHERE PROJ_ID = ? ORDER BY TASK_ID", projectId))
+                {
+                    tasks.Add(tasksByUid[MPPCentral.GetInt32(row, "TASK_UID")] = AddColumns(new XElement(Mspdi + "Task"), row, TaskColumns));
+                }
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_LINKS WHERE PROJ_ID = ? ORDER BY LINK_UID", projectId))
+                {
+                    XElement successor;
+                    if (tasksByUid.TryGetValue(MPPCentral.GetInt32(row, "LINK_SUCC_UID"), out successor))
+                    {
+                        successor.Add(AddColumns(new XElement(Mspdi + "PredecessorLink"), row, "LINK_PRED_UID:PredecessorUID LINK_TYPE:Type LINK_LAG:LinkLag LINK_LAG_FMT:LagFormat"));
+                    }
+                }
+                foreach (OdbcDataReader row in OdbcRows(connection, "SELECT * FROM MSP_ASSIGNMENTS WHERE PROJ_ID = ? ORDER BY ASSN_UID", projectId))
+                {
+                    assignments.Add(AddColumns(new XElement(Mspdi + "Assignment"), row, AssignmentColumns));
+                }
+            }
+            root.Add(calendars, tasks, resources, assignments);
+            MemoryStream stream = new MemoryStream();
+            root.Save(stream);
+            stream.Position = 0;
+            MPPFile file = OpenMppFile(stream, path, password, lang);
+            file.Project = name;
+            return file;
+        }
+
+        /// <summary>Adds the row's non-null columns of the list (see ProjectColumns) to the element.</summary>
+        static XElement AddColumns(XElement element, OdbcDataReader row, string columns)
+        {
+            foreach (string column in columns.Split(' '))
+            {
+                string[] parts = column.Split(':');
+                object value = row[parts[0]];
+                if (value is DBNull)
+                {
+                    continue;
+                }
+                string kind = parts.Length > 2 ? parts[2] : "", text;
+                if (value is byte[])
+                {
+                    text = MPPUtility.getString((byte[])value);
+                }
+                else if (value is DateTime)
+                {
+                    text = ((DateTime)value).ToString(kind == "t" ? "HH:mm:ss" : "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+                }
+                else if (kind == "d" || kind == "w")
+                {
+                    TimeSpan duration = TimeSpan.FromMinutes(Convert.ToDouble(value, CultureInfo.InvariantCulture) / (kind == "d" ? 10 : 1000));
+                    text = string.Format(CultureInfo.InvariantCulture, "PT{0}H{1}M{2}S", (long)duration.TotalHours, duration.Minutes, duration.Seconds);
+                }
+                else if (kind == "c" || kind == "f")
+                {
+                    decimal number = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+                    text = (kind == "c" ? number * 100 : (number - 1) / 2).ToString("0.##", CultureInfo.InvariantCulture);
+                }
+                else
+                {
+                    text = value is bool ? ((bool)value ? "1" : "0") : Convert.ToString(value, CultureInfo.InvariantCulture);
+                }
+                XElement parent = element;
+                string[] names = parts[1].Split('/');
+                for (int i = 0; i < names.Length - 1; i++)
+                {
+                    XElement child = parent.Element(Mspdi + names[i]);
+                    if (child == null)
+                    {
+                        parent.Add(child = new XElement(Mspdi + names[i]));
+                    }
+                    parent = child;
+                }
+                parent.Add(new XElement(Mspdi + names[names.Length - 1], text));
+            }
+            return element;
         }
 
         #endregion

@@ -53,7 +53,7 @@ namespace ProjectViewer.Tests
     private static BarStyleGanttChart StyleFor(ViewData view, Task task, Func<BarStyleGanttChart, bool> kind)
     {
       return view.BarStyles.Cast<BarStyleGanttChart>()
-        .First(b => b.Style_Row == 1 && Task.CheckStyleGantt(task, b.Style_ShowForTasks, b.Style_HideForTasks) && kind(b));
+        .First(b => b.Style_Row == 0 && Task.CheckStyleGantt(task, b.Style_ShowForTasks, b.Style_HideForTasks) && kind(b));
     }
 
     [Fact]
@@ -72,9 +72,9 @@ namespace ProjectViewer.Tests
         var taskAt = new Point(10, 10);
         var milestoneAt = new Point(10, 40);
         var summaryAt = new Point(10, 70);
-        DrawTask.DrawBar(implementation, g, file, false, view, size, taskAt, 0, 1, true, 30f, true);
-        DrawTask.DrawBar(release, g, file, false, view, size, milestoneAt, 0, 1, true, 30f, true);
-        DrawTask.DrawBar(build, g, file, false, view, size, summaryAt, 0, 1, true, 30f, true);
+        DrawTask.DrawBar(implementation, g, file, false, view, size, taskAt, 0, 0, true, 30f, true);
+        DrawTask.DrawBar(release, g, file, false, view, size, milestoneAt, 0, 0, true, 30f, true);
+        DrawTask.DrawBar(build, g, file, false, view, size, summaryAt, 0, 0, true, 30f, true);
 
         // Task: a full-height bar in the middle colour of its style, from start to finish.
         BarStyleGanttChart bar = StyleFor(view, implementation, b => b.Middle_Shape == 1);

@@ -865,7 +865,7 @@ namespace Velvario.Web
                 BarStyleGanttChart bar = style as BarStyleGanttChart;
                 if (bar != null && Task.CheckStyleGantt(task, bar.Style_ShowForTasks, bar.Style_HideForTasks))
                 {
-                    rows = Math.Max(rows, bar.Style_Row);
+                    rows = Math.Max(rows, bar.Style_Row + 1);
                 }
             }
             if (view.Table != null)

@@ -72,7 +72,7 @@ namespace Velvario.MPPPCL.Mpp
     /// <summary>
     /// A bar style of the Gantt chart. Style_ShowForTasks / Style_HideForTasks are the task kinds
     /// it applies to (flags, see Task.CheckStyleGantt); Style_From / Style_To the fields (ids) the
-    /// bar runs between; Style_Row the bar row; Bar_Type the kind of bar (2 = split); the shapes,
+    /// bar runs between; Style_Row the bar row (0 = the first); Bar_Type the kind of bar (2 = split); the shapes,
     /// types, patterns and colours as above (Color_RGB != 0: the colours are RGB values); Bar_Left
     /// .. Bar_Inside the fields (ids, 65535 = none) shown as text around the bar.
     /// </summary>

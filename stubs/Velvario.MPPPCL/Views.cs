@@ -2138,7 +2138,7 @@ namespace Velvario.MPPPCL.Mpp
         {
             var bar = new BarStyleGanttChart();
             bar.Bar_Type = Int(b, "Type", 0);
-            bar.Style_Row = Int(b, "Row", 1);
+            bar.Style_Row = Int(b, "Row", 1) - 1;
             bar.Style_ShowForTasks = (int)Flags(b, "ShowFor");
             bar.Style_HideForTasks = Flags(b, "HideFor");
             bar.Style_From = Int(b, "From", 35);
@@ -2346,7 +2346,7 @@ namespace Velvario.MPPPCL.Mpp
                         Func<int, string> color = c => rgb ? ArgbText(c) : c.ToString(CultureInfo.InvariantCulture);
                         bars.Add(new XElement(Ns + "Bar",
                             new XAttribute("Type", g.Bar_Type),
-                            new XAttribute("Row", g.Style_Row),
+                            new XAttribute("Row", g.Style_Row + 1),
                             new XAttribute("ShowFor", ((CheckStyleShow)g.Style_ShowForTasks).ToString()),
                             new XAttribute("HideFor", ((CheckStyleShow)(int)g.Style_HideForTasks).ToString()),
                             new XAttribute("From", g.Style_From),

@@ -23,11 +23,11 @@ namespace Velvario.Web.Print.Gantt_Chart
         {
             Task task = item as Task;
             int bar = View.GLayout.BarHeight;
-            // The bar rows (1 to 4) of the view's bar styles, a row each.
-            for (int r = 1; task != null && r * RowHeight <= row.Height; r++)
+            // The bar rows (0 to 3) of the view's bar styles, a row each.
+            for (int r = 0; task != null && (r + 1) * RowHeight <= row.Height; r++)
             {
                 DrawTask.DrawBar(task, g, File, true, View, new SizeF(PixelsPerDay, bar),
-                    new Point(OriginX, row.Y + (r - 1) * RowHeight + (RowHeight - bar) / 2), DatePattern, r, true, UnitSize, true, is3D);
+                    new Point(OriginX, row.Y + r * RowHeight + (RowHeight - bar) / 2), DatePattern, r, true, UnitSize, true, is3D);
             }
         }
 

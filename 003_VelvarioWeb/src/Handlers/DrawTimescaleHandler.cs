@@ -94,11 +94,11 @@ namespace Velvario.Web.Handlers
                 {
                     if (context.Request["TopU"] != null && int.TryParse(context.Request["TopU"], out tser))
                     {
-                        TiersOverrite.BottomTier.Units = (UnitsTypes)tser;
+                        TiersOverrite.TopTier.Units = (UnitsTypes)tser;
                     }
                     if (context.Request["TopC"] != null && int.TryParse(context.Request["TopC"], out tser))
                     {
-                        TiersOverrite.BottomTier.Count = tser;
+                        TiersOverrite.TopTier.Count = tser;
                     }
                 }
                 TiersOverrite.Repair();

@@ -16,6 +16,9 @@ namespace Velvario.Web.Print
 	{
 		protected void Page_Load(object sender, EventArgs e)
 		{
+			Response.ContentType = "application/pdf";
+			Response.BinaryWrite(PrintPage.MakePDF(this));
+			Response.End();
 		}
 
 		#region Web Form Designer generated code

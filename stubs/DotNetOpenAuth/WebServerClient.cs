@@ -1,10 +1,12 @@
 // Stand-in for DotNetOpenAuth (namespaces DotNetOpenAuth.OAuth2 and DotNetOpenAuth.Messaging), which no registry
 // serves; only the members the site calls: the OAuth 2 web-server client (authorization code flow) of the Google
 // Drive "open with" pages. It sends the browser to the authorization endpoint it is given and trades the code that
-// comes back for an access token by a POST to the token endpoint, reading access_token from the JSON answer.
+// comes back for an access token by a POST to the token endpoint, reading access_token from the JSON answer. No run
+// calls an outside host: the token endpoint's path and query go to the cloud stand-in (appSetting CloudStorageServer).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -93,7 +95,7 @@ namespace DotNetOpenAuth.OAuth2
             };
             using (var web = new WebClient())
             {
-                string json = Encoding.UTF8.GetString(web.UploadValues(server.TokenEndpoint, form));
+                string json = Encoding.UTF8.GetString(web.UploadValues(new Uri(new Uri(ConfigurationManager.AppSettings["CloudStorageServer"]), server.TokenEndpoint.PathAndQuery), form));
                 var answer = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(json);
                 object token;
                 answer.TryGetValue("access_token", out token);

@@ -46,7 +46,7 @@ namespace Velvario.Web
                 
                 try
                 {
-                    fileData = serializer.Deserialize<dynamic>(Request["state"]);
+                    fileData = (Dictionary<string, object>)serializer.DeserializeObject(Request["state"]);
                 }
                 catch (Exception)
                 {
@@ -120,7 +120,7 @@ namespace Velvario.Web
             if (Request["code"] != null)
             {
                 var cloudType = (Session["postedCloudType"] != null) ? Session["postedCloudType"].ToString()
-                    : (Session["cloudSource"] != null) ? Session["cloudSource"].ToString() : null;
+                    : (Session["cloudSource"] != null) ? Session["cloudSource"].ToString() : Request["state"];
                 if (cloudType != null)
                 {
                     var code = Request["code"];
@@ -130,7 +130,7 @@ namespace Velvario.Web
                     {
                         case "onedrive":
                             // coming from position saying "Connect to Onedrive"
-                            var onedriveConsumer = (DorvaTix.OneDriveBusinessForWebConsumer)HttpContext.Current.Session["onedrivebusinessConsumer"];
+                            var onedriveConsumer = (DorvaTix.CloudStorageConsumer)(HttpContext.Current.Session["CurrentOneDriveConsumer"] ?? HttpContext.Current.Session["onedrivebusinessConsumer"]);
                             onedriveConsumer.RedeemCodeForAccessToken(code, redirect_uri);
                             Response.Redirect(redirect_uri);
 
@@ -140,6 +140,13 @@ namespace Velvario.Web
                             var sharepointConsumer = (DorvaTix.SharepointConsumer)HttpContext.Current.Session["sharepointConsumer"];
                             var sharepointUrl = HttpContext.Current.Session["SharepointURL"].ToString();
                             sharepointConsumer.RedeemCodeForAccessToken(code, redirect_uri, sharepointUrl);
+                            Response.Redirect(redirect_uri);
+
+                            break;
+                        default:
+                            var cloudConsumer = Session[cloudType.ToLower() + "Consumer"] as DorvaTix.CloudStorageConsumer;
+                            if (cloudConsumer == null) break;
+                            cloudConsumer.RedeemCodeForAccessToken(code, redirect_uri);
                             Response.Redirect(redirect_uri);
 
                             break;

@@ -52,7 +52,7 @@ namespace Velvario.Web
                 try
                 {
                     // create a desrialized object from the json request.query["state"] string.
-                    obj = serialiser.Deserialize<dynamic>(Request["state"]);
+                    obj = (Dictionary<string, object>)serialiser.DeserializeObject(Request["state"]);
                 }
                 catch (Exception)
                 {
@@ -125,7 +125,7 @@ namespace Velvario.Web
             {
                 var serviceProvider = Session["postedCloudType"] != null
                     ? Session["postedCloudType"].ToString()
-                    : Session["cloudSource"] != null ? Session["cloudSource"].ToString() : null;
+                    : Session["cloudSource"] != null ? Session["cloudSource"].ToString() : Request["state"];
 
                 if (serviceProvider != null)
                 {
@@ -135,7 +135,7 @@ namespace Velvario.Web
                     {
                         case "onedrive":
                             {
-                                var consumer = (OneDriveBusinessForWebConsumer)HttpContext.Current.Session["onedrivebusinessConsumer"];
+                                var consumer = (CloudStorageConsumer)HttpContext.Current.Session["CurrentOneDriveConsumer"];
                                 consumer.RedeemCodeForAccessToken(code, fullPath);
                                 Response.Redirect(fullPath);
                             }
@@ -145,6 +145,14 @@ namespace Velvario.Web
                                 var consumer = (SharepointConsumer)HttpContext.Current.Session["sharepointConsumer"];
                                 var url = HttpContext.Current.Session["SharepointURL"].ToString();
                                 consumer.RedeemCodeForAccessToken(code, fullPath, url);
+                                Response.Redirect(fullPath);
+                            }
+                            break;
+                        default:
+                            {
+                                var consumer = Session[serviceProvider.ToLower() + "Consumer"] as CloudStorageConsumer;
+                                if (consumer == null) break;
+                                consumer.RedeemCodeForAccessToken(code, fullPath);
                                 Response.Redirect(fullPath);
                             }
                             break;

@@ -202,7 +202,10 @@ namespace Velvario.Web
             return Opened(new MPPFile(stream, name, lang, false));
         }
 
-        /// <summary>The user's date format, the links to other projects, then the plan goes into the session.</summary>
+        /// <summary>
+        /// The user's date format, the links to other projects, then the plan goes into the session, with no
+        /// project percent complete recorded yet for the saves' progress tracking (-1).
+        /// </summary>
         static MPPFile Opened(MPPFile file)
         {
             int dateFormat;
@@ -215,6 +218,7 @@ namespace Velvario.Web
             if (Session != null)
             {
                 Session["mppFile"] = file;
+                Session["oldProjectPercent"] = -1;
             }
             return file;
         }

@@ -619,6 +619,9 @@ namespace Velvario.Web
                         break;
                     }
                 }
+                // The edit itself is the phone page's (Name, % Complete, Notes).
+                PViews.SetFieldValue(tmp[0], tmp[4], info);
+                if (task != null && mf.IsEditable) HttpContext.Current.Session["changesWereMade"] = true;
 
             }
             catch (Exception ex)

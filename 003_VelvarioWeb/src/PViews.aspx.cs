@@ -1743,6 +1743,7 @@ namespace Velvario.Web
                                 {
                                     if (value >= 0 && value <= 100)
                                     {
+                                        task.PercentComplete = new MPPPercent(file, value);
                                     }
                                 }
                                 break;

@@ -199,7 +199,51 @@ namespace Velvario.Web
         /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
+            // A plan sent while Compare or Links Between Projects waits for the other plan goes to the open plan.
+            if (Session != null && Session["mppFile"] != null && (Views.OpenForCompare(stream, name) || OpenForLinks(stream, name, lang)))
+            {
+                return (MPPFile)Session["mppFile"];
+            }
             return Opened(new MPPFile(stream, name, lang, false));
+        }
+
+        /// <summary>
+        /// After StartUploadingLinksPool: the plan sent is the other project of the chosen external
+        /// task (its ID in the dialog's predecessors or successors): the links to that project are
+        /// compared with it. False when no such plan is awaited.
+        /// </summary>
+        static bool OpenForLinks(Stream stream, string name, Lang lang)
+        {
+            if (!true.Equals(Session["OpenLinksBetweenStarted"]))
+            {
+                return false;
+            }
+            Session["OpenLinksBetweenStarted"] = false;
+            MPPFile file = (MPPFile)Session["mppFile"];
+            MPPFile other = new MPPFile(stream, name, lang, true);
+            other.OptionsViewDate = file.OptionsViewDate;
+            LinkType type = 0.Equals(Session["LinksBetweenProjectType"]) ? LinkType.Predecessor : LinkType.Successor;
+            string project = null;
+            List<ExternalLink> links = new List<ExternalLink>();
+            foreach (ExternalLinkedTask linked in file.ExternalLinkedTasks.GetValueList())
+            {
+                foreach (ExternalLink link in linked.ExternalLinks)
+                {
+                    links.Add(link);
+                    if (link.Type == type && link.LocalTask.ID.ToString() == Convert.ToString(Session["LinksBetweenProjectValue"]))
+                    {
+                        project = link.LocalTask.ExternalProjectPath;
+                    }
+                }
+            }
+            foreach (ExternalLink link in links)
+            {
+                if (project != null && link.LocalTask.ExternalProjectPath == project)
+                {
+                    link.RecomputeDifferences(other);
+                }
+            }
+            return true;
         }
 
         /// <summary>The user's date format, the links to other projects, then the plan goes into the session.</summary>

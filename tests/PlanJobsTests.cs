@@ -203,22 +203,22 @@ namespace ProjectViewer.Tests
     {
       using (var c = Open("Links.xml"))
       {
-        Func<string, string[]> links = tab => Items(((Dictionary<string, object>)c.Call("Views.aspx", "LinksBetweenProjectDialog"))[tab]).Select(l => l["Task"] + ":" + l["Differeces"]).ToArray();
+        Func<string, string[]> links = tab => Items(((Dictionary<string, object>)c.Call("tViews.aspx", "LinksBetweenProjectDialog"))[tab]).Select(l => l["Task"] + ":" + l["Differeces"]).ToArray();
         // The other project is not on the server: the links are listed without differences.
         Assert.Equal(new[] { "Specification:" }, links("Predecessors"));
         Assert.Equal(new[] { "Release:" }, links("Succesors"));
-        c.Call("Views.aspx", "StartUploadingLinksPool", new { type = "predecessors", value = "1" });
+        c.Call("tViews.aspx", "StartUploadingLinksPool", new { type = "predecessors", value = "1" });
         Upload(c, "Sample2.xml");
         Assert.Equal("Links Plan", c.Packet("OpenFile")["pageHeader"]);
         Assert.Equal(new[] { "Specification:Name" }, links("Predecessors"));
         Assert.Equal(new[] { "Release:Start, Finish" }, links("Succesors"));
-        c.Call("Views.aspx", "LinksBetweenProjectAcceptAll");
+        c.Call("tViews.aspx", "LinksBetweenProjectAcceptAll");
         Assert.Equal(new[] { "Functional specification:" }, links("Predecessors"));
         var sheet = TaskSheet(c);
         Assert.Equal(new[] { "Functional specification", "1/24/24" }, new[] { sheet[1][2], sheet[3][4] });
         // No resource pool: the dialog names none.
         Assert.Equal(false, c.Packet("OpenFile")["hasResourcePool"]);
-        Assert.Null(((Dictionary<string, object>)c.Call("Views.aspx", "OpenResourcePool"))["ResourcePoolName"]);
+        Assert.Null(((Dictionary<string, object>)c.Call("tViews.aspx", "OpenResourcePool"))["ResourcePoolName"]);
       }
     }
 

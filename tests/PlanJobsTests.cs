@@ -37,11 +37,7 @@ namespace ProjectViewer.Tests
         var config = XDocument.Load(Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "web.config"));
         int port = int.Parse(config.Descendants("add").First(e => (string)e.Attribute("key") == "SMTPServerPort").Attribute("value").Value);
         _server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + port + " -c aiosmtpd.handlers.Mailbox " + _dir) { UseShellExecute = false });
-        for (int i = 0; i < 100; i++)
-        {
-          try { new TcpClient("127.0.0.1", port).Close(); return; }
-          catch (SocketException) { Thread.Sleep(100); }
-        }
+        Listening(port, 100);
       }
 
       public MimeMessage[] Received
@@ -55,6 +51,16 @@ namespace ProjectViewer.Tests
         _server.WaitForExit();
         if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
       }
+    }
+
+    private static bool Listening(int port, int tries)
+    {
+      for (int i = 0; i < tries; i++, Thread.Sleep(100))
+      {
+        try { new TcpClient("127.0.0.1", port).Close(); return true; }
+        catch (SocketException) { }
+      }
+      return false;
     }
 
     private SiteClient Open(string plan, string query = "")
@@ -110,6 +116,42 @@ namespace ProjectViewer.Tests
         // A wrong address: the page shows why, nothing is sent.
         Assert.Contains("not in the form required for an e-mail address", c.GetText("Print/SendEmail.aspx?mppfile=&emailaddress=team"));
         Assert.Single(mail.Received);
+      }
+    }
+
+    [Fact]
+    public void EmailLinkMailsTheShareLinkOfAPlanFromTheCloud()
+    {
+      // The cloud stand-in at web.config's CloudStorageServer, started here unless it runs already.
+      Process cloud = Listening(8091, 1) ? null : Process.Start(new ProcessStartInfo("mono",
+        Path.Combine(SiteFixture.Root, "stubs", "CloudStorage", "bin", "Debug", "net48", "CloudStorage.exe") + " 8091 " + Data("")) { UseShellExecute = false });
+      try
+      {
+        Assert.True(Listening(8091, 100));
+        using (var mail = new MailSink())
+        using (var c = new SiteClient(_site))
+        using (var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+        {
+          c.Get("tViews.aspx");
+          string authorize = new Uri((string)c.Call("tViews.aspx", "SetOneDriveAccountType", new { accountType = "business", action = "open" })).PathAndQuery;
+          var signIn = browser.PostAsync("http://127.0.0.1:8091" + authorize + Uri.EscapeDataString(_site.BaseUrl + "tViews.aspx"),
+            new FormUrlEncodedContent(new Dictionary<string, string> { { "user", "planner" }, { "password", "Velvario1" } })).Result;
+          c.Get(signIn.Headers.Location.PathAndQuery.Substring(1));
+          c.Call("tViews.aspx", "OpenCloudDocument", new { cloud = "onedrive", fileId = "/Sample.xml" });
+          string link = _site.BaseUrl + "tViews.aspx?mppFile=OneDrive(business)://%2FSample.xml";
+          Assert.Equal(link, c.Call("tViews.aspx", "ShareLink"));
+          Assert.Equal(link, c.Call("tViews.aspx", "EmailLink"));
+          Assert.Contains("alert('The email has been sent.')", c.GetText("Print/SendEmail.aspx?mppfile=&emailaddress=guest@example.com"));
+          var sent = mail.Received.Single();
+          Assert.Equal("Project Viewer 365 - Sample Project", sent.Subject);
+          Assert.Contains("You are invited to view this project:<br><br><a href='" + link + "'>Sample Project</a>", sent.HtmlBody);
+          Assert.Contains("<a href='" + link.Replace("tViews", "pViews") + "'>open the project in the mobile viewer", sent.HtmlBody);
+          Assert.Null(Pdf(sent));
+        }
+      }
+      finally
+      {
+        if (cloud != null) { cloud.Kill(); cloud.WaitForExit(); }
       }
     }
 

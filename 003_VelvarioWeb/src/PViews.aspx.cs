@@ -1750,6 +1750,7 @@ namespace Velvario.Web
                                 {
                                     if (value >= 0 && value <= 100)
                                     {
+                                        task.PercentComplete = new MPPPercent(file, value);
                                     }
                                 }
                                 break;

@@ -164,6 +164,8 @@ namespace Velvario.Web
             {
                 return current;
             }
+            // A plan without views of its own takes the template's (TViews.SetGlobals), loaded before the first plan is read.
+            if (MPPFile.Global == null) TViews.SetGlobals(lang);
             if (path.StartsWith("MSPCID=(", StringComparison.Ordinal))
             {
                 int id = int.Parse(path.Substring(8, path.IndexOf(')') - 8));
@@ -199,6 +201,7 @@ namespace Velvario.Web
         /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
+            if (MPPFile.Global == null) TViews.SetGlobals(lang);
             // A plan sent while Compare or Links Between Projects waits for the other plan goes to the open plan.
             if (Session != null && Session["mppFile"] != null && (Views.OpenForCompare(stream, name) || OpenForLinks(stream, name, lang)))
             {

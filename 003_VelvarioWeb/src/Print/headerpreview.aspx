@@ -1,1 +1,1 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="Print_headerpreview" %><form id="form1" runat="server"></form>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Print_headerpreview" %>

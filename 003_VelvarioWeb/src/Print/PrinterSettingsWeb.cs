@@ -44,6 +44,10 @@ namespace Velvario.Web.Print
             // The page setup's "borders on every page" or "none".
             if (sc != null && sc.PageSettings != null && Cookie(page, "HPVMarginsEveryPage") != null)
                 sc.PageSettings.Borders = Cookie(page, "HPVMarginsEveryPage") == "0" ? BordersType.None : BordersType.Default;
+            // The view's pages are laid out on this page, so the print dialog's page count (PrintForm,
+            // Actions querynumberofpages) is that of the pages then drawn.
+            if (sc != null && sc.PageSettings != null)
+                sc.PrintStart(new Rectangle(new Point(MarginLeft, MarginTop), UsefulSizePixels));
         }
 
         private static string Cookie(Page page, string name)

@@ -48,6 +48,7 @@ namespace Velvario.MPPPCL.Mpp
             }
             s.ScheduleMissing();
             s.RollUp();
+            s.Remaining();
             s.Slack();
             s.ResourceTotals();
         }
@@ -309,6 +310,22 @@ namespace Velvario.MPPPCL.Mpp
                 n.Source.Numbers["PercentComplete"] = pct;
             }
             if (!Has(n, "Summary")) t.Summary = new MPPBool(file, true);
+        }
+
+        // ---- what Project derives from the work, cost and percent complete of a task ----
+
+        void Remaining()
+        {
+            foreach (Node n in nodes.Values)
+            {
+                Task t = n.Task;
+                double work = Number(n, "Work"), actualWork = Number(n, "ActualWork"), pct = Number(n, "PercentComplete");
+                if (!Has(n, "RemainingWork")) t.RemainingWork = new MPPWork(file, TimeSpan.FromMinutes(Math.Max(0, work - actualWork)));
+                if (!Has(n, "PercentWorkComplete")) t.PercentWorkComplete = new MPPPercent(file, work > 0 ? (decimal)Math.Round(100 * actualWork / work) : 0);
+                if (!Has(n, "RemainingCost")) t.RemainingCost = new MPPCost(file, (decimal)Math.Max(0, Number(n, "Cost") - Number(n, "ActualCost")));
+                if (!Has(n, "ActualDuration")) t.ActualDuration = MspdiFields.NewDuration(file, n.Duration * pct / 10, Format(n));
+                if (!Has(n, "RemainingDuration")) t.RemainingDuration = MspdiFields.NewDuration(file, n.Duration * (100 - pct) / 10, Format(n));
+            }
         }
 
         // ---- resources: totals of their assignments where the file has none ----

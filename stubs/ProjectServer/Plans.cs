@@ -205,6 +205,16 @@ namespace ProjectServerStandIn
             if (calendars != null) plan.Calendars.AddRange(calendars.Elements(ns + "Calendar").Select(e => new Item(e)));
             XElement tasks = root.Element(ns + "Tasks");
             if (tasks != null) plan.Tasks.AddRange(tasks.Elements(ns + "Task").Select(e => new Item(e)));
+            // A server keeps the rolled-up dates of its summary tasks, which a plan file may leave out: the earliest start
+            // and the latest finish of the tasks under the summary.
+            for (int i = plan.Tasks.Count - 1; i >= 0; i--)
+            {
+                Item summary = plan.Tasks[i];
+                List<Item> under = plan.Tasks.Skip(i + 1).TakeWhile(t => t.Int("OutlineLevel") > summary.Int("OutlineLevel")).ToList();
+                if (!summary.Bool("Summary") || under.Count == 0) continue;
+                if (!summary.Has("Start") && under.Any(t => t.Has("Start"))) summary.Element.Add(new XElement(ns + "Start", under.Where(t => t.Has("Start")).Min(t => t.Date("Start"))));
+                if (!summary.Has("Finish") && under.Any(t => t.Has("Finish"))) summary.Element.Add(new XElement(ns + "Finish", under.Where(t => t.Has("Finish")).Max(t => t.Date("Finish"))));
+            }
             // Resource 0 is Project's "unassigned" placeholder; servers do not list it.
             XElement resources = root.Element(ns + "Resources");
             if (resources != null)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 namespace Velvario.MPPPCL.Support.Collections
 {
     /// <summary>A list of objects (List&lt;object&gt;, as TViews.9 casts it) with the non-generic Sort, AddRange and Clone.</summary>
+    [System.Serializable] // MSPCentralProjects keeps one in its view state
     public class ArrayList : List<object>
     {
         public ArrayList()

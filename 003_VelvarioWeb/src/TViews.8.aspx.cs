@@ -455,7 +455,7 @@ namespace Velvario.Web
                         if (presenter)
                         {
                             Presentation presentation = PresentationManager.Instance.GetPresentation(presentationId);
-                            PresentationManager.Instance.RemovePresentation(presentation.Id);
+                            PresentationManager.Instance.RemovePresentation(presentationId);
                         }
                     }
                 }

@@ -691,7 +691,7 @@ namespace Velvario.Web
                         {
                             Presentation presentation = PresentationManager.Instance.GetPresentation(presentationId);
 
-                            PresentationManager.Instance.RemovePresentation(presentation.Id);
+                            PresentationManager.Instance.RemovePresentation(presentationId);
                         }
                     }
 

@@ -21,6 +21,13 @@ namespace Velvario.Web.AJAX
         {
             Error = false;
             ErrorMessage = "";
+            // During an online presentation the view's packet says so, and asks for the user's name while there is
+            // none (what SwitchUpperView marks before the view's packet replaces its own).
+            IsPacketFromPresentation = !string.IsNullOrEmpty(HttpContext.Current.Session["presentationId"] as string);
+            if (IsPacketFromPresentation && string.IsNullOrEmpty(HttpContext.Current.Session["presentationName"] as string))
+            {
+                CustomInfo = "NeedsId";
+            }
         }
     }
 }

@@ -44,7 +44,8 @@ namespace ProjectServerStandIn
             {
                 string user = context.Request.QueryString["un"];
                 if (Program.Settings.Check(user, context.Request.QueryString["pwd"]) && !user.Contains("@")) Logon(context, user);
-                else Http.Xml(context, 200, new XElement("Reply", new XElement("LogonStatus", 1)));
+                // A refused logon: its status, then the error code (the admin page's connection test looks for //Reply/HRESULT).
+                else Http.Xml(context, 200, new XElement("Reply", new XElement("LogonStatus", 1), new XElement("HRESULT", "0x8C04000B")));
                 return true;
             }
             if (path == "/pds.wsdl")

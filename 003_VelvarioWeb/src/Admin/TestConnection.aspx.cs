@@ -97,6 +97,7 @@ namespace Velvario.Web.Admin
 				XmlDocument xmlDoc = new XmlDocument ();
 				xmlDoc.XmlResolver = null;
 				xmlDoc.Load (response.GetResponseStream ());
+				response.Close ();
 				XmlNode hresult = xmlDoc.SelectSingleNode ("//Reply/HRESULT");
 				if (hresult != null)	// test NOK NULL
 					bSucces = true;

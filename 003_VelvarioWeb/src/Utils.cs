@@ -164,6 +164,12 @@ namespace Velvario.Web
             {
                 return current;
             }
+            if (MPPFile.Global == null)
+            {
+                // A plan takes the views, tables and filters it lacks from the template: opened
+                // before the page's first OpenFile loads it, it would have none.
+                TViews.SetGlobals(lang);
+            }
             if (path.StartsWith("MSPCID=(", StringComparison.Ordinal))
             {
                 int id = int.Parse(path.Substring(8, path.IndexOf(')') - 8));
@@ -196,10 +202,26 @@ namespace Velvario.Web
             return OpenMppFile(stream, path, password, lang);
         }
 
-        /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
+        /// <summary>Reads a plan from a stream (a protected one with its password) and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
-            return Opened(new MPPFile(stream, name, lang, false));
+            if (MPPFile.Global == null)
+            {
+                TViews.SetGlobals(lang);
+            }
+            MemoryStream plan = new MemoryStream();
+            stream.CopyTo(plan);
+            plan.Position = 0;
+            MPPPassword protection = new MPPPassword(plan);
+            if (!protection.IsCorrect(password) && Session != null)
+            {
+                // A protected plan opens with its password: kept under its name for CheckPassword,
+                // which the page's script calls with the password it then asks for.
+                plan.Position = 0;
+                Session[name] = plan;
+                Session[name + "name"] = name;
+            }
+            return Opened(new MPPFile((Stream)protection.Decrypt(password), name, lang, false));
         }
 
         /// <summary>The user's date format, the links to other projects, then the plan goes into the session.</summary>

@@ -1116,6 +1116,8 @@ namespace Velvario.MPPPCL.Mpp
         /// <summary>The row height (pixels) the view's fonts are meant for.</summary>
         public float MinRowHeight { get; set; }
         public string Name { get; set; }
+        /// <summary>The view's name (the menus take the active view's name this way).</summary>
+        public override string ToString() { return Name; }
         public ProgressLines ProgressLines { get; set; }
         public ScreenTypes ScreenType { get; set; }
         public bool ShowInMenu { get; set; }

@@ -93,8 +93,7 @@ namespace Velvario.Web.AJAX
 
             sortByStartDate = Utils.LangValue(lang, "kFRMSort_ByStart");
             sortByFinishDate = Utils.LangValue(lang, "kFRMSort_ByFinish");
-            // This uses the same key as sortByFinishDate, so both labels read the same.
-            sortByPriority = Utils.LangValue(lang, "kFRMSort_ByFinish");
+            sortByPriority = Utils.LangValue(lang, "kProject_Sort_Priority");
             sortByCost = Utils.LangValue(lang, "kFRMSort_ByCost");
             sortById = Utils.LangValue(lang, "kFRMSort_ByID");
             sortBy = Utils.LangValue(lang, "kFRMSort");

@@ -198,7 +198,7 @@ namespace Velvario.Web
             return OpenMppFile(stream, path, password, lang);
         }
 
-        /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
+        /// <summary>Reads a plan from a stream (a protected one with its password) and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
             if (MPPFile.Global == null) TViews.SetGlobals(lang);
@@ -207,7 +207,19 @@ namespace Velvario.Web
             {
                 return (MPPFile)Session["mppFile"];
             }
-            return Opened(new MPPFile(stream, name, lang, false));
+            MemoryStream plan = new MemoryStream();
+            stream.CopyTo(plan);
+            plan.Position = 0;
+            MPPPassword protection = new MPPPassword(plan);
+            if (!protection.IsCorrect(password) && Session != null)
+            {
+                // A protected plan opens with its password: kept under its name for CheckPassword,
+                // which the page's script calls with the password it then asks for.
+                plan.Position = 0;
+                Session[name] = plan;
+                Session[name + "name"] = name;
+            }
+            return Opened(new MPPFile((Stream)protection.Decrypt(password), name, lang, false));
         }
 
         /// <summary>

@@ -164,6 +164,8 @@ namespace Velvario.Web
             {
                 return current;
             }
+            // A plan without views of its own takes the template's (TViews.SetGlobals), loaded before the first plan is read.
+            if (MPPFile.Global == null) TViews.SetGlobals(lang);
             if (path.StartsWith("MSPCID=(", StringComparison.Ordinal))
             {
                 int id = int.Parse(path.Substring(8, path.IndexOf(')') - 8));
@@ -199,6 +201,7 @@ namespace Velvario.Web
         /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
+            if (MPPFile.Global == null) TViews.SetGlobals(lang);
             return Opened(new MPPFile(stream, name, lang, false));
         }
 

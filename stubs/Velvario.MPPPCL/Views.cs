@@ -2022,11 +2022,11 @@ namespace Velvario.MPPPCL.Mpp
                     {
                         v.BarStyles.Add(ReadGanttBar(b));
                         int row = Math.Max(1, Math.Min(Int(b, "Row", 1), v.TextTop.Length)) - 1;
-                        if (Int(b, "Top", 0) != 0)
+                        if (Int(b, "Top", ViewHelpers.NoField) != ViewHelpers.NoField)
                         {
                             v.TextTop[row] = 1;
                         }
-                        if (Int(b, "Bottom", 0) != 0)
+                        if (Int(b, "Bottom", ViewHelpers.NoField) != ViewHelpers.NoField)
                         {
                             v.TextBottom[row] = 1;
                         }

@@ -84,6 +84,8 @@ namespace Velvario.Web.AJAX
                 if (mppProject.AllTasks != null && mppProject.ActiveViewData.AllTasks != null && mppProject.ActiveViewData.AllTasks.Contains(t))
                     current_tn.Checked = true;
 
+                if (i == 0 && hasArtificialRoot && t.UniqueID == 0)
+                    continue;
                 if (i == 0 && !hasArtificialRoot)
                 {
                     root = current_tn;

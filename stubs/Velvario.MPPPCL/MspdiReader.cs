@@ -636,7 +636,36 @@ namespace Velvario.MPPPCL.Mpp
 
             ReadExtendedAttributes(file, t, e, source, customNames);
             ReadBaselines(file, t, e, source);
+            XElement recurring = e.Element(Ns + "RecurringTask");
+            if (recurring != null)
+            {
+                t.RecurringTask = ReadRecurringTask(file, t, recurring);
+            }
             return t;
+        }
+
+        // The pattern of a recurring task, which Project XML does not carry: a RecurringTask element
+        // in the task (an extension of the format, same namespace) whose attributes are named as the
+        // RecurringTask fields (dates and durations as in Project XML, day flags Sunday first).
+        static RecurringTask ReadRecurringTask(MPPFile file, Task t, XElement e)
+        {
+            RecurringTask r = new RecurringTask();
+            r.CalendarName = "";
+            r.Duration = new MPPDuration(file, 0);
+            r.DurationType = "7";
+            r.StartDate = t.Start;
+            r.FinishDate = r.YearlyBoxDate = t.Finish;
+            r.WeeklyBoxDayOfWeekIndex = "0000000";
+            foreach (PropertyInfo p in typeof(RecurringTask).GetProperties())
+            {
+                string text = (string)e.Attribute(p.Name);
+                if (text == null) continue;
+                if (p.PropertyType == typeof(int)) p.SetValue(r, int.Parse(text, CultureInfo.InvariantCulture));
+                else if (p.PropertyType == typeof(DateTime)) p.SetValue(r, DateTime.Parse(text, CultureInfo.InvariantCulture));
+                else if (p.PropertyType == typeof(MPPDuration)) p.SetValue(r, new MPPDuration(file, text));
+                else p.SetValue(r, text);
+            }
+            return r;
         }
 
         // Predecessor links: type (0 FF, 1 FS, 2 SF, 3 SS) and lag in tenths of a minute (tenths of a percent for % formats).

@@ -15,7 +15,7 @@ namespace ProjectViewer.Tests
     public ViewsJobsTests(SiteFixture site) { _site = site; }
 
     private static readonly string Sample = Path.Combine(SiteFixture.Root, "tests", "data", "Sample.xml");
-    private static readonly string Recurring = Path.Combine(SiteFixture.Root, "tests", "data", "Recurring.xml");
+    private static readonly string Recurring = Path.Combine(SiteFixture.Root, "tests", "data", "views", "Recurring.xml");
 
     private SiteClient Opened(string plan)
     {

@@ -14,7 +14,7 @@ namespace ProjectViewer.Tests
 {
   /// <summary>
   /// Starts the cloud stand-in (stubs/CloudStorage, built with the tests) with mono on the port of web.config's
-  /// CloudStorageServer, which the site calls, serving a temporary copy of tests/data/*.xml (plus team/Later.xml).
+  /// CloudStorageServer, which the site calls, serving a temporary copy of the sample plans (plus team/Later.xml).
   /// </summary>
   public sealed class CloudStorageFixture : IDisposable
   {
@@ -26,8 +26,8 @@ namespace ProjectViewer.Tests
     public CloudStorageFixture()
     {
       Directory.CreateDirectory(Path.Combine(Plans, "team"));
-      foreach (string plan in Directory.GetFiles(Path.Combine(SiteFixture.Root, "tests", "data"), "*.*"))
-        File.Copy(plan, Path.Combine(Plans, Path.GetFileName(plan)));
+      foreach (string plan in new[] { "Sample.xml", "Sample2.xml", "Sample.sql" })
+        File.Copy(Path.Combine(SiteFixture.Root, "tests", "data", plan), Path.Combine(Plans, plan));
       File.Copy(Path.Combine(Plans, "Sample2.xml"), Path.Combine(Plans, "team", "Later.xml"));
       string exe = Path.Combine(SiteFixture.Root, "stubs", "CloudStorage", "bin", "Debug", "net48", "CloudStorage.exe");
       _server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + new Uri(Url).Port + " \"" + Plans + "\"") { UseShellExecute = false });

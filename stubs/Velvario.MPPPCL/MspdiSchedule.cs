@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-// (Dates of unscheduled tasks, summary roll-ups, early/late dates, slack and the critical path.)
+// (Dates of unscheduled tasks, summary roll-ups, progress, early/late dates, slack and the critical path.)
 namespace Velvario.MPPPCL.Mpp
 {
     internal sealed class MspdiSchedule
@@ -48,6 +48,7 @@ namespace Velvario.MPPPCL.Mpp
             }
             s.ScheduleMissing();
             s.RollUp();
+            s.Progress();
             s.Slack();
             s.ResourceTotals();
         }
@@ -241,7 +242,7 @@ namespace Velvario.MPPPCL.Mpp
             {
                 return;
             }
-            DateTime start = DateTime.MaxValue, finish = DateTime.MinValue;
+            DateTime start = DateTime.MaxValue, finish = DateTime.MinValue, actualStart = DateTime.MaxValue;
             double work = 0, cost = 0, actualCost = 0, actualWork = 0, weighted = 0, weights = 0, percents = 0;
             int children = 0;
             foreach (Task c in t.ChildTasks)
@@ -252,6 +253,7 @@ namespace Velvario.MPPPCL.Mpp
                 DateTime d;
                 if (MspdiFields.TryDate(c.Start, out d) && d < start) start = d;
                 if (MspdiFields.TryDate(c.Finish, out d) && d > finish) finish = d;
+                if (MspdiFields.TryDate(c.ActualStart, out d) && d < actualStart) actualStart = d;
                 work += Number(cn, "Work");
                 cost += Number(cn, "Cost");
                 actualCost += Number(cn, "ActualCost");
@@ -268,6 +270,7 @@ namespace Velvario.MPPPCL.Mpp
             }
             if (!Has(n, "Start") && start != DateTime.MaxValue) t.Start = new MPPDate(file, start);
             if (!Has(n, "Finish") && finish != DateTime.MinValue) t.Finish = new MPPDate(file, finish);
+            if (!Has(n, "ActualStart") && actualStart != DateTime.MaxValue) t.ActualStart = new MPPDate(file, actualStart);
             DateTime s, f;
             if (MspdiFields.TryDate(t.Start, out s) && MspdiFields.TryDate(t.Finish, out f))
             {
@@ -309,6 +312,24 @@ namespace Velvario.MPPPCL.Mpp
                 n.Source.Numbers["PercentComplete"] = pct;
             }
             if (!Has(n, "Summary")) t.Summary = new MPPBool(file, true);
+        }
+
+        // ---- progress: what Project derives from duration, work, cost and % complete ----
+
+        void Progress()
+        {
+            foreach (Node n in nodes.Values)
+            {
+                Task t = n.Task;
+                int format = Format(n);
+                double work = Number(n, "Work"), actualWork = Number(n, "ActualWork");
+                double actual = Has(n, "ActualDuration") ? Number(n, "ActualDuration") : n.Duration * Number(n, "PercentComplete") / 100;
+                if (!Has(n, "ActualDuration")) t.ActualDuration = MspdiFields.NewDuration(file, actual * 10, format);
+                if (!Has(n, "RemainingDuration")) t.RemainingDuration = MspdiFields.NewDuration(file, Math.Max(0, n.Duration - actual) * 10, format);
+                if (!Has(n, "RemainingWork")) t.RemainingWork = new MPPWork(file, TimeSpan.FromMinutes(Math.Max(0, work - actualWork)));
+                if (!Has(n, "RemainingCost")) t.RemainingCost = new MPPCost(file, (decimal)Math.Max(0, Number(n, "Cost") - Number(n, "ActualCost")));
+                if (!Has(n, "PercentWorkComplete")) t.PercentWorkComplete = new MPPPercent(file, work > 0 ? (decimal)Math.Round(actualWork * 100 / work) : 0);
+            }
         }
 
         // ---- resources: totals of their assignments where the file has none ----

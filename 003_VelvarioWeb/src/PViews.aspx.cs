@@ -1923,7 +1923,7 @@ namespace Velvario.Web
         }
 
         [System.Web.Services.WebMethod()]
-        public static SuccessPacket ApplyInteractiveFilterValues(ArrayList values, String viewName, String filterName)
+        public static SuccessPacket ApplyInteractiveFilterValues(System.Collections.ArrayList values, String viewName, String filterName)
         {
             var returnPacket = new SuccessPacket();
             try
@@ -1966,7 +1966,7 @@ namespace Velvario.Web
             return returnPacket;
         }
         
-        protected static bool UpdateInteractiveFilterValues(Filter mFil, MPPFile mppFile, ArrayList values)
+        protected static bool UpdateInteractiveFilterValues(Filter mFil, MPPFile mppFile, System.Collections.ArrayList values)
         {
             bool success = true;
             ArrayList fil_vals = new ArrayList();

@@ -680,7 +680,7 @@ namespace Velvario.Web
         /// the filter is not assigned and an error is returned.
         /// </summary>
         [System.Web.Services.WebMethod]
-        public static SuccessPacket ApplyInteractiveFilterValues( ArrayList values, string viewName, string filterName )
+        public static SuccessPacket ApplyInteractiveFilterValues( System.Collections.ArrayList values, string viewName, string filterName )
         {
             SuccessPacket returnPacket = new SuccessPacket();
             try
@@ -729,7 +729,7 @@ namespace Velvario.Web
         /// GetInterativeFiltersData. It returns false if any value fails to parse, but values that
         /// parse are still written. A list with fewer entries than there are prompts throws.
         /// </summary>
-        internal static bool UpdateInteractiveFilterValues( Filter mFil, MPPFile mppFile, ArrayList values )
+        internal static bool UpdateInteractiveFilterValues( Filter mFil, MPPFile mppFile, System.Collections.ArrayList values )
         {
             bool Return = true;
 

@@ -67,7 +67,7 @@ namespace Velvario.Web
 
 
         [WebMethod]
-        public static SuccessPacket ApplyInteractiveFilterValues(Velvario.MPPPCL.Support.Collections.ArrayList values, string viewName, string filterName)
+        public static SuccessPacket ApplyInteractiveFilterValues(System.Collections.ArrayList values, string viewName, string filterName)
         {
             SuccessPacket S = new SuccessPacket();
             try
@@ -113,7 +113,7 @@ namespace Velvario.Web
             return S;
         }
 
-        protected static bool UpdateInteractiveFilterValues(Filter mFil, MPPFile mppFile, Velvario.MPPPCL.Support.Collections.ArrayList values)
+        protected static bool UpdateInteractiveFilterValues(Filter mFil, MPPFile mppFile, System.Collections.ArrayList values)
         {
             return TViews.UpdateInteractiveFilterValues(mFil, mppFile, values);
         }

@@ -1083,6 +1083,12 @@ namespace Velvario.MPPPCL.Mpp
         {
             items.Clear();
         }
+
+        /// <summary>The links as the Predecessors field shows them ("2,5SS+1 day").</summary>
+        public override string ToString()
+        {
+            return MPPFields.Relations(this, 47, null);
+        }
     }
 
     /// <summary>Tools > Options settings kept with the file.</summary>

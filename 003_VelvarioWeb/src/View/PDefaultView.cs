@@ -87,13 +87,13 @@ namespace Velvario.Web.View
 			//
 			foreach (GridRow gr in packet.rows)
 			{
-				// Rows with empty resource names get a placeholder. Cell 1 is read as the task ID,
-				// so this depends on the column order above.
+				// Rows with empty resource names get a placeholder. Cell 0 (the ID column) is read
+				// as the task ID, so this depends on the column order above.
 				if (gr.Cells[3].Content == "")
 				{
 					try
 					{
-						Task t = file.getTaskByID(Convert.ToInt32(gr.Cells[1].Content));
+						Task t = file.getTaskByID(Convert.ToInt32(gr.Cells[0].Content));
 						// If lang is null, this call throws. The catch then calls lang again and
 						// throws a second time, outside the try.
 						gr.Cells[3].Content = (bool)t.Summary ? lang.ValueForKey("PVP_NoResourceSummaryTask") : lang.ValueForKey("PVP_NoResourceAssigned") ;

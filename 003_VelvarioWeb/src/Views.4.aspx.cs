@@ -700,6 +700,7 @@ namespace Velvario.Web
                         // These session flags signal that the active filter changed; they are set
                         // only when a filter is applied directly.
                         HttpContext.Current.Session["isSwitchFilter"] = true;
+                        HttpContext.Current.Session["isHighlightFilter"] = false;
                     }
                     else
                     {

@@ -522,7 +522,8 @@ namespace Velvario.MPPPCL.Mpp
         /// The items that pass, in the order given. With highlight the passing items alone (the
         /// caller marks them); otherwise the passing items plus, when the filter keeps summary rows,
         /// the summary tasks above them, so a sorted outline stays whole. The view name is the one
-        /// the caller marks highlights with; the filter itself marks nothing.
+        /// the caller marks highlights with: the items lose that view's earlier marks, so the
+        /// caller's marks are this filter's alone.
         /// </summary>
         public ArrayList FilterList(ArrayList items, bool highlight, string viewName)
         {
@@ -530,6 +531,14 @@ namespace Velvario.MPPPCL.Mpp
             if (items == null)
             {
                 return result;
+            }
+            foreach (object item in items)
+            {
+                ArrayList marks = item is Task ? ((Task)item).Highlighted : item is Resource ? ((Resource)item).Highlighted : null;
+                if (marks != null)
+                {
+                    marks.RemoveAll(name => Equals(name, viewName));
+                }
             }
             if (Rows.Count == 0)
             {

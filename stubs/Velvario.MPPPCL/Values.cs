@@ -1034,7 +1034,7 @@ namespace Velvario.MPPPCL.Mpp
     {
         /// <summary>
         /// The different texts a field holds in the file (tasks, or resources for a resource class),
-        /// sorted; empty texts are left out.
+        /// sorted; empty texts are left out. The tasks' Resource Names field lists the resources' names.
         /// </summary>
         public static ArrayList GetList(int fieldId, ClassType type, MPPFile file)
         {
@@ -1044,7 +1044,12 @@ namespace Velvario.MPPPCL.Mpp
                 return list;
             }
             bool resources = type == ClassType.Resource || type == ClassType.TypeResource;
-            ArrayList items = resources ? file.AllResources : file.AllTasks;
+            bool resourceNames = !resources && fieldId == 49;
+            if (resourceNames)
+            {
+                fieldId = 1;
+            }
+            ArrayList items = resources || resourceNames ? file.AllResources : file.AllTasks;
             int dateFormat = file.OptionsViewDate != null ? file.OptionsViewDate.Default : 0;
             List<string> texts = new List<string>();
             if (items != null)

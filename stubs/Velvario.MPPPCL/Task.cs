@@ -218,6 +218,7 @@ namespace Velvario.MPPPCL.Mpp
             Styles = new Hashtable();
             Predecessors = new MPPRelationList();
             Successors = new MPPRelationList();
+            Notes = NotesText = "";
             progressLineStart = new Anon_Task_ProgressLineStart { Owner = this };
             tpdList = new Anon_Task_TPDList { Owner = this };
         }

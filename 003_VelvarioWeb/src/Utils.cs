@@ -836,10 +836,22 @@ namespace Velvario.Web
             return tasks;
         }
 
-        /// <summary>Every item of the session plan's view, those under collapsed summaries too.</summary>
+        /// <summary>Every item of the session plan's view (of its current page when paged), those under collapsed summaries too.</summary>
         public static object[] GetViewItems(string viewName)
         {
-            return ViewItems(((MPPFile)Session["mppFile"]).Views[viewName]).ToArray();
+            ViewData view = ((MPPFile)Session["mppFile"]).Views[viewName];
+            ArrayList items = ViewItems(view);
+            if (!UsePagination(view.ScreenType))
+            {
+                return items.ToArray();
+            }
+            List<object> page = VisibleItems(view);
+            if (page.Count == 0)
+            {
+                return new object[0];
+            }
+            int first = items.IndexOf(page[0]);
+            return items.GetRange(first, items.IndexOf(page[page.Count - 1]) - first + 1).ToArray();
         }
 
         /// <summary>The items the session plan's view shows (see GetVisibleTasksForView).</summary>

@@ -1680,7 +1680,7 @@ namespace Velvario.MPPPCL.Mpp
         /// Fills the file's Tables, Filters, Views (by language name) and ActiveViewData, and unless
         /// already set DefaultViewName, DefaultViewBottomName and DefaultFilterName, from the
         /// root's ViewDefinitions element, or from MPPFile.Global when the root (or no root) has
-        /// none, or from the template start{ShortLanguage}.dat in MPPFile.AppPath while no Global is set. Each view is then filled from the file's items (ViewData.Fill).
+        /// none. Each view is then filled from the file's items (ViewData.Fill).
         /// </summary>
         internal static void ReadViewDefinitions(MPPFile file, XElement root)
         {
@@ -1694,12 +1694,6 @@ namespace Velvario.MPPPCL.Mpp
                 defs = MPPFile.Global.Definitions;
             }
             Lang lang = file.Lang;
-            string template = lang == null || MPPFile.AppPath == null ? null : System.IO.Path.Combine(MPPFile.AppPath, "start" + lang.ShortLanguage + ".dat");
-            if (defs == null && MPPFile.Global == null && template != null && System.IO.File.Exists(template))
-            {
-                // Read before any template was set (TViews.SetGlobals): the language's template beside the site.
-                defs = XDocument.Load(template).Root.Element(Ns + "ViewDefinitions");
-            }
 
             var tables = new ArrayList();
             var filters = new ArrayList();

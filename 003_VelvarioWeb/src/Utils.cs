@@ -198,7 +198,7 @@ namespace Velvario.Web
             return OpenMppFile(stream, path, password, lang);
         }
 
-        /// <summary>Reads a plan from a stream and makes it the session's plan.</summary>
+        /// <summary>Reads a plan from a stream (a protected one with its password) and makes it the session's plan.</summary>
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
             if (MPPFile.Global == null) TViews.SetGlobals(lang);
@@ -207,7 +207,19 @@ namespace Velvario.Web
             {
                 return (MPPFile)Session["mppFile"];
             }
-            return Opened(new MPPFile(stream, name, lang, false));
+            MemoryStream plan = new MemoryStream();
+            stream.CopyTo(plan);
+            plan.Position = 0;
+            MPPPassword protection = new MPPPassword(plan);
+            if (!protection.IsCorrect(password) && Session != null)
+            {
+                // A protected plan opens with its password: kept under its name for CheckPassword,
+                // which the page's script calls with the password it then asks for.
+                plan.Position = 0;
+                Session[name] = plan;
+                Session[name + "name"] = name;
+            }
+            return Opened(new MPPFile((Stream)protection.Decrypt(password), name, lang, false));
         }
 
         /// <summary>
@@ -887,10 +899,22 @@ namespace Velvario.Web
             return tasks;
         }
 
-        /// <summary>Every item of the session plan's view, those under collapsed summaries too.</summary>
+        /// <summary>Every item of the session plan's view (of its current page when paged), those under collapsed summaries too.</summary>
         public static object[] GetViewItems(string viewName)
         {
-            return ViewItems(((MPPFile)Session["mppFile"]).Views[viewName]).ToArray();
+            ViewData view = ((MPPFile)Session["mppFile"]).Views[viewName];
+            ArrayList items = ViewItems(view);
+            if (!UsePagination(view.ScreenType))
+            {
+                return items.ToArray();
+            }
+            List<object> page = VisibleItems(view);
+            if (page.Count == 0)
+            {
+                return new object[0];
+            }
+            int first = items.IndexOf(page[0]);
+            return items.GetRange(first, items.IndexOf(page[page.Count - 1]) - first + 1).ToArray();
         }
 
         /// <summary>The items the session plan's view shows (see GetVisibleTasksForView).</summary>

@@ -522,7 +522,8 @@ namespace Velvario.MPPPCL.Mpp
         /// The items that pass, in the order given. With highlight the passing items alone (the
         /// caller marks them); otherwise the passing items plus, when the filter keeps summary rows,
         /// the summary tasks above them, so a sorted outline stays whole. The view name is the one
-        /// the caller marks highlights with; the filter itself marks nothing.
+        /// the caller marks highlights with: the items lose that view's earlier marks, so the
+        /// caller's marks are this filter's alone.
         /// </summary>
         public ArrayList FilterList(ArrayList items, bool highlight, string viewName)
         {
@@ -530,6 +531,14 @@ namespace Velvario.MPPPCL.Mpp
             if (items == null)
             {
                 return result;
+            }
+            foreach (object item in items)
+            {
+                ArrayList marks = item is Task ? ((Task)item).Highlighted : item is Resource ? ((Resource)item).Highlighted : null;
+                if (marks != null)
+                {
+                    marks.RemoveAll(name => Equals(name, viewName));
+                }
             }
             if (Rows.Count == 0)
             {
@@ -1116,6 +1125,8 @@ namespace Velvario.MPPPCL.Mpp
         /// <summary>The row height (pixels) the view's fonts are meant for.</summary>
         public float MinRowHeight { get; set; }
         public string Name { get; set; }
+        /// <summary>The view's name (GetMenuItems names the active view by it).</summary>
+        public override string ToString() { return Name; }
         public ProgressLines ProgressLines { get; set; }
         public ScreenTypes ScreenType { get; set; }
         public bool ShowInMenu { get; set; }
@@ -2022,11 +2033,11 @@ namespace Velvario.MPPPCL.Mpp
                     {
                         v.BarStyles.Add(ReadGanttBar(b));
                         int row = Math.Max(1, Math.Min(Int(b, "Row", 1), v.TextTop.Length)) - 1;
-                        if (Int(b, "Top", 0) != 0)
+                        if (Int(b, "Top", ViewHelpers.NoField) != ViewHelpers.NoField)
                         {
                             v.TextTop[row] = 1;
                         }
-                        if (Int(b, "Bottom", 0) != 0)
+                        if (Int(b, "Bottom", ViewHelpers.NoField) != ViewHelpers.NoField)
                         {
                             v.TextBottom[row] = 1;
                         }

@@ -45,6 +45,8 @@ namespace Velvario.Web
 		private void Application_Start(Object sender, EventArgs e)
 		{
 			GlobalApp = Application;
+			// Print controls must not make the request threads wait on a Windows Forms message loop (outgoing calls hung).
+			System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
 
 			Users = new UsersManagement(true);
 

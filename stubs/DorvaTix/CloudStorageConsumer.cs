@@ -221,24 +221,12 @@ namespace DorvaTix
                     stream.Write(body, 0, body.Length);
                 }
             }
-            try
+            using (WebResponse response = request.GetResponse())
+            using (Stream stream = response.GetResponseStream())
             {
-                using (WebResponse response = request.GetResponse())
-                using (Stream stream = response.GetResponseStream())
-                {
-                    MemoryStream data = new MemoryStream();
-                    stream.CopyTo(data);
-                    return data.ToArray();
-                }
-            }
-            catch (WebException e)
-            {
-                // A refused call's answer holds its connection until it is closed (Mono then waits for a free one).
-                if (e.Response != null)
-                {
-                    e.Response.Close();
-                }
-                throw;
+                MemoryStream data = new MemoryStream();
+                stream.CopyTo(data);
+                return data.ToArray();
             }
         }
 

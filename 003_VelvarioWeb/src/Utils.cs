@@ -828,8 +828,13 @@ namespace Velvario.Web
         /// <summary>Pixels per day of the view's timescale (the Gantt chart's step).</summary>
         public static float PixelsPerDay(ViewData view)
         {
-            Timescale ts = view.Timescale;
-            return GanttUnit.GetStep(ts.BottomTier.Units, ts.Size, ts.BottomTier.Count, ts.BottomTier.Units == ts.MiddleTier.Units && ts.BottomTier.Count == ts.MiddleTier.Count, 100);
+            return PixelsPerDay(view.Timescale, -1);
+        }
+
+        /// <summary>Pixels per day of the timescale's bottom tier (unitSize: one label's width at 100 %, -1 the unit's own).</summary>
+        public static float PixelsPerDay(Timescale ts, int unitSize)
+        {
+            return GanttUnit.GetStep(ts.BottomTier.Units, ts.Size, ts.BottomTier.Count, ts.BottomTier.Units == ts.MiddleTier.Units && ts.BottomTier.Count == ts.MiddleTier.Count, 100, unitSize);
         }
 
         public static int GetDistanceInPixels(DateTime from, DateTime to, float pixelsPerDay)

@@ -40,8 +40,7 @@ namespace Velvario.Web.Print.Gantt_Chart
                 g.Clear(Color.White);
             }
             TimescaleTier bottom = timescale.BottomTier;
-            double pixelsPerDay = GanttUnit.GetStep(bottom.Units, timescale.Size, bottom.Count,
-                bottom.Units == timescale.MiddleTier.Units && bottom.Count == timescale.MiddleTier.Count, 100, mUnitSize);
+            double pixelsPerDay = Utils.PixelsPerDay(timescale, mUnitSize);
             MPXCalendar calendar = view != null && view.mFile != null ? view.mFile.GetProjectCalendar() : null;
             if (pixelsPerDay < 1 || calendar == null)
             {

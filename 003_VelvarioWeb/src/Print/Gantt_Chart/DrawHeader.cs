@@ -43,9 +43,7 @@ namespace Velvario.Web.Print.Gantt_Chart
                 g.Clear(Color.White);
             }
             TimescaleTier[] tiers = timescale.ShownTiers();
-            TimescaleTier bottom = timescale.BottomTier;
-            double pixelsPerDay = GanttUnit.GetStep(bottom.Units, timescale.Size, bottom.Count,
-                bottom.Units == timescale.MiddleTier.Units && bottom.Count == timescale.MiddleTier.Count, 100, mUnitSize);
+            double pixelsPerDay = Utils.PixelsPerDay(timescale, mUnitSize);
             Lang lang = view != null && view.mFile != null ? view.mFile.Lang : null;
             DateTimeFormatInfo names = DateNames.For(lang);
             float rowHeight = height / (float)tiers.Length;

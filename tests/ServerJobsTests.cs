@@ -129,6 +129,9 @@ namespace ProjectViewer.Tests
           Assert.Contains(">Sample2</a>", projects);
           Assert.Contains("<script>Open('MSPCID%3d(", c.GetText("MSPCentralProjects.aspx?project=Sample2"));
           Assert.Equal("Functional specification", c.Packet("TaskProperties", new { taskId = 3 })["Name"]);
+          var gantt = c.Packet("SwitchUpperView", new { viewName = "Gantt Chart" });
+          Assert.False((bool)gantt["Error"], (string)gantt["ErrorMessage"]);
+          Assert.Contains("Functional specification", ((object[])gantt["rows"]).Select(r => (string)D(((object[])D(r)["Cells"])[2])["Content"]));
           var info = c.Packet("ProjectInformation");
           Assert.Equal("01/08/2024", info["StartDate"]);
           Assert.Equal("01/24/2024", info["FinishDate"]);

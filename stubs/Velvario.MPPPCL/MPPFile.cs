@@ -858,6 +858,8 @@ namespace Velvario.MPPPCL.Mpp
             BuildAssignmentLists();
 
             UpdateProjectDates();
+            // A file built in memory (the Project Server importers) has no definitions of its own: the template's.
+            if (SourceRoot == null) GlobalXml.ReadViewDefinitions(this, null);
             RaiseLoadProgressChanged(100);
         }
 

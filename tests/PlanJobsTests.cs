@@ -265,6 +265,56 @@ namespace ProjectViewer.Tests
     }
 
     [Fact]
+    public void ResourcePoolOpensFromTheServerOrByUploadAndBringsInTheOtherProjectsWork()
+    {
+      // Resource Usage: its rows, then Dana's first six days from Sunday 7th ("!" overallocated).
+      Func<SiteClient, string[]> usage = c =>
+      {
+        var view = c.Packet("SwitchUpperView", new { viewName = "Resource Usage" });
+        return Items(view["leftViewRows"]).Select(r => Texts(r)[1] + " " + Texts(r)[2]).Concat(Items(Items(view["rightViewRows"]).First()["Cells"]).Take(6)
+          .Select(x => x["Content"] + ("Red".Equals(((Dictionary<string, object>)x["Style"])["color"]) ? "!" : ""))).ToArray();
+      };
+      var alone = new[] { "Dana 40 hrs", "Build 40 hrs", "", "8 hrs", "8 hrs", "8 hrs", "8 hrs", "8 hrs" };
+      var pooled = new[] { "Dana 56 hrs", "Build 40 hrs", "Review 16 hrs", "", "8 hrs", "8 hrs", "16 hrs!", "16 hrs!", "8 hrs" };
+      using (var c = Open("pool/Sharer.xml"))
+      {
+        c.Packet("LogOn");
+        Assert.Equal(true, c.Packet("OpenFile")["hasResourcePool"]);
+        var dialog = c.Packet("OpenResourcePool");
+        Assert.Equal("This project shares resources from a resource pool.", dialog["Message1"]);
+        Assert.Equal(Path.GetDirectoryName(Data("pool/Sharer.xml")) + "\\Pool.xml", dialog["ResourcePoolName"]);
+        Assert.Equal(alone, usage(c));
+        Assert.False((bool)c.Packet("StartUploadingResourcePool")["Error"]);
+        Assert.Equal("Sharer Plan", c.Packet("OpenFile")["pageHeader"]);
+        Assert.Equal(pooled, usage(c));
+        Assert.Equal(new[] { "Dana", "Pool", "$50.00/hr" }, Texts(Items(c.Packet("SwitchUpperView", new { viewName = "Resource Sheet" })["rows"]).First()).Skip(2).Where((x, i) => i == 0 || i == 4 || i == 6));
+        Assert.Equal(true, Items(c.Packet("SwitchUpperView", new { viewName = "Resource Graph" })["resources"]).First()["IsOverllocated"]);
+        var peaks = Items(c.Packet("GetResourceAllocation", new { viewname = "Resource Graph", uniqueId = 1 })["Allocations"]).Select(a => a["ColumnIndex"] + ":" + a["PeakUnits"]);
+        Assert.Equal(new[] { "1:100", "2:100", "3:200", "4:200", "5:100" }, peaks);
+      }
+      // Elsewhere the pool isn't found: the search's answer, then the pool the user sends.
+      string folder = Path.Combine(Path.GetTempPath(), "pool-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.Copy(Data("pool/Sharer.xml"), Path.Combine(folder, "Sharer.xml"));
+      try
+      {
+        using (var c = new SiteClient(_site))
+        {
+          c.Open(Path.Combine(folder, "Sharer.xml"));
+          c.Packet("LogOn");
+          Assert.Equal(folder + "\\Pool.xml", c.Packet("OpenResourcePool")["ResourcePoolName"]);
+          var missing = c.Packet("StartUploadingResourcePool");
+          Assert.Equal(new object[] { true, "Could not find file \"" + Path.Combine(folder, "Pool.xml") + "\"" }, new[] { missing["Error"], missing["ErrorMessage"] });
+          Assert.Equal(alone, usage(c));
+          Upload(c, "pool/Pool.xml");
+          Assert.Equal("Sharer Plan", c.Packet("OpenFile")["pageHeader"]);
+          Assert.Equal(pooled, usage(c));
+        }
+      }
+      finally { Directory.Delete(folder, true); }
+    }
+
+    [Fact]
     public void SubprojectsComeBelowTheirTaskWhenTheirFileIsFound()
     {
       using (var c = Open("Master.xml", "&passSub3=secret"))

@@ -230,6 +230,9 @@ namespace Velvario.Web
                 ret.Option1 = Utils.LangValue(lang, "kResourcePool_Text2");
                 ret.Option2 = Utils.LangValue(lang, "kResourcePool_Text3");
                 ret.SelectLocation = Utils.LangValue(lang, "kResourcePool_Text4");
+                // The search for the pool (where the plan records it, relative to the plan, next to it) names it; one not found is uploaded.
+                try { if (!string.IsNullOrEmpty(file.ResourcePool.mResourcePoolPath)) EltaVo.MPPSubproject.GetStream(file); }
+                catch (IOException) { }
                 ret.ResourcePoolName = file.ResourcePool.ResourcePoolLocalPath;
             }
             catch (Exception e)
@@ -248,6 +251,9 @@ namespace Velvario.Web
             try
             {
                 HttpContext.Current.Session["OpenResourcePoolStarted"] = true;
+                // A pool found on the server opens at once (GetStream throws when none is found); else the plan sent next is the pool.
+                MPPFile file = Utils.OpenMppFile(string.Empty, string.Empty, Utils.LoadLanguage());
+                Utils.OpenMppFile(EltaVo.MPPSubproject.GetStream(file), file.ResourcePool.BrowsePath, string.Empty, file.Lang);
             }
             catch (Exception e)
             {

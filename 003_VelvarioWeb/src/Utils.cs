@@ -202,8 +202,8 @@ namespace Velvario.Web
         public static MPPFile OpenMppFile(Stream stream, string name, string password, Lang lang)
         {
             if (MPPFile.Global == null) TViews.SetGlobals(lang);
-            // A plan sent while Compare or Links Between Projects waits for the other plan goes to the open plan.
-            if (Session != null && Session["mppFile"] != null && (Views.OpenForCompare(stream, name) || OpenForLinks(stream, name, lang)))
+            // A plan sent while Compare, Links Between Projects or the resource pool waits for the other plan goes to the open plan.
+            if (Session != null && Session["mppFile"] != null && (Views.OpenForCompare(stream, name) || OpenForLinks(stream, name, lang) || OpenForPool(stream, name, lang)))
             {
                 return (MPPFile)Session["mppFile"];
             }
@@ -259,6 +259,21 @@ namespace Velvario.Web
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// After StartUploadingResourcePool: the plan sent (found on the server or uploaded) is the resource
+        /// pool of the open plan, which takes it in. False when no pool is awaited.
+        /// </summary>
+        static bool OpenForPool(Stream stream, string name, Lang lang)
+        {
+            bool awaited = true.Equals(Session["OpenResourcePoolStarted"]);
+            Session["OpenResourcePoolStarted"] = false;
+            if (awaited)
+            {
+                ((MPPFile)Session["mppFile"]).OpenResourcePool(new MPPFile(stream, name, lang, true));
+            }
+            return awaited;
         }
 
         /// <summary>

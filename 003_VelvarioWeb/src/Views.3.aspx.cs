@@ -562,6 +562,9 @@ namespace Velvario.Web
                 details.Option1 = Utils.LangValue(lang, "kResourcePool_Text2");
                 details.Option2 = Utils.LangValue(lang, "kResourcePool_Text3");
                 details.SelectLocation = Utils.LangValue(lang, "kResourcePool_Text4");
+                // The search for the pool (where the plan records it, relative to the plan, next to it) names it; one not found is uploaded.
+                try { if (!string.IsNullOrEmpty(file.ResourcePool.mResourcePoolPath)) MPPSubproject.GetStream(file); }
+                catch (IOException) { }
                 // ResourcePool must be present on the file; a null pool ends in the catch and
                 // comes back as an error packet.
                 details.ResourcePoolName = file.ResourcePool.ResourcePoolLocalPath;
@@ -582,6 +585,9 @@ namespace Velvario.Web
             try
             {
                 HttpContext.Current.Session["OpenResourcePoolStarted"] = true;
+                // A pool found on the server opens at once (GetStream throws when none is found); else the plan sent next is the pool.
+                MPPFile file = Utils.OpenMppFile(string.Empty, string.Empty, Utils.LoadLanguage());
+                Utils.OpenMppFile(MPPSubproject.GetStream(file), file.ResourcePool.BrowsePath, string.Empty, file.Lang);
             }
             catch (Exception ex)
             {

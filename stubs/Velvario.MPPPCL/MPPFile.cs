@@ -291,6 +291,7 @@ namespace Velvario.MPPPCL.Mpp
             DefaultSettings = new DefaultSettings();
             Options = new Options(new byte[0]);
             ResourcePool = new ResourcePoolInfo();
+            poolAssignments.Clear();
             ProjectTask = null;
             EarliestStart = DateTime.MinValue;
             IsEditable = true;
@@ -955,6 +956,7 @@ namespace Velvario.MPPPCL.Mpp
                 resource.ResourceAssignments.Clear();
             }
             BuildAssignmentLists();
+            foreach (ResourceAssignment ra in poolAssignments) ra.Resource.ResourceAssignments.Add(ra);
         }
 
         // ---- external links ----
@@ -1009,6 +1011,52 @@ namespace Velvario.MPPPCL.Mpp
         /// </summary>
         public void Compare(global::Velvario.MPPPCL.Mpp.MPPFile p0, string p1) {
             MspdiCompare.Compare(this, p0, p1);
+        }
+
+        // ---- resource pool ----
+
+        /// <summary>The assignments in the pool's other projects of the resources shared with it (OpenResourcePool).</summary>
+        readonly List<ResourceAssignment> poolAssignments = new List<ResourceAssignment>();
+
+        /// <summary>The resource information that a resource shared with a pool takes from the pool.</summary>
+        static readonly string[] PoolFields = { "Initials", "Group", "Code", "EmailAddress", "MaterialLabel", "WindowsUserAccount", "Workgroup", "Type",
+            "MaxUnits", "AvailableFrom", "AvailableTo", "StandardRate", "OvertimeRate", "CostPerUse", "AccrueAt", "CanLevel", "Generic", "Inactive", "BookingType", "Notes", "NotesText" };
+
+        /// <summary>
+        /// Takes in the resource pool this project shares its resources with: each resource of this
+        /// project that the pool holds (by name) takes the pool's resource information, and its
+        /// assignments in the other projects (the pool's tasks but the external tasks of this
+        /// project, known by its file name) count in its work, its load and its overallocation.
+        /// </summary>
+        public void OpenResourcePool(global::Velvario.MPPPCL.Mpp.MPPFile p0) {
+            string name = SourceRoot == null ? null : MspdiFields.Text(SourceRoot, "Name");
+            List<Resource> sharing = new List<Resource>();
+            poolAssignments.Clear();
+            foreach (Resource resource in AllResources)
+            {
+                Resource shared = resource.IsNull ? null : p0.AllResources.Cast<Resource>().FirstOrDefault(r => !r.IsNull && r.Name == resource.Name);
+                if (shared == null) continue;
+                sharing.Add(resource);
+                foreach (string field in PoolFields)
+                {
+                    System.Reflection.PropertyInfo property = typeof(Resource).GetProperty(field);
+                    property.SetValue(resource, property.GetValue(shared, null), null);
+                }
+                foreach (ResourceAssignment ra in shared.ResourceAssignments)
+                {
+                    string project = ra.Task.ExternalProjectPath == null ? null : System.IO.Path.GetFileName(ra.Task.ExternalProjectPath.Replace('\\', '/'));
+                    if (project != null && (string.Equals(project, Project, StringComparison.OrdinalIgnoreCase) || string.Equals(project, name, StringComparison.OrdinalIgnoreCase))) continue;
+                    ra.Resource = resource;
+                    ra.ResourceUniqueID = resource.UniqueID;
+                    poolAssignments.Add(ra);
+                }
+            }
+            reprocessResourceData();
+            foreach (Resource resource in sharing)
+            {
+                resource.Work = new MPPWork(this, TimeSpan.FromMinutes(resource.ResourceAssignments.Cast<ResourceAssignment>().Sum(ra => ra.Work == null ? 0 : ra.Work.Minutes)));
+                resource.Overallocated = new MPPBool(this, resource.Overallocated.Bool || resource.TPDList.Periods.Any(p => p.Overallocated));
+            }
         }
     }
 

@@ -86,6 +86,9 @@ namespace Velvario.MPPPCL.Mpp
             h.FiscalYear = MspdiFields.ParseInt(MspdiFields.Text(root, "FYStartDate")) ?? 1;
             h.WeekStartDay = MspdiFields.ParseInt(MspdiFields.Text(root, "WeekStartDay")) ?? 0;
             h.DateStatus = MspdiFields.ParseDate(MspdiFields.Text(root, "StatusDate")) ?? DateTime.MinValue;
+            // The resource pool the project shares its resources with, which Project XML does not carry: a
+            // ResourcePool element (an extension of the format, same namespace) with the pool's path as recorded.
+            file.ResourcePool.mResourcePoolPath = MspdiFields.Text(root, "ResourcePool");
 
             CurrencySettings cs = file.CurrencySettings;
             cs.CurrencyDigits = MspdiFields.ParseInt(MspdiFields.Text(root, "CurrencyDigits")) ?? 2;

@@ -22,6 +22,13 @@ namespace ProjectViewer.Tests
       Http.Timeout = TimeSpan.FromMinutes(2);
     }
 
+    /// <summary>The browser keeps the PIN cookie, as after typing SiteFixture.WithSettings' PIN.</summary>
+    public SiteClient WithPin()
+    {
+      Cookies.Add(new Uri(_base), new Cookie("PIN", SiteFixture.Pin));
+      return this;
+    }
+
     /// <summary>GET of a site address (relative to the site's root); the response is not followed.</summary>
     public HttpResponseMessage Get(string path)
     {

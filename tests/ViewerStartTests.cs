@@ -17,7 +17,7 @@ namespace ProjectViewer.Tests
   [Collection("site")]
   public class ViewerStartTests
   {
-    private const string Pin = "2468";
+    private const string Pin = SiteFixture.Pin;
     private readonly SiteFixture _site;
     public ViewerStartTests(SiteFixture site) { _site = site; }
 
@@ -39,54 +39,6 @@ namespace ProjectViewer.Tests
       return null;
     }
 
-    private SiteClient WithPinCookie(SiteClient viewer)
-    {
-      viewer.Cookies.Add(new Uri(_site.BaseUrl), new Cookie("PIN", Pin));
-      return viewer;
-    }
-
-    /// <summary>
-    /// The site reads PINRequired and the other settings at its start: runs body with PINRequired on (PIN 2468) and the
-    /// given settings (key, value, ...) in web.config, then puts it back. Each change restarts the site's application.
-    /// </summary>
-    private void WithSettings(Action body, params string[] settings)
-    {
-      string config = Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "web.config");
-      string original = File.ReadAllText(config), text = original;
-      settings = new[] { "PINRequired", "Yes", "PIN", Pin }.Concat(settings).ToArray();
-      string added = "";
-      for (int i = 0; i < settings.Length; i += 2)
-      {
-        string add = "<add key=\"" + settings[i] + "\" value=\"" + settings[i + 1] + "\" />";
-        var existing = new Regex("<add key=\"" + settings[i] + "\" value=\"[^\"]*\" />");
-        if (existing.IsMatch(text)) text = existing.Replace(text, add); else added += add;
-      }
-      text = text.Replace("<appSettings>", "<appSettings>" + added);
-      try
-      {
-        File.WriteAllText(config, text);
-        WaitForPinPage(HttpStatusCode.OK);
-        body();
-      }
-      finally
-      {
-        File.WriteAllText(config, original);
-        WaitForPinPage(HttpStatusCode.Found);
-      }
-    }
-
-    private void WaitForPinPage(HttpStatusCode answer)
-    {
-      for (int i = 0; i < 240; i++, Thread.Sleep(250))
-      {
-        using (var probe = new SiteClient(_site))
-        {
-          try { if (probe.Get("Default.aspx").StatusCode == answer) return; } catch (Exception) { }
-        }
-      }
-      throw new TimeoutException("Default.aspx never answered " + answer);
-    }
-
     private static string ViewState(string form)
     {
       return Regex.Match(form, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
@@ -104,7 +56,7 @@ namespace ProjectViewer.Tests
     {
       using (var anyone = new SiteClient(_site))
         Assert.EndsWith("tViews.aspx", anyone.Get("Default.aspx").Headers.Location.OriginalString);
-      WithSettings(() =>
+      _site.WithSettings(() =>
       {
         using (var user = new SiteClient(_site))
         {
@@ -119,7 +71,7 @@ namespace ProjectViewer.Tests
           Assert.Equal("01/24/2024", FinishDate(user));
           Assert.Equal("Gantt Chart", user.Packet("OpenFile")["upperView"]);
         }
-        using (var back = WithPinCookie(new SiteClient(_site)))
+        using (var back = new SiteClient(_site).WithPin())
           Assert.Equal(HttpStatusCode.OK, back.Get(Url(Data("Sample.xml"))).StatusCode);
       });
     }
@@ -217,11 +169,11 @@ namespace ProjectViewer.Tests
           return Regex.Match(client.PostAsync(_site.BaseUrl + "Files/Uploader.asmx", request).Result.Content.ReadAsStringAsync().Result, "<UploadFileResult>(.*)</UploadFileResult>").Groups[1].Value;
       };
       Assert.Equal("Please set the password first!", soapUpload("up"));
-      WithSettings(() =>
+      _site.WithSettings(() =>
       {
         Assert.Equal("Incorrect password!", soapUpload("down"));
         string id = soapUpload("up");
-        using (var viewer = WithPinCookie(new SiteClient(_site)))
+        using (var viewer = new SiteClient(_site).WithPin())
         {
           viewer.Open(id);
           Assert.Equal("01/24/2024", FinishDate(viewer));
@@ -280,9 +232,9 @@ namespace ProjectViewer.Tests
       Directory.CreateDirectory(Path.Combine(folder, "Archive"));
       File.Copy(Data("Sample2.xml"), plan, true);
       File.WriteAllText(Path.Combine(folder, "Notes.txt"), "not a plan");
-      WithSettings(() =>
+      _site.WithSettings(() =>
       {
-        using (var viewer = WithPinCookie(new SiteClient(_site)))
+        using (var viewer = new SiteClient(_site).WithPin())
         {
           viewer.Open(Data("Sample.xml"));
           var links = viewer.Packet("GetMppFolderPathPacket");

@@ -13,10 +13,10 @@ namespace ProjectViewer.Tests
     private readonly SiteFixture _site;
     public ToolsJobsTests(SiteFixture site) { _site = site; }
 
-    private SiteClient Open()
+    private SiteClient Open(SiteClient c = null, string plan = "Sample.xml")
     {
-      var c = new SiteClient(_site);
-      c.Open(Path.Combine(SiteFixture.Root, "tests", "data", "Sample.xml"));
+      c = c ?? new SiteClient(_site);
+      c.Open(Path.Combine(SiteFixture.Root, "tests", "data", plan));
       c.Call("tViews.aspx", "LogOn");
       c.Packet("OpenFile");
       return c;
@@ -143,6 +143,22 @@ namespace ProjectViewer.Tests
         // The site's settings show the views whole (Pagination_Enabled No): no pages.
         Assert.Equal(0, c.Packet("PaginationModel")["totalPages"]);
       }
+    }
+
+    [Fact]
+    public void PagesCountTheRowsTheFilteredViewShows()
+    {
+      _site.WithSettings(() =>
+      {
+        using (var c = Open(new SiteClient(_site).WithPin(), Path.Combine("views", "Twelve.xml")))
+        {
+          Assert.Equal(5, Names(c).Length);
+          Assert.Equal(3, c.Packet("PaginationModel")["totalPages"]);
+          c.Packet("FilterBy", new { viewName = Gantt, filterName = "Milestones" });
+          Assert.Equal(new[] { "Launch" }, Names(c));
+          Assert.Equal(1, c.Packet("PaginationModel")["totalPages"]);
+        }
+      }, "Pagination_Enabled", "Yes", "Pagination_TasksPageSize", "5");
     }
 
     [Fact]

@@ -335,7 +335,7 @@ namespace Velvario.Web
             ArrayList tasks = new ArrayList();
             if (view.ItemsType == ClassType.Task)
             {
-                tasks = view.AllTasks;
+                tasks = Utils.ViewItems(view);
                 foreach (Task task in tasks)
                 {
                     if (task.IsHidden)

@@ -858,7 +858,7 @@ namespace Velvario.Web
         #region View items
 
         /// <summary>What the view lists: its tasks or resources sorted and filtered (filled when the view has not been shown yet).</summary>
-        static ArrayList ViewItems(ViewData view)
+        internal static ArrayList ViewItems(ViewData view)
         {
             ArrayList items = view.ItemsType == ClassType.Resource ? view.AllResources : view.m_allTasksViewsSortFilterAutoFilter;
             if (items == null)

@@ -76,7 +76,7 @@ namespace ProjectViewer.Tests
     }
 
     [Fact]
-    public void InteractiveFiltersAskForValuesAndRefuseValuesThatDoNotParse()
+    public void InteractiveFiltersAskForValuesFilterOrHighlightAndRefuseValuesThatDoNotParse()
     {
       using (var c = Open())
       {
@@ -89,6 +89,11 @@ namespace ProjectViewer.Tests
         var bad = c.Packet("ApplyInteractiveFilterValues", new { values = new[] { "someday", "01/20/2024" }, viewName = Gantt, filterName = "Date Range..." });
         Assert.Equal("Invalid values , cannot apply filter", bad["ErrorMessage"]);
 
+        // The values of the highlight's dialog highlight; those of the plain filter's dialog (below) filter again.
+        c.Packet("FilterAndHighlight", new { viewName = Gantt, filterName = "Using Resource...", highlight = true });
+        c.Packet("ApplyInteractiveFilterValues", new { values = new[] { "Bob" }, viewName = Gantt, filterName = "Using Resource..." });
+        Assert.Equal(7, Names(c).Length);
+        Assert.Equal(new[] { "Implementation" }, Highlighted(c));
         var entry = D(((object[])c.Packet("FilterBy", new { viewName = Gantt, filterName = "Using Resource..." })["FiltersRequestValues"])[0]);
         Assert.Equal(new object[] { "Alice", "Bob", "Paper", "Travel" }, (object[])entry["ComboEntries"]);
         c.Packet("ApplyInteractiveFilterValues", new { values = new[] { "Bob" }, viewName = Gantt, filterName = "Using Resource..." });

@@ -706,6 +706,8 @@ namespace Velvario.Web
                         mViewData.Filter = mFil;
                         mViewData.FilterName = mFil.Name;
                         HttpContext.Current.Session["isSwitchFilter"] = true;
+                        // Highlighting or not, as the dialog's start (FilterBy, FilterAndHighlight) left the view.
+                        HttpContext.Current.Session["isHighlightFilter"] = mViewData.Highlight;
                     }
                     else
                     {

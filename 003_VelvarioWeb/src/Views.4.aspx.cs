@@ -704,6 +704,8 @@ namespace Velvario.Web
                     }
                     else
                     {
+                        // Its values filter without highlighting (ApplyInteractiveFilterValues reads Highlight).
+                        viewToUse.Highlight = false;
                         GetInterativeFiltersData(mpp, filter, returnPacket);
                     }
                 }

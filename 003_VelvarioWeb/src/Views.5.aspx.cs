@@ -93,8 +93,10 @@ namespace Velvario.Web
                     {
                         mV.Filter = mFil;
                         mV.FilterName = mFil.Name;
-                        // The session flag tells later requests that the filter was switched.
+                        // The session flags tell later requests that the filter was switched, and whether it
+                        // highlights (as the dialog's start, FilterBy or FilterAndHighlight, left the view).
                         HttpContext.Current.Session["isSwitchFilter"] = true;
+                        HttpContext.Current.Session["isHighlightFilter"] = mV.Highlight;
                     }
                     else
                     {

@@ -258,7 +258,8 @@ namespace ProjectViewer.Tests
     {
       using (var c = Opened(Sample))
       {
-        Assert.Equal("Design", Switch(c, "Task Form")["TaskName"]);
+        var design = Switch(c, "Task Form");
+        Assert.Equal(new object[] { "Design", "N/A", "N/A" }, new[] { design["TaskName"], design["StartBaseline"], design["FinishBaseline"] });
         var second = c.Packet("GetTaskFormPacket", new { taskID = 0, isNext = true, viewName = "Task Form" });
         Assert.Equal("Requirements", second["TaskName"]);
         Assert.Equal("01/08/2024", second["StartBaseline"]);

@@ -159,9 +159,15 @@ namespace Velvario.Web.View
                 pkt.Start = Utils.CheckDateCorrection(task.Start.Date.ToString("MM/dd/yyyy"));
                 pkt.Finish = Utils.CheckDateCorrection(task.Finish.Date.ToString("MM/dd/yyyy"));
                 // Baseline dates go through the same formatting and correction as the current
-                // dates.
-                pkt.StartBaseline = Utils.CheckDateCorrection(task.BaselineStart.Date.ToString("MM/dd/yyyy"));
-                pkt.FinishBaseline = Utils.CheckDateCorrection(task.BaselineFinish.Date.ToString("MM/dd/yyyy"));
+                // dates; a task without them keeps the packet's N/A.
+                if (task.BaselineStart.Date != DateTime.MinValue)
+                {
+                    pkt.StartBaseline = Utils.CheckDateCorrection(task.BaselineStart.Date.ToString("MM/dd/yyyy"));
+                }
+                if (task.BaselineFinish.Date != DateTime.MinValue)
+                {
+                    pkt.FinishBaseline = Utils.CheckDateCorrection(task.BaselineFinish.Date.ToString("MM/dd/yyyy"));
+                }
                 pkt.PercentComplete = task.PercentComplete.Percent.ToString();
                 pkt.WBSCode = task.WBS;
                 pkt.Priority = task.Priority.ToString();

@@ -197,6 +197,7 @@ namespace ProjectViewer.Tests
         c.Call("tViews.aspx", "SetFieldValue", new { id = "99Cell14", info = "Lost" });
         Assert.Equal("false", c.Call("tViews.aspx", "ChangesWereMade"));
         c.Call("tViews.aspx", "SetFieldValue", new { id = "3Cell32", info = "150%" });
+        Assert.Equal("false", c.Call("tViews.aspx", "ChangesWereMade"));
         Assert.Equal("50%", TaskSheet(c)[3][6]);
         // Leaving update mode gives the Task Sheet its Entry table again.
         c.Call("Views.aspx", "SetOnTaskUpdate", new { value = false });

@@ -619,9 +619,8 @@ namespace Velvario.Web
                         break;
                     }
                 }
-                // The edit itself is the phone page's (Name, % Complete, Notes).
-                PViews.SetFieldValue(tmp[0], tmp[4], info);
-                if (task != null && mf.IsEditable) HttpContext.Current.Session["changesWereMade"] = true;
+                // The edit itself is the phone page's (Name, % Complete, Notes); only one that took is a change.
+                if (PViews.SetFieldValue(tmp[0], tmp[4], info)) HttpContext.Current.Session["changesWereMade"] = true;
 
             }
             catch (Exception ex)

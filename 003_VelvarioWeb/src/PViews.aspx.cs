@@ -1715,9 +1715,9 @@ namespace Velvario.Web
         }
 
         [System.Web.Services.WebMethod()]
-        public static void SetFieldValue(string task_id, string field_id, string info)
+        public static bool SetFieldValue(string task_id, string field_id, string info)
         {
-            // save changes to file data
+            // save changes to file data; true when the edit took
             try
             {
                 var taskID = Int32.Parse(task_id);
@@ -1742,7 +1742,7 @@ namespace Velvario.Web
                         {
                             case 14:
                                 task.Name = info;
-                                break;
+                                return true;
                             case 32:
                                 info = info.Replace("%", "");
                                 decimal value;
@@ -1751,13 +1751,14 @@ namespace Velvario.Web
                                     if (value >= 0 && value <= 100)
                                     {
                                         task.PercentComplete = new MPPPercent(file, value);
+                                        return true;
                                     }
                                 }
                                 break;
                             case 94:
                                 task.Notes = file.GetNotesRTF(info);
                                 task.NotesText = info;
-                                break;
+                                return true;
                             default: break;
                         }
                 }
@@ -1766,6 +1767,7 @@ namespace Velvario.Web
             {
                 throw exc;
             }
+            return false;
         }
 
         [System.Web.Services.WebMethod()]

@@ -59,7 +59,7 @@ namespace ProjectViewer.Tests
       {
         var more = A(c.Packet("MoreViewNames")["viewNames"]).Cast<string>().ToArray();
         Assert.Subset(new HashSet<string>(more), new HashSet<string> { "Gantt Chart", "Task Sheet", "Resource Sheet", "Network Diagram", "Calendar", "Task Usage", "Resource Usage", "Resource Graph", "Team Planner", "Timeline", "Task Form", "Task Details", "Resource Form" });
-        foreach (string view in more.Where(v => !v.StartsWith("P")))
+        foreach (string view in more)
           Assert.Equal(view, Switch(c, view)["viewName"]);
 
         Assert.Equal(1, Switch(c, "Resource Sheet")["classType"]);

@@ -70,9 +70,12 @@ namespace ProjectViewer.Tests
         Assert.Equal("Gantt Chart", parameters["ViewName"]);
         Assert.True((int)parameters["Width"] >= 1200);
 
+        c.Call("Views.aspx", "SetOnTaskUpdate", new { value = false });
         var unknown = c.Packet("SwitchUpperView", new { viewName = "No Such View" });
         Assert.True((bool)unknown["Error"]);
-        Assert.Contains("No Such View", (string)unknown["ErrorMessage"]);
+        Assert.Equal("The view name 'No Such View' does not exist in the file.", unknown["ErrorMessage"]);
+        var menu = A(c.Packet("GetViewMenuItems", new { currentViewName = "No Such View" })["menuItems"]).Select(D);
+        Assert.Contains(menu, m => (string)m["id"] == "Gantt Chart_ViewMenuItem" && !(bool)m["isChecked"]);
         Assert.True((bool)c.Packet("GetViewParameters", new { viewname = "No Such View" })["Error"]);
       }
     }

@@ -393,7 +393,7 @@ namespace Velvario.Web
             ViewData database;
             try
             {
-                database = mppFile.Views[taskSheetViewName];
+                database = mppFile.Views[taskSheetViewName] ?? mppFile.Views[gantViewName];
             }
             catch
             {
@@ -468,13 +468,13 @@ namespace Velvario.Web
                 if (file == null) return returnPacket;
 
                 var view = file.Views[viewName];
-                var screenTypeBefore = view.ScreenType;
                 file.ActiveViewData = view;
 
                 if (file.ActiveViewData == null)
                 {
                     throw new Exception("The view name '" + viewName + "' does not exist in the file.");
                 }
+                var screenTypeBefore = view.ScreenType;
                 
                 var isSwitchFilter = (bool)System.Web.HttpContext.Current.Session["isSwitchFilter"];
 

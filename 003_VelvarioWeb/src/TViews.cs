@@ -393,7 +393,7 @@ namespace Velvario.Web
 
                 ViewData viewData = mppFile.Views[ viewName ];
 
-                if (HttpContext.Current.Session["OnTaskUpdate"] != null &&	viewData.Name == Utils.LangValue(lang, "kView_Task_Sheet") 
+                if (viewData != null && HttpContext.Current.Session["OnTaskUpdate"] != null &&	viewData.Name == Utils.LangValue(lang, "kView_Task_Sheet") 
 					&& !(bool)HttpContext.Current.Session["OnTaskUpdate"] && viewData.IsTaskUpdate) 
 				{
                     viewData.Table = new Table( "Entry", false, lang );

@@ -282,7 +282,7 @@ namespace Velvario.MPPPCL.Mpp
             Resource_Custom_Fields = new CustomFieldList();
             Task_Enterprise_Extra_Fields = new Support.Collections.ArrayList();
             Resource_Enterprise_Extra_Fields = new Support.Collections.ArrayList();
-            Views = new Dictionary<string, ViewData>();
+            Views = new ViewDictionary();
             Tables = new Support.Collections.ArrayList();
             Filters = new Support.Collections.ArrayList();
             ProjectHeader = new ProjectHeader();
@@ -384,7 +384,7 @@ namespace Velvario.MPPPCL.Mpp
         // ---- views (filled from the file or the template by GlobalXml.ReadViewDefinitions) ----
 
         public global::Velvario.MPPPCL.Mpp.ViewData ActiveViewData { get; set; }
-        public System.Collections.Generic.Dictionary<string, global::Velvario.MPPPCL.Mpp.ViewData> Views { get; set; }
+        public global::Velvario.MPPPCL.Mpp.ViewDictionary Views { get; set; }
         public global::Velvario.MPPPCL.Support.Collections.ArrayList Tables { get; set; }
         public global::Velvario.MPPPCL.Support.Collections.ArrayList Filters { get; set; }
         public string DefaultViewName { get; set; }

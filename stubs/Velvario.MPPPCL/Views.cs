@@ -1058,6 +1058,20 @@ namespace Velvario.MPPPCL.Mpp
 
     // ------------------------------------------------------------------ views
 
+    /// <summary>A file's views by name; a name the file doesn't hold gives null (the pages check for null).</summary>
+    public class ViewDictionary : Dictionary<string, ViewData>
+    {
+        public new ViewData this[string name]
+        {
+            get
+            {
+                ViewData view;
+                return name != null && TryGetValue(name, out view) ? view : null;
+            }
+            set { base[name] = value; }
+        }
+    }
+
     /// <summary>
     /// A view of a file: its screen, table, filter, sort, layouts, timescale, text and bar styles,
     /// and the lists of items it shows (filled by Fill or by the page switching to it).
@@ -1699,7 +1713,7 @@ namespace Velvario.MPPPCL.Mpp
 
             var tables = new ArrayList();
             var filters = new ArrayList();
-            var views = new Dictionary<string, ViewData>();
+            var views = new ViewDictionary();
             if (defs != null)
             {
                 foreach (XElement e in Children(defs, "Tables", "Table"))

@@ -16,6 +16,7 @@ namespace ProjectViewer.Tests
 
     private static readonly string Sample = Path.Combine(SiteFixture.Root, "tests", "data", "Sample.xml");
     private static readonly string Recurring = Path.Combine(SiteFixture.Root, "tests", "data", "views", "Recurring.xml");
+    private static readonly string Derived = Path.Combine(SiteFixture.Root, "tests", "data", "views", "Derived.xml");
 
     private SiteClient Opened(string plan)
     {
@@ -220,6 +221,30 @@ namespace ProjectViewer.Tests
         var peaks = A(alice["Allocations"]).Select(D).ToDictionary(a => (int)a["ColumnIndex"], a => System.Convert.ToDecimal(a["PeakUnits"]));
         Assert.Equal(new Dictionary<int, decimal> { { 0, 100 }, { 1, 100 }, { 2, 100 }, { 3, 50 }, { 4, 50 }, { 11, 100 }, { 14, 100 } }, peaks);
         Assert.True((bool)c.Packet("GetResourceAllocation", new { viewname = "Resource Graph", uniqueId = 99 })["Error"]);
+      }
+    }
+
+    [Fact]
+    public void ValuesThePlanLeavesOutAreDerived()
+    {
+      using (var c = Opened(Derived))
+      {
+        System.Func<string, string, string[][]> table = (view, name) =>
+        {
+          c.Packet("SwitchToTable", new { tableName = name, viewName = view });
+          return Rows(Switch(c, view));
+        };
+        // Design is done: 16 hours at $45/h. Build starts and finishes a day after its baseline, with 8 hours and $360 more.
+        var cost = table("Task Sheet", "Cost");
+        Assert.Equal(new[] { "$720.00", "$0.00" }, cost[0].Skip(7));
+        Assert.Equal(new[] { "$360.00", "$0.00", "$720.00" }, cost[1].Skip(6));
+        Assert.Equal(new[] { "1 day", "1 day" }, table("Task Sheet", "Variance")[1].Skip(6));
+        Assert.Equal("8 hrs", table("Task Sheet", "Work")[1][4]);
+        // Ann works 16 of her 40 hours, $720 of $1,800, and 150 % on June 12th and 13th.
+        Assert.Equal(new[] { "$720.00", "$1,080.00" }, table("Resource Sheet", "Cost")[0].Skip(4));
+        Assert.Equal("150%", table("Resource Sheet", "Summary")[0][4]);
+        Assert.Equal("40%", table("Resource Sheet", "Work")[0][2]);
+        Assert.True((bool)D(A(Switch(c, "Resource Graph")["resources"]).Single())["IsOverllocated"]);
       }
     }
 

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-// (Dates of unscheduled tasks, summary roll-ups, progress, early/late dates, slack and the critical path.)
+// (Dates of unscheduled tasks, actual costs, summary roll-ups, progress, baseline variances, early/late dates, slack, the critical path and resource totals.)
 namespace Velvario.MPPPCL.Mpp
 {
     internal sealed class MspdiSchedule
@@ -47,6 +47,7 @@ namespace Velvario.MPPPCL.Mpp
                 }
             }
             s.ScheduleMissing();
+            s.ActualCosts();
             s.RollUp();
             s.Progress();
             s.Slack();
@@ -225,6 +226,33 @@ namespace Velvario.MPPPCL.Mpp
             n.EarlyBusy = false;
         }
 
+        // ---- actual cost: the actual work at the resource's rate (its per-use cost once work began, a cost
+        // resource's cost by % complete) and the fixed cost by % complete, as Project accrues them prorated ----
+
+        void ActualCosts()
+        {
+            foreach (Node n in nodes.Values)
+            {
+                if (IsSummary(n.Task)) continue;
+                double done = Number(n, "PercentComplete") / 100, actual = Number(n, "FixedCost") * done;
+                foreach (ResourceAssignment ra in n.Task.ResourceAssignments)
+                {
+                    MspdiSource source;
+                    if (ra.Resource == null || !file.Sources.TryGetValue(ra, out source)) continue;
+                    double hours = ra.ActualWork == null ? 0 : ra.ActualWork.Minutes / 60;
+                    if (!source.Present.Contains("ActualCost"))
+                        ra.ActualCost = new MPPCost(file, ra.Resource.Type.ResourceType == MPPResourceTypeEnum.Cost ? (ra.Cost == null ? 0 : (double)ra.Cost.Cost) * done
+                            : hours * ra.Resource.StandardRate.PerHour + (hours > 0 && ra.Resource.CostPerUse != null ? (double)ra.Resource.CostPerUse.Cost : 0));
+                    if (ra.ActualCost != null) actual += (double)ra.ActualCost.Cost;
+                }
+                if (!Has(n, "ActualCost"))
+                {
+                    n.Task.ActualCost = new MPPCost(file, (decimal)actual);
+                    n.Source.Numbers["ActualCost"] = actual;
+                }
+            }
+        }
+
         // ---- summary roll-ups ----
 
         void RollUp()
@@ -329,6 +357,14 @@ namespace Velvario.MPPPCL.Mpp
                 if (!Has(n, "RemainingWork")) t.RemainingWork = new MPPWork(file, TimeSpan.FromMinutes(Math.Max(0, work - actualWork)));
                 if (!Has(n, "RemainingCost")) t.RemainingCost = new MPPCost(file, (decimal)Math.Max(0, Number(n, "Cost") - Number(n, "ActualCost")));
                 if (!Has(n, "PercentWorkComplete")) t.PercentWorkComplete = new MPPPercent(file, work > 0 ? (decimal)Math.Round(actualWork * 100 / work) : 0);
+                // Variances against the baseline, where the task has one.
+                DateTime value, baseline;
+                if (!t.HasBaseline) continue;
+                if (!Has(n, "StartVariance") && MspdiFields.TryDate(t.Start, out value) && MspdiFields.TryDate(t.BaselineStart, out baseline)) t.StartVariance = MspdiFields.NewDuration(file, (W(value) - W(baseline)) * 10, format);
+                if (!Has(n, "FinishVariance") && MspdiFields.TryDate(t.Finish, out value) && MspdiFields.TryDate(t.BaselineFinish, out baseline)) t.FinishVariance = MspdiFields.NewDuration(file, (W(value) - W(baseline)) * 10, format);
+                if (t.BaselineDuration != null) t.DurationVariance = MspdiFields.NewDuration(file, (n.Duration - t.BaselineDuration.Minutes) * 10, format);
+                if (!Has(n, "WorkVariance")) t.WorkVariance = t.Work - t.BaselineWork;
+                t.CostVariance = t.Cost - t.BaselineCost;
             }
         }
 
@@ -354,6 +390,12 @@ namespace Velvario.MPPPCL.Mpp
                 if (!source.Present.Contains("RemainingWork")) r.RemainingWork = new MPPWork(file, TimeSpan.FromMinutes(Math.Max(0, work - actualWork)));
                 if (!source.Present.Contains("Cost")) r.Cost = new MPPCost(file, cost);
                 if (!source.Present.Contains("ActualCost")) r.ActualCost = new MPPCost(file, actualCost);
+                if (!source.Present.Contains("RemainingCost")) r.RemainingCost = r.Cost - r.ActualCost;
+                if (!source.Present.Contains("PercentWorkComplete")) r.PercentWorkComplete = new MPPPercent(file, r.Work.Minutes > 0 ? (decimal)Math.Round(r.ActualWork.Minutes * 100 / r.Work.Minutes) : 0);
+                // Peak: the most units booked at once; overallocated above the max units.
+                ResourceTPDCollection load = r.TPDList;
+                if (!source.Present.Contains("PeakUnits")) r.Peak = new MPPPercent(file, Math.Round(load.GetIntervalPeak(DateTime.MinValue, DateTime.MaxValue) * 100));
+                if (!source.Present.Contains("OverAllocated")) r.Overallocated = new MPPBool(file, load.GetIntervalOverallocation(DateTime.MinValue, DateTime.MaxValue));
             }
         }
 

@@ -756,6 +756,12 @@ namespace Velvario.MPPPCL.Mpp
             this.format = format;
         }
 
+        /// <summary>The amount per hour (per unit of a material).</summary>
+        internal double PerHour
+        {
+            get { return perHour; }
+        }
+
         /// <summary>The rate as Microsoft Project shows it, e.g. "$40.00/hr"; a material rate without unit.</summary>
         public string ToString(Lang lang)
         {

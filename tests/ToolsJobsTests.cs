@@ -218,8 +218,9 @@ namespace ProjectViewer.Tests
         var general = D(c.Packet("OptionsModel")["generalSettingsTabPacket"]);
         Assert.Equal(new object[] { "USD", "$", "2" }, new[] { general["selectedCurrencyName"], general["currencySymbolText"], general["currencyDigitsText"] });
         var options = new Dictionary<string, object> { { "Language", "English" }, { "DateFormatIndex", 4 }, { "CurrencyIndex", 6 }, { "CurrencyPlacementIndex", 1 }, { "CurrencySymbol", "€" }, { "DecimalDigits", "0" },
-          { "DaysUnitsIndex", 0 }, { "HoursUnitsIndex", 2 }, { "AddSpaceBeforeLabel", false }, { "IndentName", true }, { "ShowSummaryTasks", true }, { "Username", "Tester" }, { "UserAccount", 1 } };
+          { "DaysUnitsIndex", 0 }, { "HoursUnitsIndex", 2 }, { "AddSpaceBeforeLabel", false }, { "IndentName", true }, { "ShowSummaryTasks", false }, { "ShowOutlineNumber", true }, { "Username", "Tester" }, { "UserAccount", 1 } };
         Assert.False((bool)c.Call("tViews.aspx", "SetOptions", new { options }));
+        Assert.Equal(new[] { "1.1 Requirements", "1.2 Specification", "2.1 Implementation", "2.2 Testing", "3 Release" }, Names(c));
         var stats = c.Packet("GetProjectStatisticsPacket");
         Assert.Equal(new object[] { "January 8, 2024", "11d", "98hours", "5,350€" }, new[] { stats["StartCurrent"], stats["DurationCurrent"], stats["WorkCurrent"], stats["CostCurrent"] });
         Assert.Equal("Tester", D(c.Packet("OptionsModel")["advancedTabPacket"])["usernameText"]);

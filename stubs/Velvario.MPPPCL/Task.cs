@@ -806,7 +806,11 @@ namespace Velvario.MPPPCL.Mpp
             if (lang == null && parentFile != null)
                 lang = parentFile.Lang;
             object value = f.Property != null ? f.Property.GetValue(this, null) : null;
-            return MPPFields.Format(f, value, datePattern, lang);
+            string text = MPPFields.Format(f, value, datePattern, lang);
+            // Options > Show outline number: the name comes after the task's outline number ("1.2 Name").
+            if (id == 14 && UniqueID != 0 && !string.IsNullOrEmpty(OutlineNumber) && parentFile != null && parentFile.ProjectHeader.ShowOutlineNumber)
+                return OutlineNumber + " " + text;
+            return text;
         }
 
         // ---- Building ----

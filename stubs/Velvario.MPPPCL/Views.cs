@@ -799,10 +799,14 @@ namespace Velvario.MPPPCL.Mpp
                 source = view.AllTasks ?? (file == null ? null : file.AllTasks);
             }
             var items = new List<object>();
+            bool hideSummaries = type != ClassType.Resource && file != null && !file.ProjectHeader.ShowSummaryTasks;
             if (source != null)
             {
                 foreach (object o in source)
                 {
+                    // Options > Show summary tasks off: the view lists no summary task (the project summary task has its own option).
+                    Task t = o as Task;
+                    if (hideSummaries && t != null && t.UniqueID != 0 && t.Summary != null && t.Summary.Bool) continue;
                     items.Add(o);
                 }
             }

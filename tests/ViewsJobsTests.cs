@@ -16,6 +16,7 @@ namespace ProjectViewer.Tests
 
     private static readonly string Sample = Path.Combine(SiteFixture.Root, "tests", "data", "Sample.xml");
     private static readonly string Recurring = Path.Combine(SiteFixture.Root, "tests", "data", "views", "Recurring.xml");
+    private static readonly string Derived = Path.Combine(SiteFixture.Root, "tests", "data", "views", "Derived.xml");
 
     private SiteClient Opened(string plan)
     {
@@ -59,7 +60,7 @@ namespace ProjectViewer.Tests
       {
         var more = A(c.Packet("MoreViewNames")["viewNames"]).Cast<string>().ToArray();
         Assert.Subset(new HashSet<string>(more), new HashSet<string> { "Gantt Chart", "Task Sheet", "Resource Sheet", "Network Diagram", "Calendar", "Task Usage", "Resource Usage", "Resource Graph", "Team Planner", "Timeline", "Task Form", "Task Details", "Resource Form" });
-        foreach (string view in more.Where(v => !v.StartsWith("P")))
+        foreach (string view in more)
           Assert.Equal(view, Switch(c, view)["viewName"]);
 
         Assert.Equal(1, Switch(c, "Resource Sheet")["classType"]);
@@ -70,9 +71,12 @@ namespace ProjectViewer.Tests
         Assert.Equal("Gantt Chart", parameters["ViewName"]);
         Assert.True((int)parameters["Width"] >= 1200);
 
+        c.Call("Views.aspx", "SetOnTaskUpdate", new { value = false });
         var unknown = c.Packet("SwitchUpperView", new { viewName = "No Such View" });
         Assert.True((bool)unknown["Error"]);
-        Assert.Contains("No Such View", (string)unknown["ErrorMessage"]);
+        Assert.Equal("The view name 'No Such View' does not exist in the file.", unknown["ErrorMessage"]);
+        var menu = A(c.Packet("GetViewMenuItems", new { currentViewName = "No Such View" })["menuItems"]).Select(D);
+        Assert.Contains(menu, m => (string)m["id"] == "Gantt Chart_ViewMenuItem" && !(bool)m["isChecked"]);
         Assert.True((bool)c.Packet("GetViewParameters", new { viewname = "No Such View" })["Error"]);
       }
     }
@@ -217,6 +221,30 @@ namespace ProjectViewer.Tests
         var peaks = A(alice["Allocations"]).Select(D).ToDictionary(a => (int)a["ColumnIndex"], a => System.Convert.ToDecimal(a["PeakUnits"]));
         Assert.Equal(new Dictionary<int, decimal> { { 0, 100 }, { 1, 100 }, { 2, 100 }, { 3, 50 }, { 4, 50 }, { 11, 100 }, { 14, 100 } }, peaks);
         Assert.True((bool)c.Packet("GetResourceAllocation", new { viewname = "Resource Graph", uniqueId = 99 })["Error"]);
+      }
+    }
+
+    [Fact]
+    public void ValuesThePlanLeavesOutAreDerived()
+    {
+      using (var c = Opened(Derived))
+      {
+        System.Func<string, string, string[][]> table = (view, name) =>
+        {
+          c.Packet("SwitchToTable", new { tableName = name, viewName = view });
+          return Rows(Switch(c, view));
+        };
+        // Design is done: 16 hours at $45/h. Build starts and finishes a day after its baseline, with 8 hours and $360 more.
+        var cost = table("Task Sheet", "Cost");
+        Assert.Equal(new[] { "$720.00", "$0.00" }, cost[0].Skip(7));
+        Assert.Equal(new[] { "$360.00", "$0.00", "$720.00" }, cost[1].Skip(6));
+        Assert.Equal(new[] { "1 day", "1 day" }, table("Task Sheet", "Variance")[1].Skip(6));
+        Assert.Equal("8 hrs", table("Task Sheet", "Work")[1][4]);
+        // Ann works 16 of her 40 hours, $720 of $1,800, and 150 % on June 12th and 13th.
+        Assert.Equal(new[] { "$720.00", "$1,080.00" }, table("Resource Sheet", "Cost")[0].Skip(4));
+        Assert.Equal("150%", table("Resource Sheet", "Summary")[0][4]);
+        Assert.Equal("40%", table("Resource Sheet", "Work")[0][2]);
+        Assert.True((bool)D(A(Switch(c, "Resource Graph")["resources"]).Single())["IsOverllocated"]);
       }
     }
 

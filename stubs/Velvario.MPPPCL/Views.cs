@@ -799,10 +799,14 @@ namespace Velvario.MPPPCL.Mpp
                 source = view.AllTasks ?? (file == null ? null : file.AllTasks);
             }
             var items = new List<object>();
+            bool hideSummaries = type != ClassType.Resource && file != null && !file.ProjectHeader.ShowSummaryTasks;
             if (source != null)
             {
                 foreach (object o in source)
                 {
+                    // Options > Show summary tasks off: the view lists no summary task (the project summary task has its own option).
+                    Task t = o as Task;
+                    if (hideSummaries && t != null && t.UniqueID != 0 && t.Summary != null && t.Summary.Bool) continue;
                     items.Add(o);
                 }
             }
@@ -1057,6 +1061,20 @@ namespace Velvario.MPPPCL.Mpp
     }
 
     // ------------------------------------------------------------------ views
+
+    /// <summary>A file's views by name; a name the file doesn't hold gives null (the pages check for null).</summary>
+    public class ViewDictionary : Dictionary<string, ViewData>
+    {
+        public new ViewData this[string name]
+        {
+            get
+            {
+                ViewData view;
+                return name != null && TryGetValue(name, out view) ? view : null;
+            }
+            set { base[name] = value; }
+        }
+    }
 
     /// <summary>
     /// A view of a file: its screen, table, filter, sort, layouts, timescale, text and bar styles,
@@ -1699,7 +1717,7 @@ namespace Velvario.MPPPCL.Mpp
 
             var tables = new ArrayList();
             var filters = new ArrayList();
-            var views = new Dictionary<string, ViewData>();
+            var views = new ViewDictionary();
             if (defs != null)
             {
                 foreach (XElement e in Children(defs, "Tables", "Table"))

@@ -226,20 +226,24 @@ namespace Velvario.MPPPCL.Mpp
             n.EarlyBusy = false;
         }
 
-        // ---- actual cost: the actual work at the resource's rate (its per-use cost once work began, a cost
-        // resource's cost by % complete) and the fixed cost by % complete, as Project accrues them prorated ----
+        // ---- cost: the work at the resource's rate and its per-use cost, with the fixed cost; actual cost: the
+        // actual work at the resource's rate (its per-use cost once work began, a cost resource's cost by %
+        // complete) and the fixed cost by % complete, as Project accrues them prorated ----
 
         void ActualCosts()
         {
             foreach (Node n in nodes.Values)
             {
                 if (IsSummary(n.Task)) continue;
-                double done = Number(n, "PercentComplete") / 100, actual = Number(n, "FixedCost") * done;
+                double done = Number(n, "PercentComplete") / 100, actual = Number(n, "FixedCost") * done, cost = Number(n, "FixedCost");
                 foreach (ResourceAssignment ra in n.Task.ResourceAssignments)
                 {
                     MspdiSource source;
                     if (ra.Resource == null || !file.Sources.TryGetValue(ra, out source)) continue;
-                    double hours = ra.ActualWork == null ? 0 : ra.ActualWork.Minutes / 60;
+                    double hours = ra.ActualWork == null ? 0 : ra.ActualWork.Minutes / 60, planned = ra.Work == null ? 0 : ra.Work.Minutes / 60;
+                    if (!source.Present.Contains("Cost") && ra.Resource.Type.ResourceType != MPPResourceTypeEnum.Cost)
+                        ra.Cost = new MPPCost(file, planned * ra.Resource.StandardRate.PerHour + (planned > 0 && ra.Resource.CostPerUse != null ? (double)ra.Resource.CostPerUse.Cost : 0));
+                    if (ra.Cost != null) cost += (double)ra.Cost.Cost;
                     if (!source.Present.Contains("ActualCost"))
                         ra.ActualCost = new MPPCost(file, ra.Resource.Type.ResourceType == MPPResourceTypeEnum.Cost ? (ra.Cost == null ? 0 : (double)ra.Cost.Cost) * done
                             : hours * ra.Resource.StandardRate.PerHour + (hours > 0 && ra.Resource.CostPerUse != null ? (double)ra.Resource.CostPerUse.Cost : 0));
@@ -249,6 +253,11 @@ namespace Velvario.MPPPCL.Mpp
                 {
                     n.Task.ActualCost = new MPPCost(file, (decimal)actual);
                     n.Source.Numbers["ActualCost"] = actual;
+                }
+                if (!Has(n, "Cost"))
+                {
+                    n.Task.Cost = new MPPCost(file, (decimal)cost);
+                    n.Source.Numbers["Cost"] = cost;
                 }
             }
         }
@@ -362,9 +371,9 @@ namespace Velvario.MPPPCL.Mpp
                 if (!t.HasBaseline) continue;
                 if (!Has(n, "StartVariance") && MspdiFields.TryDate(t.Start, out value) && MspdiFields.TryDate(t.BaselineStart, out baseline)) t.StartVariance = MspdiFields.NewDuration(file, (W(value) - W(baseline)) * 10, format);
                 if (!Has(n, "FinishVariance") && MspdiFields.TryDate(t.Finish, out value) && MspdiFields.TryDate(t.BaselineFinish, out baseline)) t.FinishVariance = MspdiFields.NewDuration(file, (W(value) - W(baseline)) * 10, format);
-                if (t.BaselineDuration != null) t.DurationVariance = MspdiFields.NewDuration(file, (n.Duration - t.BaselineDuration.Minutes) * 10, format);
+                if (!Has(n, "DurationVariance") && t.BaselineDuration != null) t.DurationVariance = MspdiFields.NewDuration(file, (n.Duration - t.BaselineDuration.Minutes) * 10, format);
                 if (!Has(n, "WorkVariance")) t.WorkVariance = t.Work - t.BaselineWork;
-                t.CostVariance = t.Cost - t.BaselineCost;
+                if (!Has(n, "CostVariance")) t.CostVariance = t.Cost - t.BaselineCost;
             }
         }
 

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-// (Dates of unscheduled tasks, actual costs, summary roll-ups, progress, baseline variances, early/late dates, slack, the critical path and resource totals.)
+// (Dates of unscheduled tasks, costs and actual costs, summary roll-ups, progress, baseline variances, early/late dates, slack, the critical path and resource totals.)
 namespace Velvario.MPPPCL.Mpp
 {
     internal sealed class MspdiSchedule
@@ -47,7 +47,7 @@ namespace Velvario.MPPPCL.Mpp
                 }
             }
             s.ScheduleMissing();
-            s.ActualCosts();
+            s.Costs();
             s.RollUp();
             s.Progress();
             s.Slack();
@@ -230,7 +230,7 @@ namespace Velvario.MPPPCL.Mpp
         // actual work at the resource's rate (its per-use cost once work began, a cost resource's cost by %
         // complete) and the fixed cost by % complete, as Project accrues them prorated ----
 
-        void ActualCosts()
+        void Costs()
         {
             foreach (Node n in nodes.Values)
             {
@@ -242,11 +242,11 @@ namespace Velvario.MPPPCL.Mpp
                     if (ra.Resource == null || !file.Sources.TryGetValue(ra, out source)) continue;
                     double hours = ra.ActualWork == null ? 0 : ra.ActualWork.Minutes / 60, planned = ra.Work == null ? 0 : ra.Work.Minutes / 60;
                     if (!source.Present.Contains("Cost") && ra.Resource.Type.ResourceType != MPPResourceTypeEnum.Cost)
-                        ra.Cost = new MPPCost(file, planned * ra.Resource.StandardRate.PerHour + (planned > 0 && ra.Resource.CostPerUse != null ? (double)ra.Resource.CostPerUse.Cost : 0));
+                        ra.Cost = new MPPCost(file, AtRate(ra.Resource, planned));
                     if (ra.Cost != null) cost += (double)ra.Cost.Cost;
                     if (!source.Present.Contains("ActualCost"))
                         ra.ActualCost = new MPPCost(file, ra.Resource.Type.ResourceType == MPPResourceTypeEnum.Cost ? (ra.Cost == null ? 0 : (double)ra.Cost.Cost) * done
-                            : hours * ra.Resource.StandardRate.PerHour + (hours > 0 && ra.Resource.CostPerUse != null ? (double)ra.Resource.CostPerUse.Cost : 0));
+                            : AtRate(ra.Resource, hours));
                     if (ra.ActualCost != null) actual += (double)ra.ActualCost.Cost;
                 }
                 if (!Has(n, "ActualCost"))
@@ -260,6 +260,12 @@ namespace Velvario.MPPPCL.Mpp
                     n.Source.Numbers["Cost"] = cost;
                 }
             }
+        }
+
+        // Hours of work at the resource's rate, with its per-use cost once there is work.
+        static double AtRate(Resource r, double hours)
+        {
+            return hours * r.StandardRate.PerHour + (hours > 0 && r.CostPerUse != null ? (double)r.CostPerUse.Cost : 0);
         }
 
         // ---- summary roll-ups ----

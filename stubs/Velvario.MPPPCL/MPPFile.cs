@@ -1057,7 +1057,7 @@ namespace Velvario.MPPPCL.Mpp
             foreach (Resource resource in sharing)
             {
                 resource.Work = new MPPWork(this, TimeSpan.FromMinutes(resource.ResourceAssignments.Cast<ResourceAssignment>().Sum(ra => ra.Work == null ? 0 : ra.Work.Minutes)));
-                resource.Overallocated = new MPPBool(this, resource.Overallocated.Bool || resource.TPDList.Periods.Any(p => p.Overallocated));
+                resource.Overallocated = new MPPBool(this, resource.Overallocated.Bool || resource.TPDList.GetIntervalOverallocation(DateTime.MinValue, DateTime.MaxValue));
             }
         }
     }

@@ -330,6 +330,10 @@ namespace ProjectViewer.Tests
 
         var task = c.Packet("TaskProperties", new { taskId = 5 });
         Assert.Equal(new object[] { false, "Write report", "Draft first, then polish." }, new[] { task["IsRecurringTaskSummary"], task["Name"], task["Notes"] });
+        // A date the plan doesn't hold (no deadline, As Soon As Possible, not started, no status date) is NA.
+        Assert.Equal(new object[] { "03/04/2024", "NA", "NA" }, new[] { task["Start"], task["Deadline"], task["ConstraintDate"] });
+        var info = c.Packet("ProjectInformation");
+        Assert.Equal(new object[] { "03/04/2024", "NA" }, new[] { info["StartDate"], info["StatusDate"] });
         Assert.Equal("Invalid id", c.Packet("TaskProperties", new { taskId = 99 })["ErrorMessage"]);
         Assert.Equal("Works part time.", c.Packet("ResourceProperties", new { resourceId = 1 })["Notes"]);
         Assert.Equal("Invalid id", c.Packet("ResourceProperties", new { resourceId = 99 })["ErrorMessage"]);
@@ -337,6 +341,7 @@ namespace ProjectViewer.Tests
         Assert.Equal("Status meeting 1", c.Packet("AssignmentProperties", new { assigmnetId = 0 })["Task"]);
         var assignment = c.Packet("AssignmentProperties", new { assigmnetId = 3 });
         Assert.Equal(new object[] { "Review", "Carol", "Carol leads the review." }, new[] { assignment["Task"], assignment["Resource"], assignment["Notes"] });
+        Assert.Equal(new object[] { "03/06/2024", "NA", "NA" }, new[] { assignment["Start"], assignment["ActualStart"], assignment["ActualFinish"] });
         Assert.Equal("Draft first, then polish.", c.Packet("GetTaskFormNotesTable", new { taskId = 5 })["Notes"]);
         Assert.Equal("Works part time.", c.Packet("GetResourceFormNotes", new { resourceId = 1 })["Notes"]);
       }

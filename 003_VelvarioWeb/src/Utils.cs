@@ -745,7 +745,8 @@ namespace Velvario.Web
 
         #region Dates and pixels
 
-        /// <summary>A date written "MM/dd/yyyy" with the culture's date separator, given back with slashes.</summary>
+        /// <summary>A date written "MM/dd/yyyy" with the culture's date separator, given back with slashes;
+        /// the library's date for none (DateTime.MinValue) is "NA", as Microsoft Project shows it.</summary>
         public static string CheckDateCorrection(string date)
         {
             StringBuilder text = new StringBuilder(date.Length);
@@ -753,7 +754,7 @@ namespace Velvario.Web
             {
                 text.Append(char.IsDigit(c) ? c : '/');
             }
-            return text.ToString();
+            return text.ToString() == DateTime.MinValue.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) ? "NA" : text.ToString();
         }
 
         /// <summary>The value's text, or <paramref name="empty"/> when it has none.</summary>

@@ -754,7 +754,8 @@ namespace Velvario.Web
             {
                 text.Append(char.IsDigit(c) ? c : '/');
             }
-            return text.ToString() == DateTime.MinValue.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) ? "NA" : text.ToString();
+            string corrected = text.ToString();
+            return corrected == DateTime.MinValue.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture) ? "NA" : corrected;
         }
 
         /// <summary>The value's text, or <paramref name="empty"/> when it has none.</summary>

@@ -428,7 +428,7 @@ namespace EltaVo
                     if (points[1].X == points[0].X)
                     {
                         dx = 0;
-                        dy = ((System.Drawing.Point)drawing.Coordinates[0]).Y < ((System.Drawing.Point)drawing.Coordinates[1]).Y ? 1 : -1;
+                        dy = ConvertMPP.Point(drawing.Coordinates[0]).Y < ConvertMPP.Point(drawing.Coordinates[1]).Y ? 1 : -1;
                     }
                     else
                         if (points[1].X < points[0].X)
@@ -480,7 +480,7 @@ namespace EltaVo
                 case (int)Drawing.ShapeTypes.kArc:
                     // The arc's bounding box is twice its size, so the quarter pie fills exactly
                     // SizeWidth by SizeHeight; orientation picks the quadrant and moves the box
-                    // back by the unscaled size.
+                    // back by the scaled size.
                     points = new System.Drawing.Point[2];
                     points[1].X = (int)((double)drawing.SizeWidth * 2 * (double)Zoom.X / 100);
                     points[1].Y = (int)((double)drawing.SizeHeight * 2 * (double)Zoom.Y / 100);
@@ -488,7 +488,7 @@ namespace EltaVo
                     {
                         case 0:
                             points[0].X = TopLeftOffset.X;
-                            points[0].Y = TopLeftOffset.Y - (int)((double)drawing.SizeHeight);
+                            points[0].Y = TopLeftOffset.Y - (int)((double)drawing.SizeHeight * (double)Zoom.Y / 100);
                             g.FillPie(brush, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 90, 90);
                             if (drawing.Line_Line > 0)
                                 g.DrawArc(pen, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 90, 90);
@@ -501,15 +501,15 @@ namespace EltaVo
                                 g.DrawArc(pen, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 180, 90);
                             break;
                         case 2:
-                            points[0].X = TopLeftOffset.X - (int)((double)drawing.SizeWidth);
+                            points[0].X = TopLeftOffset.X - (int)((double)drawing.SizeWidth * (double)Zoom.X / 100);
                             points[0].Y = TopLeftOffset.Y;
                             g.FillPie(brush, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 270, 90);
                             if (drawing.Line_Line > 0)
                                 g.DrawArc(pen, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 270, 90);
                             break;
                         case 3:
-                            points[0].X = TopLeftOffset.X - (int)((double)drawing.SizeWidth);
-                            points[0].Y = TopLeftOffset.Y - (int)((double)drawing.SizeHeight);
+                            points[0].X = TopLeftOffset.X - (int)((double)drawing.SizeWidth * (double)Zoom.X / 100);
+                            points[0].Y = TopLeftOffset.Y - (int)((double)drawing.SizeHeight * (double)Zoom.Y / 100);
                             g.FillPie(brush, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 0, 90);
                             if (drawing.Line_Line > 0)
                                 g.DrawArc(pen, new Rectangle(points[0].X, points[0].Y, points[1].X, points[1].Y), 0, 90);

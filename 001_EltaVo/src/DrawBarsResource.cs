@@ -52,12 +52,12 @@ namespace EltaVo
             return GetPen(line.LineColorCurrent, (int)line.LineTypeCurrent, line.ColorRGB);
         }
         /// <summary>
-        /// Lines for every date other than the current one always use a solid pen, whatever shape
-        /// is set for them. Their colour comes from LinePointColorAllOther.
+        /// Lines for every date other than the current one use the line type set for them. Their
+        /// colour comes from LineColorAllOther.
         /// </summary>
         public static Pen GetPenOther(ProgressLinesLineStyle line)
         {
-            return GetPen(line.LinePointColorAllOther, (int)ProgressLinesLineStyle.LinePointShapeEnum.cSolidLine, line.ColorRGB);
+            return GetPen(line.LineColorAllOther, (int)line.LineTypeAllOther, line.ColorRGB);
         }
         /// <summary>
         /// Chooses the pen, marker shape and marker colour together by the item's type, so all

@@ -477,6 +477,7 @@ namespace Velvario.MPPPCL.Mpp
             LineColorCurrent = (int)ProjectColors.Red;
             LinePointShapeCurrent = (int)BarEndShapes.Circle;
             LinePointColorCurrent = (int)ProjectColors.Red;
+            LineTypeAllOther = (int)LinePointShapeEnum.cSolidLine;
             LineColorAllOther = (int)ProjectColors.Blue;
             LinePointShapeAllOther = (int)BarEndShapes.None;
             LinePointColorAllOther = (int)ProjectColors.Blue;
@@ -490,6 +491,8 @@ namespace Velvario.MPPPCL.Mpp
         public int LineColorCurrent { get; set; }
         public int LinePointShapeCurrent { get; set; }
         public int LinePointColorCurrent { get; set; }
+        /// <summary>Line type of all other lines (LinePointShapeEnum).</summary>
+        public int LineTypeAllOther { get; set; }
         public int LineColorAllOther { get; set; }
         public int LinePointShapeAllOther { get; set; }
         public int LinePointColorAllOther { get; set; }

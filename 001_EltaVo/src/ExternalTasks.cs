@@ -184,12 +184,15 @@ namespace EltaVo {
 				if (remoteTask.ExternalTask.Bool && remoteTask.ExternalProjectPath != null && remoteTask.ExternalProjectPath.Equals(file.ProjectPath)) {
 
 					Task ownedTask = file.getTaskByID(remoteTask.ExternalTask_ID);
+					if (ownedTask == null) {
+						continue;
+					}
 					bool foundExisting = false;
 					ExternalLinkedTask extTask = GetExternalLinkedTaskFromList(file, ownedTask, true);
 
 					foreach (ExternalLink elink in extTask.ExternalLinks) {
 
-						if (elink.LocalTask.ExternalProjectPath.Equals(mFile.ProjectPath) && mTask.UniqueID == elink.LocalTask.ExternalTask_UID) {
+						if (string.Equals(elink.LocalTask.ExternalProjectPath, mFile.ProjectPath) && mTask.UniqueID == elink.LocalTask.ExternalTask_UID) {
 							foundExisting = true;
 							break;
 						}

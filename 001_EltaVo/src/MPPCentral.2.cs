@@ -2486,9 +2486,9 @@ namespace EltaVo
                             {
                                 ra = task.addResourceAssignment(r);
                                 r.addResourceAssignment(ra);
-                                // Only material resources use the resource's own calendar. Work
+                                // Only work resources use the resource's own calendar. Material
                                 // resources are timed on the project calendar.
-                                if (r.Type.ResourceType == MPPResourceTypeEnum.MATERIAL)
+                                if (r.IsWork())
                                 {
                                     calendar = r.ResourceCalendar;
                                 }
@@ -2594,8 +2594,8 @@ namespace EltaVo
                                 // Calendar hours in the bucket, converted to whole minutes. For
                                 // example, 8.0 hours gives 480.
                                 totalDur = (int)(ra.Calendar.GetIntervalDuration(st, ft) * 60.0);
-                                // A bucket with no working time does not move st forward. The
-                                // following values are then read against the same interval.
+                                // A bucket with no working time adds no entry, but st still
+                                // moves forward to the next bucket.
                                 if (totalDur != 0)
                                 {
                                     // The rate per minute. For example, 480 over 480 minutes gives
@@ -2614,8 +2614,8 @@ namespace EltaVo
                                         TPD tpd = new TPD(totalDur, (int)lUnitMatVal, preDur, 0, resultVal, false, ra.Resource.ResourceCalendar != null ? ra.Resource.ResourceCalendar : ra.Calendar, ra, ra.Resource);
                                         ra.TPDList.Add(tpd);
                                     }
-                                    st = ft;
                                 }
+                                st = ft;
                             }
                         }
                     }

@@ -1168,7 +1168,6 @@ namespace EltaVo
 					r.AssignmentUniqueID = assID++;
 					r.ActualCost = new MPPCost(file, GetDouble(dr, "ASSN_ACT_COST"));
 					r.ActualFinish = new MPPDate(file, GetDateTime(dr, "ASSN_ACT_FINISH"));
-					r.AssignmentPeakUnits = r.Units.Percent / 100M;
 					r.ActualStart = new MPPDate(file, GetDateTime(dr, "ASSN_ACT_START"));
 					r.ActualWork = new MPPWork(file, GetDouble(dr, "ASSN_ACT_WORK"), r.Resource);
 					r.BaselineCost = new MPPCost(file, GetDouble(dr, "AB_COST"));
@@ -1191,14 +1190,15 @@ namespace EltaVo
 					// ASSN_UNITS is divided by 100 before it is stored as a percent. For example,
 					// 10000 gives 100.
 					r.Units = new MPPPercent(file, GetDouble(dr, "ASSN_UNITS") / 100d);
+					r.AssignmentPeakUnits = r.Units.Percent / 100M;
 					r.Work = new MPPWork(file, GetDouble(dr, "ASSN_WORK"), r.Resource);
 					r.WorkContour = new MPPWorkContour(file, GetInt32(dr, "ASSN_WORK_CONTOUR"));
 
 					// The assignment is added to the table only if that id is not already present,
 					// so an existing entry is never overwritten.
-					if (!file.AssignmentsByAssignID.ContainsKey(assID))
+					if (!file.AssignmentsByAssignID.ContainsKey(r.AssignmentUniqueID))
 					{
-						file.AssignmentsByAssignID.Add(assID, r);
+						file.AssignmentsByAssignID.Add(r.AssignmentUniqueID, r);
 					}
 				} // if (task != null)
 			} // foreach (ProjectDataSet.AssignmentRow assRow in ds.Assignment)

@@ -329,7 +329,7 @@ namespace EltaVo {
 			if (WindowsMode == true) URI = URL + "/LgnIntAu.asp";
 			else {
 				URI = URL + "/LgnPsAu.asp";
-				URI += "?un=" + Username + "&pwd=" + Password;
+				URI += "?un=" + Uri.EscapeDataString(Username) + "&pwd=" + Uri.EscapeDataString(Password);
 			}
 
 			// Open Cookie request
@@ -388,7 +388,7 @@ namespace EltaVo {
 				credCache.Add(new Uri(URL), "Negotiate", netCred);
 			} else {
 				URI = URL + "/LgnPsAu.asp";
-				URI += "?un=" + Username + "&pwd=" + Password;
+				URI += "?un=" + Uri.EscapeDataString(Username) + "&pwd=" + Uri.EscapeDataString(Password);
 			}
 
 			// Open Cookie request
@@ -396,7 +396,7 @@ namespace EltaVo {
 				HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(URI);
 				System.Net.CookieContainer jar = new System.Net.CookieContainer();
 				req.CookieContainer = jar;
-				req.Credentials = CredentialCache.DefaultCredentials;
+				req.Credentials = (credCache != null && Username != string.Empty) ? (ICredentials)credCache : CredentialCache.DefaultCredentials;
 				HttpWebResponse res = (HttpWebResponse)req.GetResponse();
 				XmlDocument xmldoc = new XmlDocument();
 				xmldoc.Load(res.GetResponseStream());

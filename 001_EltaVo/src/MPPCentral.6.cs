@@ -33,7 +33,7 @@ namespace EltaVo
                     {
                         // CheckedOutBy is read only when the project is checked out, so it stays
                         // unset otherwise.
-                        this.CheckedoutUser = dProject.CheckedOutBy.ToString();
+                        this.CheckedoutUser = dProject.CheckedOutBy.Title;
                     }
                     this.LastModified = dProject.LastSavedDate;
                     // Server projects always start with no access, no write rights, no admin flag

@@ -276,5 +276,6 @@ namespace Microsoft.SharePoint.Client
 
     public class User : ClientObject
     {
+        public string Title { get { return GetValue<string>("Title"); } }
     }
 }

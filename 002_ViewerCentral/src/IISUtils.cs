@@ -197,14 +197,9 @@ namespace ViewerCentral
             // in _FL is stripped here; the filter is then put first.
             if (_FL.IndexOf(_FilterName0) >= 0)
             {
-              // The spaced forms are tried before the bare name so no stray comma or space is
-              // left, e.g. "a, x, b" minus "x" gives "a, b". Any longer name containing this one
-              // as text is also cut.
-              _FL = _FL.Replace(", " + _FilterName0, "");
-              _FL = _FL.Replace("," + _FilterName0, "");
-              _FL = _FL.Replace(_FilterName0 + ", ", "");
-              _FL = _FL.Replace(_FilterName0 + ",", "");
-              _FL = _FL.Replace(_FilterName0, "");
+              // Only entries equal to the name are removed, so no stray comma or space is
+              // left, e.g. "a, x, b" minus "x" gives "a, b". Longer names are kept.
+              _FL = RemoveFilterName(_FL, _FilterName0);
             }
             // The installed filter always goes to the front of the load order, e.g. "a, b" with
             // name "c" becomes "c, a, b".
@@ -217,11 +212,7 @@ namespace ViewerCentral
         }
         else
         {
-          _FL = _FL.Replace(", " + _FilterName0, "");
-          _FL = _FL.Replace("," + _FilterName0, "");
-          _FL = _FL.Replace(_FilterName0 + ", ", "");
-          _FL = _FL.Replace(_FilterName0 + ",", "");
-          _FL = _FL.Replace(_FilterName0, "");
+          _FL = RemoveFilterName(_FL, _FilterName0);
         }
         /* Write _FL */
         try
@@ -278,6 +269,19 @@ namespace ViewerCentral
           _DE = null;
         }
       }
+    }
+
+    private static string RemoveFilterName(string _List, string _Name)
+    {
+      System.Collections.Generic.List<string> _Kept = new System.Collections.Generic.List<string>();
+      foreach (string _Item in _List.Split(','))
+      {
+        if (_Item.Trim() != _Name)
+        {
+          _Kept.Add(_Item);
+        }
+      }
+      return string.Join(",", _Kept.ToArray()).Trim();
     }
 
     public string GetSitePoolID(object _Site)

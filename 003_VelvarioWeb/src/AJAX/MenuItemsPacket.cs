@@ -777,9 +777,9 @@ namespace Velvario.Web.AJAX
                 mainMenu = new MenuItem();
                 mainMenu.submenuItems = new Velvario.MPPPCL.Support.Collections.ArrayList();
                 mainMenu.id = "ReportsMainMenuItem";
-                // The tab's enabled flag and hasSubmenu come from two different configuration
-                // keys. Both keys need to be on for a working tab.
-                mainMenu.enabled = isEnabled("kRepors");
+                // The tab's enabled flag and hasSubmenu both come from the kReports
+                // configuration key.
+                mainMenu.enabled = isEnabled("kReports");
                 srtLocal = Utils.LangValue(lang, "kView_Reports").ToUpper();
                 mainMenu.title = srtLocal;
                 mainMenu.action = "void(0)";

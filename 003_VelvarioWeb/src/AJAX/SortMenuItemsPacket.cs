@@ -31,10 +31,11 @@ namespace Velvario.Web.AJAX
             {
                 if (mppFile != null)
                 {
-                    // An unknown view name may give a null view here, which would throw when
-                    // Sort_Criteria_1 is read.
+                    // An unknown view name may give a null view here, in which case the default
+                    // sort criterion is kept.
                     m_view = mppFile.Views[ViewName];
-                    SortCriteria = m_view.Sort_Criteria_1;
+                    if (m_view != null)
+                        SortCriteria = m_view.Sort_Criteria_1;
                 }
             }
 

@@ -55,7 +55,7 @@ namespace Velvario.Web
                             {
                                 // reopen the file first
                                 // it could've been changed at the meantime
-                                OpenCloudDocument(cloudconsumer.name, fileLocation.fileIdOrPath);
+                                OpenCloudDocument(cloudtype, fileLocation.fileIdOrPath);
 
                                 // following the reopen, the change tracking is initialized
                                 // so set it back to false

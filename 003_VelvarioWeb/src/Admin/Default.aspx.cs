@@ -632,8 +632,10 @@ namespace Velvario.Web.Admin
             XmlAttribute xIdentity = xNode.Attributes["impersonate"];
             XmlAttribute xEnable = xNode.Attributes["userName"];
             XmlAttribute xPwd = xNode.Attributes["password"];
-            if (textSharePointUserName.Text != xEnable.Value || textSharePointPassword.Text != xPwd.Value)
+            if (textSharePointUserName.Text != (xEnable == null ? "" : xEnable.Value) || textSharePointPassword.Text != (xPwd == null ? "" : xPwd.Value))
             {
+                if (xEnable == null) xEnable = xNode.Attributes.Append(xmlDoc.CreateAttribute("userName"));
+                if (xPwd == null) xPwd = xNode.Attributes.Append(xmlDoc.CreateAttribute("password"));
                 xEnable.Value = textSharePointUserName.Text;
                 xPwd.Value = textSharePointPassword.Text;
                 xIdentity.Value = "true";

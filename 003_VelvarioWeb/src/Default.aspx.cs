@@ -43,15 +43,16 @@ namespace Velvario.Web
                             )
                         {
                             string cloudtype = fileLocation.locationType.ToString().ToLower();
-                            CloudStorageConsumer cloudconsumer = HttpContext.Current.Session[cloudtype + "Consumer"] as CloudStorageConsumer;
+                            object consumerEntry = cloudtype == "onedrive" && HttpContext.Current.Session["CurrentOneDriveConsumer"] != null ? HttpContext.Current.Session["CurrentOneDriveConsumer"] : HttpContext.Current.Session[cloudtype + "Consumer"];
+                            CloudStorageConsumer cloudconsumer = consumerEntry as CloudStorageConsumer;
                             if (cloudconsumer != null && !cloudconsumer.HasPermissionToEditFile(fileLocation.fileIdOrPath))
                             {
                                 return cloudtype != "onedrive" ? ":" + l.ValueForKey("kUpdate_Forbidden") : ":" + l.ValueForKey("kUpdate_OneDriveLimitations");
                             }
                             HttpContext.Current.Session["showEditableFields"] = false;
-                            CloudItem item = cloudconsumer.GetFileMetadata(fileLocation.fileIdOrPath);
+                            CloudItem item = cloudconsumer != null ? cloudconsumer.GetFileMetadata(fileLocation.fileIdOrPath) : null;
                             
-                            if (item.fileVersion != fileLocation.fileVersion)
+                            if (item != null && item.fileVersion != fileLocation.fileVersion)
                             {
                                 // reopen the file first
                                 // it could've been changed at the meantime
@@ -167,6 +168,7 @@ namespace Velvario.Web
 						}
 						catch
 						{
+							stream = new MemoryStream();
 							mppFile.Save(stream, "MPP");
 						}
 						arrBytes = stream.ToArray();

@@ -16,7 +16,7 @@ namespace DorvaTix
             string office365Domain = ConfigurationManager.AppSettings["Office365Domain"];
             if (!string.IsNullOrEmpty(office365Domain))
             {
-                string patternPath = string.Format(@"^(http)(s)?(://)({0})\w*(?=[/?#:]|$)", Regex.Escape(office365Domain));
+                string patternPath = string.Format(@"^(http)(s)?(://)({0})\w*(?=[/?#]|:\d+(?:[/?#]|$)|$)", Regex.Escape(office365Domain));
                 return url != null && Regex.IsMatch(url, patternPath);
             }
             return false;

@@ -206,10 +206,10 @@ namespace Velvario.Web
             {
                 FieldType = FieldType,
                 IsFixed = Fixed,
-                IsEditable = Global.AllowUpdate && task.ParentFile.IsFieldEditable(FieldType) &&
+                IsEditable = Global.AllowUpdate && task != null && task.ParentFile.IsFieldEditable(FieldType) &&
                              BaseColumn.Parent.Name == "Task Update" &&
                              (FieldType != 32 || (FieldType == 32 && !(bool)task.Summary)),
-                IsLocked = Global.AllowUpdate && task.ParentFile.IsEditable && !task.ParentFile.IsFieldEditable(FieldType) &&
+                IsLocked = Global.AllowUpdate && task != null && task.ParentFile.IsEditable && !task.ParentFile.IsFieldEditable(FieldType) &&
                            BaseColumn.Parent.Name == "Task Update",
                 Width = Width,
                 Height = rowHeight

@@ -36,8 +36,8 @@ namespace Velvario.Web
             // A view or table may not have any columns defined.
             this.mppFile = mppFile;
             this.view = view;
-            // Views or tables without columns leave the collection empty; callers of GetHeaderRow
-            // then fail on this[0].
+            // Views or tables without columns leave the collection empty; GetHeaderRow then
+            // returns a header row with no cells.
             if (view != null && view.Table != null && view.Table.Columns != null && view.Table.Columns.Count > 0)
             {
                 int index = 0;
@@ -66,8 +66,8 @@ namespace Velvario.Web
             {
                 row.Add(column.GetHeaderCell());
             }
-            // Reads the table of the first column, so it needs at least one column.
-            row.Update = this[0].BaseColumn.Parent.Name == "Task Update";
+            // Reads the table of the first column; an empty collection gives false.
+            row.Update = Count > 0 && this[0].BaseColumn.Parent.Name == "Task Update";
             return row;
         }
 

@@ -126,6 +126,7 @@ namespace Velvario.Web.HReports
       // This is the initial printable size. PrintStart replaces it with the real page rectangle
       // before printing.
       this.AvailablePageSize = settings.UsefulSizePixels;
+      this.mBasePageSize = this.AvailablePageSize;
 
       // All displayed text and counts are captured here once. Later changes to the file are not
       // reflected until a new report is built.
@@ -231,14 +232,12 @@ namespace Velvario.Web.HReports
       double perc = 0;
       this.mTask_Completed = this.mTask_InProgress = this.mTask_NotStarted = this.mTask_Total = 0;
       // A task is sorted by its percent complete: 0 means not started, exactly 100 means
-      // completed, and any other value means in progress. The total is the sum of the three
-      // counts.
+      // completed, and any other value means in progress; a missing percent counts as 0. Null
+      // entries are skipped. The total is the sum of the three counts.
       for (int i = 0; i < tasks.Count; i++)
       {
-        if (tasks[i] != null && !((Task)tasks[i]).IsNull && ((Task)tasks[i]).PercentComplete != null)
-        {
-          perc = System.Convert.ToSingle(((Task)tasks[i]).PercentComplete.Percent);
-        }
+        if (tasks[i] == null || ((Task)tasks[i]).IsNull) continue;
+        perc = ((Task)tasks[i]).PercentComplete != null ? System.Convert.ToSingle(((Task)tasks[i]).PercentComplete.Percent) : 0;
         if (perc == 0) mTask_NotStarted++;
         else if (perc == 100) mTask_Completed++;
         else mTask_InProgress++;
@@ -250,6 +249,7 @@ namespace Velvario.Web.HReports
 
     #region Computations and misc
     SummaryReportPrintComputations _computations = null;
+    private Size mBasePageSize;
     public SummaryReportPrintComputations Computations
     {
       get
@@ -263,7 +263,9 @@ namespace Velvario.Web.HReports
           {
             zoom = new Point(this.PageSettings.AdjustTo, this.PageSettings.AdjustTo);
           }
-          // The print settings adjust AvailablePageSize in place before the computations take it.
+          // The print settings take the header and footer off the base size (once) before the
+          // computations take it.
+          this.AvailablePageSize = this.mBasePageSize;
           PageSettings.PrintStart(ref this.AvailablePageSize);
           this._computations = new SummaryReportPrintComputations(this, zoom, PageSettings, this.AvailablePageSize);
           this._computations.Compute();
@@ -278,6 +280,7 @@ namespace Velvario.Web.HReports
       // the new page size.
       ResetPagesCounters();
       this.AvailablePageSize = UsefullPageSize.Size;
+      this.mBasePageSize = this.AvailablePageSize;
       PageSettings.PrintStart(ref this.AvailablePageSize);
       this.PageSettings.ReportName = this.Name;
     }
@@ -386,6 +389,7 @@ namespace Velvario.Web.HReports
         // height or the size reaches 2. For example, at 150 % with FHeight 17 the target is 17 *
         // 150 / 100 = 25 pixels.
         float newFS = (heightZoom > 100 ? 2 : 1) * fh.Size;
+        this.fHeaderFont = new Font(fh.Name, newFS, fh.Style);
         while (newFS > 2 && g.MeasureString("Duration", this.fHeaderFont).Height >= (FHeight * heightZoom / 100))
         {
           this.fHeaderFont = new Font(fh.Name, newFS, fh.Style);
@@ -393,6 +397,7 @@ namespace Velvario.Web.HReports
         }
         //Zoom affect the details height
         float newFS2 = (heightZoom > 100 ? 2 : 1) * fd.Size;
+        this.fDetailsFont = new Font(fd.Name, newFS2, fd.Style);
         // The details font is fitted the same way, measured against the baseline duration text
         // rather than a fixed sample.
         while (newFS2 > 2 && g.MeasureString(this.sDurDateBaseline, this.fDetailsFont).Height >= (FDetHeight * heightZoom / 100))

@@ -124,6 +124,7 @@ namespace Velvario.Web.HReports
             ReportClassType = _ClassType;
 
             AvailablePageSize = settings.UsefulSizePixels;
+            mBasePageSize = AvailablePageSize;
 			
 			
 
@@ -179,6 +180,7 @@ namespace Velvario.Web.HReports
                     }
                     // PrintStart may shrink AvailablePageSize for headers and footers, and the
                     // layout is computed from the reduced size.
+                    AvailablePageSize = mBasePageSize;
                     PageSettings.PrintStart(ref AvailablePageSize);
                     _computations = new WhoDoesWhatWhenReportPrintComputations(this, m_Zoom, PageSettings, AvailablePageSize);
                     _computations.Compute();
@@ -188,12 +190,14 @@ namespace Velvario.Web.HReports
             }
         }
         WhoDoesWhatWhenReportPrintComputations _computations;
+        private Size mBasePageSize;
 
         public void PrintStart(Rectangle UsefullPageSize)
 		{
             ResetPagesCounters();
 
             AvailablePageSize = UsefullPageSize.Size;
+            mBasePageSize = AvailablePageSize;
 
             // Clearing the cache first makes the next Computations access rebuild the pages for
             // this page size.

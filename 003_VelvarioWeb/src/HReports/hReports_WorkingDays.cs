@@ -93,6 +93,7 @@ namespace Velvario.Web.HReports {
 			Definition = _Definition;
 			ReportClassType = _ClassType;
 			AvailablePageSize = settings.UsefulSizePixels;
+			mBasePageSize = AvailablePageSize;
 			ProcessFile();
 		}
 
@@ -118,12 +119,14 @@ namespace Velvario.Web.HReports {
 		}
 
 		WorkingDaysPrintComputations _computations;
+		private Size mBasePageSize;
 		public WorkingDaysPrintComputations Computations {
 			get {
 				if (this._computations == null) {
 					Point zoom = new Point(100, 100);
 					if (this.PageSettings.Scaling == ScalingType.AdjustTo)
 						zoom = new Point(this.PageSettings.AdjustTo, this.PageSettings.AdjustTo);
+					this.AvailablePageSize = this.mBasePageSize;
 					this.PageSettings.PrintStart(ref this.AvailablePageSize);
 					this._computations = new WorkingDaysPrintComputations(this, zoom, this.PageSettings, this.AvailablePageSize);
 					this._computations.Compute();
@@ -135,6 +138,7 @@ namespace Velvario.Web.HReports {
 		public void PrintStart(System.Drawing.Rectangle UsefullPageSize) {
 			ResetPagesCounters();
 			AvailablePageSize = UsefullPageSize.Size;
+			mBasePageSize = AvailablePageSize;
 			PageSettings.PrintStart(ref AvailablePageSize);
 			PageSettings.ReportName = this.Name;
 		}
@@ -203,6 +207,7 @@ namespace Velvario.Web.HReports {
 			Font F = this.fDetailsFont;
 			if (zoomV != 100) {
 				float size = (zoomV > 100 ? 2 : 1) * F.Size;
+				this.fDetailsFont = new Font(F.Name, size, F.Style);
 				while (size > 2f && g.MeasureString("ifgpqyYjJxW", this.fDetailsFont).Height >= rowHeight * zoomV / 100) {
 					this.fDetailsFont = new Font(F.Name, size, F.Style);
 					size -= 0.5f;
@@ -214,7 +219,7 @@ namespace Velvario.Web.HReports {
 			int iBase = 0;
 			for (int i = 0; i < this.mFile.Calendars.Count; i++) {
 				this.FillCalendars(i);
-				if ((int)pageInfo.GridRowsIndexes[0] <= iBase || i == this.mFile.Calendars.Count)
+				if ((int)pageInfo.GridRowsIndexes[0] < iBase + this.mBaseCalendar.Count + this.mExceptions.Count + 6 || i == this.mFile.Calendars.Count)
 					break;
 				iBase += this.mBaseCalendar.Count + this.mExceptions.Count + 6;
 			}
@@ -240,8 +245,8 @@ namespace Velvario.Web.HReports {
 			this.DrawARow(g, ref pCurrent, AvailablePageSize.Width * zoom / 100, rowHeight * zoomV / 100, ParentFile.Lang.ValueForKey("kReports_Working_Date"), ParentFile.Lang.ValueForKey("kReports_Working_Hours"), fDetailsFont);
 			g.DrawLine(Pens.Black, pCurrent.X, pCurrent.Y, pCurrent.X + AvailablePageSize.Width, pCurrent.Y);
 
-			int iStartLine = ((int)pageInfo.GridRowsIndexes[0] <= iBase) ? 0 : (int)pageInfo.GridRowsIndexes[0] - iBase - 16;
-			int iEndLine = pageInfo.LastRowIndex - iBase - 13;
+			int iStartLine = ((int)pageInfo.GridRowsIndexes[0] <= iBase) ? 0 : Math.Max(0, (int)pageInfo.GridRowsIndexes[0] - iBase - 11);
+			int iEndLine = Math.Min(this.mExceptions.Count, (int)pageInfo.GridRowsIndexes[pageInfo.GridRowsIndexes.Count - 1] - iBase - 10);
 			for (int lineCount = iStartLine; lineCount < iEndLine; lineCount++) {
 
 				MPXCalendarException CExc = (MPXCalendarException)this.mExceptions[lineCount];
@@ -339,7 +344,8 @@ namespace Velvario.Web.HReports {
 			Bitmap b = new Bitmap(1, 1);
 			Graphics g = Graphics.FromImage(b);
 			StringFormat S = new StringFormat(StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.LineLimit);
-			float RowHeight = g.MeasureString("ifgpqyYjJxW", this.SReport.fDetailsFont, 1000, S).Height + 2;
+			float RowHeight = g.MeasureString("ifgpqyYjJxW", this.SReport.fDetailsFont, 1000, S).Height + 3;
+			float TopOffset = 4 * RowHeight;
 			RowHeight = RowHeight * this.Zoom.Y / 100.0f;
 
 			int iDetails = 0;
@@ -354,7 +360,7 @@ namespace Velvario.Web.HReports {
 			iUsedColumnsCount++;
 			arrColumnsIndexes.Add(arrPageRowsIndexes);
 
-			int iUsedHeight = (int)RowHeight;
+			int iUsedHeight = (int)TopOffset;
 			arrPageRowsIndexes = new ArrayList();
 
 			//PROCESS ALL ITEMS
@@ -364,7 +370,7 @@ namespace Velvario.Web.HReports {
 
 				for (int iRow = 0; iRow < iAllItems; iRow++) {
 					if ((iUsedHeight + RowHeight + RowHeight / 2) > this.PageSize.Height) {
-						iUsedHeight = (int)RowHeight + (int)RowHeight;//Repetir header con FechaBaseCalendar
+						iUsedHeight = (int)(TopOffset + 3 * RowHeight);//Repetir header con FechaBaseCalendar
 						iUsedRowsCount++;
 						arrPagesRowsIndexes.Add(arrPageRowsIndexes);
 						arrPageRowsIndexes = new ArrayList();
@@ -377,7 +383,7 @@ namespace Velvario.Web.HReports {
 				if (arrPageRowsIndexes.Count > 0) {
 					arrPagesRowsIndexes.Add(arrPageRowsIndexes);
 					iUsedRowsCount++;
-					iUsedHeight = 0;
+					iUsedHeight = (int)TopOffset;
 					arrPageRowsIndexes = new ArrayList();
 				}
 				iDetails += iAllItems;

@@ -198,7 +198,7 @@ namespace Velvario.Web
             btnCancel.Attributes.Add("onclick", "var curDomain = location.protocol + '//' + location.host; var commandString = 'CloseModalDialog'; parent.postMessage(commandString,curDomain);");
 
             if (Request.Cookies["MSPCWindowsUserAccount"].Value.ToLower() != "true")
-                txtUsername.Text = Request.Cookies["MSPCUsername"].Value != string.Empty ? Request.Cookies["MSPCUsername"].Value : "Administrator";
+                txtUsername.Text = Request.Cookies["MSPCUsername"] != null && Request.Cookies["MSPCUsername"].Value != string.Empty ? Request.Cookies["MSPCUsername"].Value : "Administrator";
             else
                 txtUsername.Text = GetUsername() != string.Empty ? GetUsername() : "Anonymous";
         }

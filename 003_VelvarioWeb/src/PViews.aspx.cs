@@ -499,7 +499,7 @@ namespace Velvario.Web
                             }
                         }
                     }
-                    if (view.Filter != null)
+                    if (view.Filter == null)
                     {
                         if ((fil.Type == view.ItemsType) && (fil.Rows.Count == 0))
                         {
@@ -1077,7 +1077,8 @@ namespace Velvario.Web
                     {
                         m_GanttLocations[m_iGLI] = new Utils.GanttLocation(0, 1, line > 1 ? (m_GanttLocations[m_iGLI - 1]) : null, vi, task, true);
                     }
-                    m_GanttLocations[m_iGLI] = new Utils.GanttLocation((long)Utils.GetPixels2(minD, step, s), (long)Utils.GetPixels2(minD, step, f), line > 1 ? (m_GanttLocations[m_iGLI - 1]) : null, vi, task, pixRows);
+                    else
+                        m_GanttLocations[m_iGLI] = new Utils.GanttLocation((long)Utils.GetPixels2(minD, step, s), (long)Utils.GetPixels2(minD, step, f), line > 1 ? (m_GanttLocations[m_iGLI - 1]) : null, vi, task, pixRows);
                     m_iGLI++;
                 }
 
@@ -1254,6 +1255,8 @@ namespace Velvario.Web
                     var bitmapFX = System.Drawing.Graphics.FromImage(earlier);
                     task.LeftBarTextLength = task.RightBarTextLength = -1;
                     EltaVo.DrawTask.ComputeBarTextLength(task, file, bitmapFX, new System.Drawing.SizeF(step, vi.GLayout.BarHeight), file.OptionsViewDate.Default, vi.Name, true, lang, new System.Drawing.Point(100, 100), null);
+                    bitmapFX.Dispose();
+                    earlier.Dispose();
                     var from = (DateTime)task.Start;
                     var to = (DateTime)task.Finish;
                     if (vi.GLayout.RoundBars)
@@ -1433,6 +1436,13 @@ namespace Velvario.Web
                     returnView = new View.TaskUsageView(date, file, view);
                 }
             }
+            if (returnView == null)
+            {
+                var packet = new SwitchViewPacket();
+                packet.Error = true;
+                packet.ErrorMessage = "Invalid period";
+                return packet;
+            }
             return returnView.GetSwitchViewPacket();
         }
 
@@ -1442,7 +1452,7 @@ namespace Velvario.Web
             var period = new DateTime(year, month, 1);
             var lang = Utils.LoadLanguage();
             var file = Utils.OpenMppFile(String.Empty, String.Empty, lang);
-            var sCalendar = "Calendar";
+            var sCalendar = GetViewNameByEnglishName("Calendar", lang);
             var view = file.Views[sCalendar];
             Velvario.Web.View.ISwitchView returnView = new View.CalendarView(period, file, view);
             return returnView.GetSwitchViewPacket();
@@ -1572,9 +1582,13 @@ namespace Velvario.Web
                     System.Web.HttpContext.Current.Session["OutlineLevel"] = 999;
                     for (var i = 0; i < columnTitles.TASK_COLUMNS.Count; i++)
                     {
-                        if (ColumnTitles.TASK_COLUMNS_KEYS[i] != null && criteria1 != "")
+                        if (ColumnTitles.TASK_COLUMNS_KEYS[i] != null)
                         {
-                            if (((list.ContainsValue(criteria1) && columnTitles.TASK_COLUMNS[i] == ((string)list.GetKey(list.IndexOfValue(criteria1))).ToString()) || (!list.ContainsValue(criteria1) && columnTitles.TASK_COLUMNS[i] == criteria1)))
+                            if (criteria1 == "")
+                            {
+                                view.Sort_Criteria_1 = 65535;
+                            }
+                            else if (((list.ContainsValue(criteria1) && columnTitles.TASK_COLUMNS[i] == ((string)list.GetKey(list.IndexOfValue(criteria1))).ToString()) || (!list.ContainsValue(criteria1) && columnTitles.TASK_COLUMNS[i] == criteria1)))
                             {
                                 view.Sort_Criteria_1 = i;
                             }
@@ -1618,9 +1632,13 @@ namespace Velvario.Web
 
                     for (var i = 0; i < columnTitles.RESOURCE_COLUMNS.Count; i++)
                     {
-                        if (ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null && criteria1 != "")
+                        if (ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null)
                         {
-                            if ((list.ContainsValue(criteria1) && columnTitles.RESOURCE_COLUMNS[i] == ((string)list.GetKey(list.IndexOfValue(criteria1))).ToString()) || (!list.ContainsValue(criteria1) && columnTitles.RESOURCE_COLUMNS[i] == criteria1))
+                            if (criteria1 == "")
+                            {
+                                view.Sort_Criteria_1 = 65535;
+                            }
+                            else if ((list.ContainsValue(criteria1) && columnTitles.RESOURCE_COLUMNS[i] == ((string)list.GetKey(list.IndexOfValue(criteria1))).ToString()) || (!list.ContainsValue(criteria1) && columnTitles.RESOURCE_COLUMNS[i] == criteria1))
                             {
                                 view.Sort_Criteria_1 = i;
                             }

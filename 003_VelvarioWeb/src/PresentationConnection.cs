@@ -34,7 +34,7 @@ namespace Velvario.Web
 		/// <param name="data">Datos en el formato grupo~mensaje</param>
 		protected override Task OnReceivedAsync(IRequest request, string connectionId, string data)
 		{
-			Task task = null;
+			Task task = Task.FromResult(0);
 			if(!data.Contains('~'))
 				return task;
 
@@ -48,7 +48,12 @@ namespace Velvario.Web
 				return task;
 			}
 			
-			CurrentGroups[groupName].Send(data.Split(new char[] { '~' })[1]);
+			lock (CurrentGroups)
+			{
+				PresentationGroup group;
+				if (CurrentGroups.TryGetValue(groupName, out group))
+					group.Send(data.Split(new char[] { '~' })[1]);
+			}
 			if (data.Contains("LEAVE"))
 			{
                 this.RemoveGroup(groupName);
@@ -59,9 +64,14 @@ namespace Velvario.Web
 
         protected void RemoveGroup(string groupName)
         {
-            PresentationGroup pg = CurrentGroups[groupName];
-            pg.RemoveClients();
-            CurrentGroups.Remove(groupName);
+            lock (CurrentGroups)
+            {
+                PresentationGroup pg;
+                if (!CurrentGroups.TryGetValue(groupName, out pg))
+                    return;
+                pg.RemoveClients();
+                CurrentGroups.Remove(groupName);
+            }
         }
 
 		/// <summary>
@@ -73,13 +83,16 @@ namespace Velvario.Web
 			string[] splitted = i_data.Split(new char[]{'~'});
 			string groupKey = splitted.First();
 			
-			if(!CurrentGroups.ContainsKey(groupKey)){
-				CurrentGroups.Add(groupKey, new PresentationGroup(this.Connection,groupKey));
-			}
-
-			if (!CurrentGroups[groupKey].Clients.ContainsKey(clientId))
+			lock (CurrentGroups)
 			{
-				CurrentGroups[groupKey].Clients.Add(clientId, new Client(this.Connection, clientId));					
+				if(!CurrentGroups.ContainsKey(groupKey)){
+					CurrentGroups.Add(groupKey, new PresentationGroup(this.Connection,groupKey));
+				}
+
+				if (!CurrentGroups[groupKey].Clients.ContainsKey(clientId))
+				{
+					CurrentGroups[groupKey].Clients.Add(clientId, new Client(this.Connection, clientId));					
+				}
 			}
 
 			if (splitted.Length != 2 || splitted[1] == kRegister)

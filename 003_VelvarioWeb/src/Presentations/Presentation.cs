@@ -61,7 +61,7 @@ namespace Velvario.Web.Presentations
 			{
 				lock (m_userNames)
 				{
-					if (m_userNames.Keys.Contains<string>(i_userName))
+					if (m_userNames.Any(item => item.Value == i_userName && item.Key != i_user.GuId))
 					{
 						packet.Error = true;
 						packet.ErrorMessage = Utils.LangValue(this.Language,"kShare_userNameIsUsedMessage");
@@ -114,7 +114,14 @@ namespace Velvario.Web.Presentations
 
 		public void UserLeave(string user_id)
 		{
-			this.UserList.Remove(user_id);
+			lock (m_users)
+			{
+				lock (m_userNames)
+				{
+					this.m_userNames.Remove(user_id);
+					this.m_users.Remove(user_id);
+				}
+			}
 		}
 
 		#endregion // User Leave

@@ -49,10 +49,13 @@ namespace Velvario.Web.Presentations
 				return i_user.CurrentPresentation;
 
 			Presentation result = new Presentation(i_user);
-			m_presentations.Add(
-				result.PresentationUrl.Substring(result.PresentationUrl.LastIndexOf('=') + 1),
-				result
-			);
+			lock (m_presentations)
+			{
+				m_presentations.Add(
+					result.PresentationUrl.Substring(result.PresentationUrl.LastIndexOf('=') + 1),
+					result
+				);
+			}
 			Lang lang = System.Web.HttpContext.Current.Session["language"] as Lang;
 			result.Language = lang;
 			return result;
@@ -60,20 +63,27 @@ namespace Velvario.Web.Presentations
 
 		public bool HasPresentation(string i_name)
 		{
-			return m_presentations.Keys.Contains<string>(i_name); 
+			lock (m_presentations)
+				return m_presentations.Keys.Contains<string>(i_name); 
 		}
 
 		public Presentation GetPresentation(string i_name)
 		{
-			if (HasPresentation(i_name))
-				return m_presentations[i_name];
-			return null;
+			lock (m_presentations)
+			{
+				if (HasPresentation(i_name))
+					return m_presentations[i_name];
+				return null;
+			}
 		}
 
 		public void RemovePresentation(string i_name)
 		{
-			if(HasPresentation(i_name))
-				m_presentations.Remove(i_name);
+			lock (m_presentations)
+			{
+				if(HasPresentation(i_name))
+					m_presentations.Remove(i_name);
+			}
 		}
 
 		public string NewSeedValue
@@ -99,20 +109,25 @@ namespace Velvario.Web.Presentations
 
 		public bool HasUser(string i_id)
 		{
-			return m_users.Keys.Contains<string>(i_id);
+			lock (m_users)
+				return m_users.Keys.Contains<string>(i_id);
 		}
 
 		public void AddUser(User i_user)
 		{
-			m_users.Add(i_user.GuId, i_user );
+			lock (m_users)
+				m_users.Add(i_user.GuId, i_user );
 		}
 
 		public User GetUser(string i_id)
 		{
-			if (HasUser(i_id))
-				return m_users[i_id];
+			lock (m_users)
+			{
+				if (HasUser(i_id))
+					return m_users[i_id];
 
-			return null;
+				return null;
+			}
 		}
 		#endregion
 

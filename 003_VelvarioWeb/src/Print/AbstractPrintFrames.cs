@@ -78,7 +78,7 @@ namespace Velvario.Web.Print
 			{
 				string mppfile = page.Request["mppfile"];
 				lang = Utils.LoadLanguage();
-				mpp = Utils.OpenMppFile(string.Empty, string.Empty, lang);
+				mpp = Utils.OpenMppFile(mppfile, string.Empty, lang);
 			}
 
 			InitializeCache(page);

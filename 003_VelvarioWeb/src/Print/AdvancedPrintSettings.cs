@@ -254,9 +254,9 @@ namespace Velvario.Web.Print
 
         public void DrawHF(Graphics g, MPPFile file, string _left, string _center, string _right, int _width, int _height, bool IsHeader)
         {
-            // Clearing to blue first means a header or footer with all three parts empty is left
-            // as a solid blue band; only when some part has text is the surface cleared to white.
-            g.Clear(Color.Blue);
+            // Clearing to white first means a header or footer with all three parts empty is left
+            // blank; only when some part has text is any text drawn on it.
+            g.Clear(Color.White);
             // Empty means exactly "", so a null part does not take this early return and goes on
             // to be assigned as Rtf.
             if ((_left == "") && (_center == "") && (_right == "")) return;

@@ -320,8 +320,7 @@ namespace Velvario.Web.Print.Gantt_Chart {
             if((this.radioButton1week.Checked == true && this.InitialState == 1) ||
                (this.radioButton2weeks.Checked == true && this.InitialState == 2) ||
                (this.radioButton1month.Checked == true && this.InitialState == 3) ||
-               (this.radioButton3months.Checked == true && this.InitialState == 4) ||
-               (this.radioButtonCustom.Checked == true && this.InitialState == 5)) {
+               (this.radioButton3months.Checked == true && this.InitialState == 4)) {
                 this.DialogResult = DialogResult.OK;
                 return;
             }

@@ -123,8 +123,8 @@ namespace Velvario.Web.Print
 				mppfile=Request["mppfile"];			
 				PrinterSettingsWeb sw = Session["PrinterSettingsWeb"] as PrinterSettingsWeb;
 				// The session must already hold a PrinterSettingsWeb set by the opening window. If
-				// it is missing, sw is null and the exception is caught below, so PageSettings
-				// stays unset and the page renders with empty controls.
+				// it is missing, sw is null and the exception is rethrown below, so the request
+				// fails instead of rendering with empty controls.
 				if (sw.isReport)
 					{
 					// Exactly one of rb and sc is set per request. The Has* properties test sc
@@ -301,6 +301,7 @@ namespace Velvario.Web.Print
 			catch(Exception exception)
 			{
 				string exceptionmessage=exception.Message;
+				throw;
 			}
 
 		}

@@ -131,8 +131,8 @@ namespace Velvario.Web.Print
 			catch(System.Exception exc) {
 				string client_script = "";
 				try {
-					if (exc.Message != null) { client_script += exc.Message.Replace("'", @"\'").Replace("\n", @"\n").Replace("\r", " ") + @"\n"; }
-					if (exc.InnerException != null && exc.InnerException.Message != null) { client_script += exc.InnerException.Message.Replace("'", @"\'").Replace("\n", @"\n").Replace("\r", " "); }
+					if (exc.Message != null) { client_script += HttpUtility.JavaScriptStringEncode(exc.Message.Replace("\r", " ")) + @"\n"; }
+					if (exc.InnerException != null && exc.InnerException.Message != null) { client_script += HttpUtility.JavaScriptStringEncode(exc.InnerException.Message.Replace("\r", " ")); }
 				}
 				catch {
                     if (mpp != null && mpp.Lang != null) {

@@ -65,6 +65,7 @@ namespace Velvario.Web.Print
 				TextBoxTimescaleToYear.Attributes["onchange"] = "if(loaded){getdiv('RadioButtonTimescaleDates').checked=true;SendQueryAJAX();}";
 				CheckBoxLeftColumns.Attributes["onclick"] = "if(loaded)SendQueryAJAX();";
 
+				this.DropDownListTimescaleFromMonth.Items.Clear();
 				this.DropDownListTimescaleFromMonth.Items.AddRange(new ListItem[] {
 					new ListItem(mpp.Lang.ValueForKey("kMth_January"),  "1"),
 					new ListItem(mpp.Lang.ValueForKey("kMth_February"), "2"),
@@ -80,6 +81,7 @@ namespace Velvario.Web.Print
 					new ListItem(mpp.Lang.ValueForKey("kMth_December"), "12")
 				});
 				
+				this.DropDownListTimescaleToMonth.Items.Clear();
 				this.DropDownListTimescaleToMonth.Items.AddRange(new ListItem[] {
 					new ListItem(mpp.Lang.ValueForKey("kMth_January"),  "1"),
 					new ListItem(mpp.Lang.ValueForKey("kMth_February"), "2"),
@@ -142,6 +144,7 @@ namespace Velvario.Web.Print
 			catch(Exception x)
 			{
 				string m = x.Message;
+				throw;
 			}
 		}
 

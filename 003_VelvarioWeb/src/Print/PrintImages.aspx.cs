@@ -123,6 +123,8 @@ namespace Velvario.Web.Print
 							int min = int.Parse(range[0]);
 							int max = int.Parse(range[1]);
 							bool incr = min < max;
+							if(incr) { min = Math.Max(min, 1); max = Math.Min(max, NumberOfPages); }
+							else { min = Math.Min(min, NumberOfPages); max = Math.Max(max, 1); }
 							
 							for(int p=min; incr ? p<=max : p>=max ; p+= incr ? 1 : -1)
 								Add(p, NumberOfPages, PagesList);

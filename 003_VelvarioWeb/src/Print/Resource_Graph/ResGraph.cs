@@ -508,7 +508,7 @@ namespace Velvario.Web.Print.Resource_Graph
         }
 
         /// <summary>
-        /// <b>Peak</b> - Returns the highest value in the first half of the print record.
+        /// <b>Peak</b> - Returns the highest value in the print record.
         /// </summary>
         /// <param name="startDate"></param>
         /// <param name="endDate"></param>
@@ -516,9 +516,8 @@ namespace Velvario.Web.Print.Resource_Graph
         private double Peak(System.DateTime startDate, System.DateTime endDate)
         {
             double newPeak = 0;
-            // The date arguments are not read; only the first half of the print record is
-            // searched.
-            for (int j = 0; j < pVisRes.allVal.Length / 2; j++)
+            // The date arguments are not read; the whole print record is searched.
+            for (int j = 0; j < pVisRes.allVal.Length; j++)
             {
                 if (newPeak < pVisRes.allVal[j].value)
                     newPeak = pVisRes.allVal[j].value;
@@ -958,7 +957,7 @@ namespace Velvario.Web.Print.Resource_Graph
                     Rectangle rect = new Rectangle(0, 0, 0, 0);
                     double value = vr.values[i];
                     double maxValue = pHeight - 36 - 16;
-                    maxValue = (maxValue * 100.0) / lines.maxValue;
+                    maxValue = (maxValue * 8.0) / lines.maxValue;
 
                     rect.X = i * uWidth + 2 + startPoint.X;
                     rect.Width = uWidth - 4;

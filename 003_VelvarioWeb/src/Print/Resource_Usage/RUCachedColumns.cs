@@ -44,6 +44,8 @@ namespace Velvario.Web.Print.Resource_Usage
                         // hours.
                         double durationByPercent = duration.Duration * (double)((double)(resourceAssignment.Units.Percent / 100M));
                         MPXDuration dur = new MPXDuration(durationByPercent, 1);
+                        dur.Overallocated = duration.Overallocated;
+                        dur.ResourceMaterialLabel = duration.ResourceMaterialLabel;
                         // Hashtable.Add throws on a duplicate key, so a repeated assignment keeps
                         // its first value.
                         if (!columnData.Contains(resourceAssignment)) 

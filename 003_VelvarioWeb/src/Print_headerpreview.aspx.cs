@@ -71,13 +71,17 @@ public partial class Print_headerpreview : System.Web.UI.Page
 
             // isReport picks which settings object, rb or sc, supplies the page settings and file
             // for drawing.
-            if (ps.isReport)
+            if (ps != null && ps.isReport)
             {
                 ps.rb.PageSettings.DrawHF(bitmap, ps.rb.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
             }
-            else {
+            else if (ps != null) {
                 ps.sc.PageSettings.DrawHF(bitmap, ps.sc.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
             }        
+            else {
+                // Without printer settings (session expired) the preview is left blank, as DrawHF leaves an empty part.
+                using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.White);
+            }
             
             bitmap.Save(Response.OutputStream, System.Drawing.Imaging.ImageFormat.Jpeg);
 

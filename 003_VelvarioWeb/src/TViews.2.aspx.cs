@@ -220,7 +220,14 @@ namespace Velvario.Web
             }
             else
             {
-                viewData.Table.Columns.Remove(column);
+                for (int i = 0; i < viewData.Table.Columns.Count; i++)
+                {
+                    if (((MPPPCL.Mpp.Column)viewData.Table.Columns[i]).FieldType == column.FieldType)
+                    {
+                        viewData.Table.Columns.RemoveAt(i);
+                        break;
+                    }
+                }
                 viewData.Table.Columns.Insert(realindex, column);
             }
         }

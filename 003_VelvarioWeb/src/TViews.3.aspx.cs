@@ -236,7 +236,7 @@ namespace Velvario.Web
                 }
                 else
                 {
-                    Task task = (Task)tasksWithUnasignedResources[assigmnetId];
+                    Task task = (Task)tasksWithUnasignedResources[assigmnetId - 1];
                     assigment = (ResourceAssignment)task.ResourceAssignments[0];
                 }
                 if (assigment == null)

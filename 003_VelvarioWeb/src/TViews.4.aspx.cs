@@ -180,10 +180,10 @@ namespace Velvario.Web
                 MPPFile file = Utils.OpenMppFile(string.Empty, string.Empty, lang);
                 file.AcceptAllDifferences();
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                ret.Error = false;
-                ret.ErrorMessage = "";
+                ret.Error = true;
+                ret.ErrorMessage = e.Message;
                 return ret;
             }
             return ret;
@@ -355,7 +355,7 @@ namespace Velvario.Web
 			}
 			catch (Exception e)
 			{
-				ret.Error = false;
+				ret.Error = true;
 				ret.ErrorMessage = e.Message;
 				return ret;
 			}

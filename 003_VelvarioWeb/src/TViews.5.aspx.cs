@@ -105,8 +105,8 @@ namespace Velvario.Web
                     }
                 }
 
-                // In the resource branch the Ascending flags are never copied into the packet, so
-                // the client receives their default values.
+                // In the resource branch the Ascending flags are copied into the packet the same
+                // way as for tasks.
                 if (mViewData.ItemsType == ClassType.Resource)
                 {
                     columnsList = ( ArrayList )mpp.ResourceFields.Clone();
@@ -117,6 +117,8 @@ namespace Velvario.Web
                         {
                             returnPacket.SelectedValue1 = columns.RESOURCE_COLUMNS[mViewData.Sort_Criteria_1];
                         }
+
+                        returnPacket.Ascending1 = mViewData.Sort_Criteria_1_Ascending;
                     }
 
                     if (mViewData.Sort_Criteria_2 != 65535)
@@ -125,6 +127,8 @@ namespace Velvario.Web
                         {
                             returnPacket.SelectedValue2 = columns.RESOURCE_COLUMNS[mViewData.Sort_Criteria_2];
                         }
+
+                        returnPacket.Ascending2 = mViewData.Sort_Criteria_2_Ascending;
                     }
 
                     if (mViewData.Sort_Criteria_3 != 65535)
@@ -133,6 +137,8 @@ namespace Velvario.Web
                         {
                             returnPacket.SelectedValue3 = columns.RESOURCE_COLUMNS[mViewData.Sort_Criteria_3];
                         }
+
+                        returnPacket.Ascending3 = mViewData.Sort_Criteria_3_Ascending;
                     }
 
                     foreach (int Key in mpp.Resource_Custom_Fields.Keys)
@@ -309,13 +315,17 @@ namespace Velvario.Web
                     // matches no title leaves the previous criterion index unchanged.
                     for (int i = 0; i < columns.TASK_COLUMNS.Count; i++)
                     {
-                        // When criterion 1 is empty, nothing is set at all, including the resets
-                        // of criteria 2 and 3, so the old criteria remain in force.
-                        if (ColumnTitles.TASK_COLUMNS_KEYS[i] != null && criteria1 != "")
+                        // When criterion 1 is empty, it is cleared to 65535, and criteria 2 and
+                        // 3 are still applied.
+                        if (ColumnTitles.TASK_COLUMNS_KEYS[i] != null)
                         {
                             // A combined label is mapped back through IndexOfValue and GetKey to
                             // its plain title. A plain title is compared directly.
-                            if (( availableFields.ContainsValue( criteria1 ) && columns.TASK_COLUMNS[i] == availableFields.GetKey( availableFields.IndexOfValue( criteria1 ) ).ToString() ) ||
+                            if (criteria1 == "")
+                            {
+                                mViewData.Sort_Criteria_1 = 65535;
+                            }
+                            else if (( availableFields.ContainsValue( criteria1 ) && columns.TASK_COLUMNS[i] == availableFields.GetKey( availableFields.IndexOfValue( criteria1 ) ).ToString() ) ||
                                 ( !availableFields.ContainsValue( criteria1 ) && columns.TASK_COLUMNS[i] == criteria1 ))
                             {
                                 mViewData.Sort_Criteria_1 = i;
@@ -368,9 +378,13 @@ namespace Velvario.Web
 
                     for (int i = 0; i < columns.RESOURCE_COLUMNS.Count; i++)
                     {
-                        if (ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null && criteria1 != "")
+                        if (ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null)
                         {
-                            if (( availableFields.ContainsValue( criteria1 ) && columns.RESOURCE_COLUMNS[i] == availableFields.GetKey( availableFields.IndexOfValue( criteria1 ) ).ToString() ) ||
+                            if (criteria1 == "")
+                            {
+                                mViewData.Sort_Criteria_1 = 65535;
+                            }
+                            else if (( availableFields.ContainsValue( criteria1 ) && columns.RESOURCE_COLUMNS[i] == availableFields.GetKey( availableFields.IndexOfValue( criteria1 ) ).ToString() ) ||
                                 ( !availableFields.ContainsValue( criteria1 ) && columns.RESOURCE_COLUMNS[i] == criteria1 ))
                             {
                                 mViewData.Sort_Criteria_1 = i;

@@ -552,6 +552,8 @@ namespace Velvario.Web
           // again for this request instead of reusing values kept on the task.
           each.LeftBarTextLength = each.RightBarTextLength = -1; // Used to mark as uncomputed.
           DrawTask.ComputeBarTextLength(each, mppFile, graphics, new SizeF(pixelsPerDay, (float)currentView.GLayout.BarHeight), mppFile.OptionsViewDate.Default, currentView.Name, true, cultureInfo, new Point(100, 100), null);
+          graphics.Dispose();
+          bitmap.Dispose();
           DateTime startDateWithoutText = (DateTime)each.Start;
           DateTime endDateWithoutText = (DateTime)each.Finish;
 
@@ -710,7 +712,8 @@ namespace Velvario.Web
           }
           // Each location gets the one before it, or null for the first, so link routing can use
           // the rows above.
-          ganttLocations[ttext] = new Utils.GanttLocation(Utils.GetPixels2(viewStart, viewPixelsPerDay, startDateWithoutText), Utils.GetPixels2(viewStart, viewPixelsPerDay, endDateWithoutText), (curr > 0) ? ganttLocations[ttext - 1] : null, currentView, currentTask);
+          else
+            ganttLocations[ttext] = new Utils.GanttLocation(Utils.GetPixels2(viewStart, viewPixelsPerDay, startDateWithoutText), Utils.GetPixels2(viewStart, viewPixelsPerDay, endDateWithoutText), (curr > 0) ? ganttLocations[ttext - 1] : null, currentView, currentTask);
           ttext++;
         }
 
@@ -814,8 +817,8 @@ namespace Velvario.Web
       var cultureInfo = Utils.LoadLanguage();
       var mPPFile = Utils.OpenMppFile(string.Empty, string.Empty, cultureInfo);
       
-      // This always uses the view named "Calendar", whatever view the page is showing.
-      var currentViewName = "Calendar";
+      // This always uses the calendar view (its name in the user's language), whatever view the page is showing.
+      var currentViewName = Utils.LangValue(cultureInfo, "kView_Calendar");
       var currentView = mPPFile.Views[currentViewName];
 
       ISwitchView view = new CalendarView(date, mPPFile, currentView);

@@ -138,9 +138,12 @@ namespace Velvario.Web
                 // below runs only for other views.
                 if (viewName == "Network Diagram")
                 {
-                    // Unboxing throws when "Zoom" is not yet in session; the catch then reports
-                    // the exception message as the packet error.
-                    zoom = (int)HttpContext.Current.Session["Zoom"];
+                    // The stored percent is read only for a step in or out. Unboxing throws when
+                    // "Zoom" is not yet in session; the catch then reports the exception message
+                    // as the packet error.
+                    zoom = 0;
+                    if (zoomIn != zoomOut)
+                        zoom = (int)HttpContext.Current.Session["Zoom"];
 
                     if (zoomIn && !zoomOut)
                     {

@@ -286,6 +286,13 @@ namespace Velvario.Web
                     _result = new TaskUsageView(p, mppFile, data);
                 }
             }
+            if (_result == null)
+            {
+                SwitchViewPacket packet = new SwitchViewPacket();
+                packet.Error = true;
+                packet.ErrorMessage = "Invalid period";
+                return packet;
+            }
             return _result.GetSwitchViewPacket();
         }
 
@@ -392,6 +399,12 @@ namespace Velvario.Web
                     user = new User(sessionId, "NotPassed");
                     user.IsInAPresentation = true;
                     PresentationManager.Instance.AddUser(user);
+                    presentation.AddUser(i_userName, user);
+                }
+                else
+                {
+                    user = PresentationManager.Instance.GetUser(sessionId);
+                    user.IsInAPresentation = true;
                     presentation.AddUser(i_userName, user);
                 }
             }

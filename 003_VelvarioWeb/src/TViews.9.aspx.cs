@@ -85,8 +85,8 @@ namespace Velvario.Web
 					int barLines = viewData.TPLayout.Textlines;
 					int barHeightPx = ViewData.BarHeightListTeamPlanner[barLines - 1];
 
-					Double daysElapsedStart = (assignment.Start.Date - startYear).TotalDays;
-					Double daysElapsedFinish = (assignment.Finish.Date - startYear).TotalDays;
+					Double daysElapsedStart = (assignment.Start - startYear).TotalDays;
+					Double daysElapsedFinish = (assignment.Finish - startYear).TotalDays;
 					
 
 					if (timescale.BottomTier.Units >= TimescaleUnits.Hours)
@@ -121,7 +121,7 @@ namespace Velvario.Web
 						// second places the assignment's date relative to the project start's
 						// date.
 						offset  = (int) ((day.Subtract(start)).TotalDays * stepSize);
-						offset += (int) (daysElapsedStart * stepSize);
+						offset += (int) (Math.Floor(daysElapsedStart) * stepSize);
 
 						// The width is in whole days between the start date and the finish date. A
 						// same-day assignment therefore gets width 0, and the clamp below keeps a
@@ -480,8 +480,8 @@ namespace Velvario.Web
 			foreach (ResourceAssignment uAssignment in unassignedAssignments)
 			{
 
-				daysElapsedStart  = (uAssignment.Start.Date - startYear).TotalDays;
-				daysElapsedFinish = (uAssignment.Finish.Date - startYear).TotalDays;
+				daysElapsedStart  = (uAssignment.Start - startYear).TotalDays;
+				daysElapsedFinish = (uAssignment.Finish - startYear).TotalDays;
 
 				if (timescale.BottomTier.Units >= TimescaleUnits.Hours)
 				{
@@ -501,7 +501,7 @@ namespace Velvario.Web
 					DateTime day = new DateTime(oldStartDate.Year,  oldStartDate.Month, oldStartDate.Day,  0, 0, 0);
 
 					offset  = (int) ((day.Subtract(start)).TotalDays * stepSize);
-					offset += (int) (daysElapsedStart * stepSize);
+					offset += (int) (Math.Floor(daysElapsedStart) * stepSize);
 									
 					
 					width = (int)((uAssignment.Finish.Date - uAssignment.Start.Date).TotalDays * stepSize);

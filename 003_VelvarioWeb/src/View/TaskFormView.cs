@@ -153,8 +153,8 @@ namespace Velvario.Web.View
 
                 pkt.ConstraintDate = Utils.CheckDateCorrection(task.ConstraintDate.Date.ToString("MM/dd/yyyy"));
                 pkt.ConstraintName = task.ConstraintType.ToString();
-                // Effort driven is always sent as true, whatever the task holds.
-                pkt.EfortDriven = true;
+                // Effort driven is sent as the task holds it.
+                pkt.EfortDriven = task.EffortDriven;
                 pkt.Duration = task.Duration.ToString(en);
                 pkt.Start = Utils.CheckDateCorrection(task.Start.Date.ToString("MM/dd/yyyy"));
                 pkt.Finish = Utils.CheckDateCorrection(task.Finish.Date.ToString("MM/dd/yyyy"));

@@ -160,12 +160,12 @@ namespace Velvario.Web.View
                                     {
                                         pt = pt.ParentTask;
 
-                                        // Parents are matched by task name, taking the first TASK
-                                        // item with that name; only tasks already in items can
+                                        // Parents are matched by task unique ID, taking the TASK
+                                        // item with that ID; only tasks already in items can
                                         // receive the rolled-up work.
                                         foreach (UsageItem it in items)
                                         {
-                                            if (it.Type == UsageItemTypes.TASK && ((Task)it.Item).Name.Equals(pt.Name))
+                                            if (it.Type == UsageItemTypes.TASK && ((Task)it.Item).UniqueID.Equals(pt.UniqueID))
                                             {
                                                 pitem = it;
                                                 break;

@@ -489,7 +489,7 @@ namespace Velvario.Web
                 }
                 else
                 {
-                    Task task = (Task)unassignedTasks[assigmnetId];
+                    Task task = (Task)unassignedTasks[assigmnetId - 1];
                     currentAssignment = (ResourceAssignment)task.ResourceAssignments[0];
                 }
 

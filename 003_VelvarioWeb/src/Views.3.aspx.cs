@@ -500,12 +500,12 @@ namespace Velvario.Web
                 MPPFile file = Utils.OpenMppFile(string.Empty, string.Empty, lang);
                 file.AcceptAllDifferences();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // A failure here is reported with Error false and an empty message, so the client
-                // cannot tell it from success.
-                result.Error = false;
-                result.ErrorMessage = "";
+                // A failure here is reported with Error set and the exception message, so the
+                // client can tell it from success.
+                result.Error = true;
+                result.ErrorMessage = ex.Message;
                 return result;
             }
             return result;
@@ -754,9 +754,9 @@ namespace Velvario.Web
             }
             catch (Exception ex)
             {
-                // On failure Error stays false, so the client sees success with only the message
+                // On failure Error is set, so the client sees the failure with its message
                 // filled in.
-                pack.Error = false;
+                pack.Error = true;
                 pack.ErrorMessage = ex.Message;
                 return pack;
             }

@@ -387,14 +387,17 @@ namespace Velvario.Web
                     if ((viewToUse.Sort_Criteria_1 != 65535) && (ColumnTitles.RESOURCE_COLUMNS_KEYS[viewToUse.Sort_Criteria_1] != null))
                     {
                         returnPacket.SelectedValue1 = columnsTitle.RESOURCE_COLUMNS[viewToUse.Sort_Criteria_1];
+                        returnPacket.Ascending1 = viewToUse.Sort_Criteria_1_Ascending;
                     }
                     if ((viewToUse.Sort_Criteria_2 != 65535) && (ColumnTitles.RESOURCE_COLUMNS_KEYS[viewToUse.Sort_Criteria_2] != null))
                     {
                         returnPacket.SelectedValue2 = columnsTitle.RESOURCE_COLUMNS[viewToUse.Sort_Criteria_2];
+                        returnPacket.Ascending2 = viewToUse.Sort_Criteria_2_Ascending;
                     }
                     if ((viewToUse.Sort_Criteria_3 != 65535) && (ColumnTitles.RESOURCE_COLUMNS_KEYS[viewToUse.Sort_Criteria_3] != null))
                     {
                         returnPacket.SelectedValue3 = columnsTitle.RESOURCE_COLUMNS[viewToUse.Sort_Criteria_3];
+                        returnPacket.Ascending3 = viewToUse.Sort_Criteria_3_Ascending;
                     }
 
                     foreach (int keyField in mpp.Resource_Custom_Fields.Keys)
@@ -568,15 +571,19 @@ namespace Velvario.Web
                     // instead of being cleared.
                     for (int i = 0; i < columnsTitle.TASK_COLUMNS.Count; i++)
                     {
-                        // When criteria1 is empty, nothing in this loop runs, so criteria 2 and 3
-                        // are left unchanged even if they were sent empty.
-                        if ((ColumnTitles.TASK_COLUMNS_KEYS[i] != null) && (criteria1 != ""))
+                        // When criteria1 is empty, the first criterion is cleared, and criteria 2
+                        // and 3 are still applied.
+                        if (ColumnTitles.TASK_COLUMNS_KEYS[i] != null)
                         {
                             // A value chosen from the dialog may be the decorated "Title (custom
                             // name)" text built in InitSortDialog. It is mapped back to the plain
                             // column title through customFields before comparing; otherwise the
                             // raw text is compared with the column title.
-                            if ((customFields.ContainsValue(criteria1) && columnsTitle.TASK_COLUMNS[i] == customFields.GetKey(customFields.IndexOfValue(criteria1)).ToString()) || !customFields.ContainsValue(criteria1) && columnsTitle.TASK_COLUMNS[i] == criteria1)
+                            if (criteria1 == "")
+                            {
+                                viewToUse.Sort_Criteria_1 = 65535;
+                            }
+                            else if ((customFields.ContainsValue(criteria1) && columnsTitle.TASK_COLUMNS[i] == customFields.GetKey(customFields.IndexOfValue(criteria1)).ToString()) || !customFields.ContainsValue(criteria1) && columnsTitle.TASK_COLUMNS[i] == criteria1)
                             {
                                 viewToUse.Sort_Criteria_1 = i;
                             }
@@ -621,9 +628,13 @@ namespace Velvario.Web
                     }
                     for (int i = 0; i < columnsTitle.RESOURCE_COLUMNS.Count; i++)
                     {
-                        if ((ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null) && (criteria1 != ""))
+                        if (ColumnTitles.RESOURCE_COLUMNS_KEYS[i] != null)
                         {
-                            if ((customFields.ContainsValue(criteria1) && columnsTitle.RESOURCE_COLUMNS[i] == customFields.GetKey(customFields.IndexOfValue(criteria1)).ToString()) || !customFields.ContainsValue(criteria1) && columnsTitle.RESOURCE_COLUMNS[i] == criteria1)
+                            if (criteria1 == "")
+                            {
+                                viewToUse.Sort_Criteria_1 = 65535;
+                            }
+                            else if ((customFields.ContainsValue(criteria1) && columnsTitle.RESOURCE_COLUMNS[i] == customFields.GetKey(customFields.IndexOfValue(criteria1)).ToString()) || !customFields.ContainsValue(criteria1) && columnsTitle.RESOURCE_COLUMNS[i] == criteria1)
                             {
                                 viewToUse.Sort_Criteria_1 = i;
                             }

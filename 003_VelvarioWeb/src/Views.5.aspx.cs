@@ -694,11 +694,12 @@ namespace Velvario.Web
                 }
                 else
                 {
-                    Bitmap b = new Bitmap(1, 1);
-                    Graphics g = Graphics.FromImage(b);
-
-                    task.LeftBarTextLength = task.RightBarTextLength = -1;
-                    DrawTask.ComputeBarTextLength(task, mppFile, g, new SizeF(stepW, (float)viewData.GLayout.BarHeight), mppFile.OptionsViewDate.Default, viewData.Name, true, L, new Point(100, 100), (Font)null);
+                    using (Bitmap b = new Bitmap(1, 1))
+                    using (Graphics g = Graphics.FromImage(b))
+                    {
+                        task.LeftBarTextLength = task.RightBarTextLength = -1;
+                        DrawTask.ComputeBarTextLength(task, mppFile, g, new SizeF(stepW, (float)viewData.GLayout.BarHeight), mppFile.OptionsViewDate.Default, viewData.Name, true, L, new Point(100, 100), (Font)null);
+                    }
 
                     DateTime t0 = (DateTime)task.Start;
                     DateTime t1 = (DateTime)task.Finish;
@@ -837,15 +838,16 @@ namespace Velvario.Web
                     // A milestone's link anchor starts and ends at its finish.
                     DateTime t0 = (DateTime)(task.Milestone.Bool ? task.Finish : task.Start);
                     DateTime t1 = (DateTime)task.Finish;
-                    // For a null task the placeholder location is overwritten by the next
-                    // statement, so its stored location is always computed from the task dates.
+                    // A null task keeps a placeholder location; other tasks get theirs from
+                    // the task dates.
                     if (task.IsNull)
                     {
                         tmpLoc[locIndex] = new Utils.GanttLocation(0, 1, h > 1 ? tmpLoc[locIndex - 1] : null, viewData, task);
                     }
                     // Each location is chained to the previous one; the first row passes null.
                     // tmpLoc is sized to the visible task count, so one entry is stored per task.
-                    tmpLoc[locIndex] = new Utils.GanttLocation(Utils.GetPixels2(minFinish, pixelsPerDay_, t0), Utils.GetPixels2(minFinish, pixelsPerDay_, t1), h > 1 ? tmpLoc[locIndex - 1] : null, viewData, task);
+                    else
+                        tmpLoc[locIndex] = new Utils.GanttLocation(Utils.GetPixels2(minFinish, pixelsPerDay_, t0), Utils.GetPixels2(minFinish, pixelsPerDay_, t1), h > 1 ? tmpLoc[locIndex - 1] : null, viewData, task);
                     locIndex++;
                 }
                 StringBuilder sb = new StringBuilder("");

@@ -187,7 +187,7 @@ namespace Velvario.Web
 								sb.Append("font-style:italic;");
 							if (underline)
 								sb.Append("text-decoration:underline;");
-							sb.Append("font-family:&#39;" + fontName + "&#39;;");
+							sb.Append("font-family:&#39;" + HttpUtility.HtmlEncode(fontName) + "&#39;;");
 							sb.Append("color:" + System.Drawing.ColorTranslator.ToHtml(text_color) + ";");
 							sb.Append("width:" + task_Width + "px;");
 							sb.Append("left:" + task_Left + "px;");

@@ -84,11 +84,11 @@ namespace Velvario.Web
                             }
                         }
                     }
-                    // When the view already has a filter, a filter of the same item type with no
-                    // rows replaces it and the view's HighlightFilter setting is copied into
+                    // When the view has no filter yet, a filter of the same item type with no
+                    // rows is used and the view's HighlightFilter setting is copied into
                     // Highlight. Any tempFilter found below overrides this choice for every screen
                     // type except Timeline.
-                    if ((av.Filter != null) && fv.Type == av.ItemsType && fv.Rows.Count == 0)
+                    if ((av.Filter == null) && fv.Type == av.ItemsType && fv.Rows.Count == 0)
                     {
                         av.Filter = fv;
                         av.Highlight = av.HighlightFilter;
@@ -795,7 +795,14 @@ namespace Velvario.Web
             }
             else
             { // Update column
-                av.Table.Columns.Remove(newColumn);
+                for (int i = 0; i < av.Table.Columns.Count; i++)
+                {
+                    if (((Column)av.Table.Columns[i]).FieldType == newColumn.FieldType)
+                    {
+                        av.Table.Columns.RemoveAt(i);
+                        break;
+                    }
+                }
                 av.Table.Columns.Insert(afterIdx, newColumn);
             }
         }

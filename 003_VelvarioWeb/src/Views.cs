@@ -498,7 +498,13 @@ namespace Velvario.Web
                 }
             }
 
-
+            if (switchView == null)
+            {
+                SwitchViewPacket packet = new SwitchViewPacket();
+                packet.Error = true;
+                packet.ErrorMessage = "Invalid period";
+                return packet;
+            }
             return switchView.GetSwitchViewPacket();
         }
 
@@ -619,8 +625,13 @@ namespace Velvario.Web
                     user.IsInAPresentation = true;
                     //Save information
                     PresentationManager.Instance.AddUser(user);
-                    presentation.AddUser(i_userName, user);
                 }
+                else
+                {
+                    user = PresentationManager.Instance.GetUser(sessionId);
+                    user.IsInAPresentation = true;
+                }
+                presentation.AddUser(i_userName, user);
             }
             
 

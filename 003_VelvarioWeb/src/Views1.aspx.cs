@@ -371,7 +371,7 @@ namespace Velvario.Web
             if (_pkey != null)
             {
                 ret = ConfigurationManager.AppSettings[_pkey];
-                if (ret.ToLower() == "false")
+                if (ret != null && ret.ToLower() == "false")
                     return "hidden_";
             }
             return "";
@@ -539,6 +539,11 @@ namespace Velvario.Web
                         ret.Error = true;
                         ret.ErrorMessage = String.Format(lang.ValueForKey("kUpdate_NoPermissionToView"), cloud);
                     }
+                }
+                if (!ret.Error)
+                {
+                    ret.Error = true;
+                    ret.ErrorMessage = webe.Message;
                 }
             }
             catch ( Exception exc)
@@ -921,6 +926,7 @@ namespace Velvario.Web
                         }
                         catch 
                         {
+                            ms.SetLength(0);
                             mppFile.Save(ms, "MPP");
                         }
 
@@ -934,7 +940,7 @@ namespace Velvario.Web
 
                 //now call save service
                 ms.Position = 0;
-                CloudItem cloudItem = (HttpContext.Current.Session[cloud.ToLower() + "Consumer"] as CloudStorageConsumer)
+                CloudItem cloudItem = (HttpContext.Current.Session[cloud.ToLower() == "onedrive" ? "CurrentOneDriveConsumer" : cloud.ToLower() + "Consumer"] as CloudStorageConsumer)
                     .SaveOverwriteDocument(ms, fileId, contentType);
 
                 fl.fileIdOrPath = cloudItem.Id;

@@ -38,6 +38,8 @@ public class _Default : System.Web.UI.Page
                 // Store a cookie to reuse the PIN
                 HttpCookie cookPIN = new HttpCookie("PIN", PIN.Text);
                 cookPIN.Expires = DateTime.Now.AddMonths(6);
+                cookPIN.HttpOnly = true;
+                cookPIN.Secure = Request.IsSecureConnection;
                 HttpContext.Current.Response.Cookies.Add(cookPIN);
             }
         }

@@ -210,8 +210,8 @@ namespace Velvario.Web
             DateTime visibleDate = new DateTime(year, month, 1);
             Lang lang = Utils.LoadLanguage();
             MPPFile mFile = Utils.OpenMppFile(string.Empty, string.Empty, lang);
-            // Always uses the view named "Calendar", whatever view is active.
-            string viewName = "Calendar";
+            // Always uses the calendar view (its name in the user's language), whatever view is active.
+            string viewName = Utils.LangValue(lang, "kView_Calendar");
             ViewData viewData = mFile.Views[viewName];
             ISwitchView switchView = new CalendarView(visibleDate, mFile, viewData);
             return switchView.GetSwitchViewPacket();
@@ -367,9 +367,12 @@ namespace Velvario.Web
 
                 if (viewName == "Network Diagram")
                 {
-                    // Unboxing throws when no zoom is stored in the session yet. The catch below
-                    // turns that into an error packet.
-                    zoomFlag = (int)HttpContext.Current.Session["Zoom"];
+                    // The stored zoom is read only for a step in or out. Unboxing throws when no
+                    // zoom is stored in the session yet. The catch below turns that into an
+                    // error packet.
+                    zoomFlag = 0;
+                    if (zoomIn != zoomOut)
+                        zoomFlag = (int)HttpContext.Current.Session["Zoom"];
                     if (zoomIn == true && zoomOut == false)
                     {
                         // Zoom in moves to the next step on the ladder 50, 75, 100, 150, 200. A

@@ -114,10 +114,9 @@ namespace Velvario.Web
                     // The offsets count from midnight of the project start day, not from the
                     // corrected timescale start. The distance between those two points is added
                     // separately in each branch below.
-                    double startOFF = (rollupAssignment.Start.Date - projectStartCorrectedDayMidnight).TotalDays;
-                    double finishOFF = (rollupAssignment.Finish.Date - projectStartCorrectedDayMidnight).TotalDays;
-                    // resumeDate is used with its time part, unlike Start and Finish, which are
-                    // cut to the date.
+                    double startOFF = (rollupAssignment.Start - projectStartCorrectedDayMidnight).TotalDays;
+                    double finishOFF = (rollupAssignment.Finish - projectStartCorrectedDayMidnight).TotalDays;
+                    // Start, finish and resumeDate are all used with their time part.
                     double resumeOFF = (rollupAssignment.resumeDate - projectStartCorrectedDayMidnight).TotalDays;
 
                     //if timescale in day or hour don't consider start and end day
@@ -161,7 +160,7 @@ namespace Velvario.Web
                         // project's own midnight. All bar offsets are therefore relative to the
                         // left edge of the drawn timescale.
                         offset1 = (int)((difference.TotalDays) * step);
-                        offset1 += (int)((startOFF) * step);
+                        offset1 += (int)(Math.Floor(startOFF) * step);
 
                         width = (int)((rollupAssignment.Finish.Date - rollupAssignment.Start.Date).TotalDays * step);
                         resumeWidth = (int)((rollupAssignment.resumeDate - rollupAssignment.Start.Date).TotalDays * step);
@@ -585,8 +584,8 @@ namespace Velvario.Web
 
             foreach (ResourceAssignment assignment in unAssignments)
             {
-                double startOFF = (assignment.Start.Date - projectStartCorrectedDayMidnight).TotalDays;
-                double finishOFF = (assignment.Finish.Date - projectStartCorrectedDayMidnight).TotalDays;
+                double startOFF = (assignment.Start - projectStartCorrectedDayMidnight).TotalDays;
+                double finishOFF = (assignment.Finish - projectStartCorrectedDayMidnight).TotalDays;
                 double resumeOFF = (assignment.resumeDate - projectStartCorrectedDayMidnight).TotalDays;
 
                 //if timescale in day or hour don't consider start and end day
@@ -618,7 +617,7 @@ namespace Velvario.Web
 
                     TimeSpan difference = projectStartDayMidnight.Subtract(projectStartCorrected);
                     pos1 = (int)(difference.TotalDays * step);
-                    pos1 += (int)(startOFF * step);
+                    pos1 += (int)(Math.Floor(startOFF) * step);
 
                     width = (int)((assignment.Finish.Date - assignment.Start.Date).TotalDays * step);
                     resumeWidth = (int)((assignment.resumeDate - assignment.Start.Date).TotalDays * step);

@@ -422,7 +422,7 @@ namespace Velvario.Web
                             projectFilter = f;
                     }
 
-                    if (viewData.Filter != null && f.Type == viewData.ItemsType)
+                    if (viewData.Filter == null && f.Type == viewData.ItemsType)
                     {
                         if (f.Rows.Count == 0)
                         {

@@ -113,7 +113,10 @@ namespace ProjectViewer.Tests
         Assert.False((bool)c.Packet("CheckDataForPrint")["Error"]);
         Assert.Contains(" - Gantt Chart'", c.GetText("Print/PrintFrames.aspx" + Plan("Sample.xml")));
         int pages = int.Parse(Action(c, "querynumberofpages&timescale=0,0"));
-        Assert.Equal(pages.ToString(), Fields(c.GetText("Print/PrintForm.aspx" + Plan("Sample.xml")))["TextBoxRangeTo"]);
+        var print = Fields(c.GetText("Print/PrintForm.aspx" + Plan("Sample.xml")));
+        Assert.Equal(pages.ToString(), print["TextBoxRangeTo"]);
+        print["ButtonOk"] = "OK"; // the months of a posted-back form are not added again
+        Assert.Equal(12, Regex.Matches(Regex.Match(Post(c, "Print/PrintForm.aspx" + Plan("Sample.xml"), print), "<select name=\"DropDownListTimescaleFromMonth\".*?</select>", RegexOptions.Singleline).Value, "<option").Count);
         string images = c.GetText("Print/PrintImages.aspx?html=1&totalpages=" + pages + "&pages=1-" + pages);
         Assert.Equal(Enumerable.Range(1, pages).Select(i => i.ToString()), Regex.Matches(images, "PrintPage.aspx\\?index=(\\d+)").Cast<Match>().Select(m => m.Groups[1].Value));
         Bitmap page = Image(c, "Print/PrintPage.aspx?index=1", "image/gif");
@@ -172,7 +175,10 @@ namespace ProjectViewer.Tests
     public void PrintAsksForAPlanWithRowsAndCheckedPagesAndDates()
     {
       using (var c = new SiteClient(_site))
+      {
         Assert.Equal("Please open a project first, then try again!", c.Packet("CheckDataForPrint")["ErrorMessage"]);
+        Assert.Equal(0, Dark(Image(c, "Print/headerpreview.aspx?part=header", "image/jpeg"), new Rectangle(0, 0, 466, 70))); // no page setup yet: a blank preview
+      }
       using (var c = Viewing("Master.xml", "Resource Sheet"))
       {
         Assert.Equal("There is no data to print.", c.Packet("CheckDataForPrint")["ErrorMessage"]);

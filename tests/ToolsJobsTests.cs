@@ -107,6 +107,10 @@ namespace ProjectViewer.Tests
       using (var c = Open())
       {
         Assert.Equal("SortByField(1)", D(((object[])c.Packet("GetSortMenuItems", new { ViewName = Gantt })["menuItems"])[1])["action"]);
+        // A view the plan doesn't have: the task items, none checked.
+        var unknown = ((object[])c.Packet("GetSortMenuItems", new { ViewName = "No Such View" })["menuItems"]).Select(D).ToArray();
+        Assert.Equal("SortByField(0)", unknown[0]["action"]);
+        Assert.DoesNotContain(unknown, m => (bool)m["isChecked"]);
         c.Packet("SortByField", new { sortBy = 1, viewName = Gantt });
         Assert.Equal(new[] { "Design", "Requirements", "Specification", "Build", "Testing", "Implementation", "Release" }, Names(c));
 
@@ -118,6 +122,10 @@ namespace ProjectViewer.Tests
         Assert.False((bool)dialog["HasKeepOutline"]);
         // Without the outline, summaries can't collapse.
         Assert.True((bool)c.Packet("GridRowCollapse", new { id = 1, viewName = Gantt })["Error"]);
+        // Clearing the first criterion removes the sort.
+        c.Packet("SortByOptions", new { keepOutline = true, isAscending1 = "1", isAscending2 = "1", isAscending3 = "1", criteria1 = "", criteria2 = "", criteria3 = "", viewName = Gantt });
+        Assert.Null(c.Packet("InitSortDialog", new { viewName = Gantt })["SelectedValue1"]);
+        Assert.Equal(new[] { "Design", "Requirements", "Specification", "Build", "Implementation", "Testing", "Release" }, Names(c));
       }
     }
 

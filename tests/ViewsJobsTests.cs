@@ -212,6 +212,8 @@ namespace ProjectViewer.Tests
         // From Monday 22nd: Build holds Implementation's and Testing's 8 hours.
         var later = c.Packet("SwitchToUsagePeriod", new { viewName = "Task Usage", period = "1/22/24" });
         Assert.Equal(new[] { "16 hrs", "8 hrs" }, Rows(later, "rightViewRows")[6].Take(2));
+        // A period that is no date (the list's "Previous" entry) answers an error packet.
+        Assert.True((bool)c.Packet("SwitchToUsagePeriod", new { viewName = "Task Usage", period = "Previous" })["Error"]);
         var resourceUsage = c.Packet("SwitchToUsagePeriod", new { viewName = "Resource Usage", period = "1/15/24" });
         var bob = Rows(resourceUsage, "leftViewRows").Select(r => r[1]).ToList().IndexOf("Bob");
         Assert.Equal(new[] { "", "", "8 hrs", "8 hrs", "8 hrs", "", "", "8 hrs", "8 hrs", "" }, Rows(resourceUsage, "rightViewRows")[bob].Take(10));
@@ -288,6 +290,7 @@ namespace ProjectViewer.Tests
       {
         var design = Switch(c, "Task Form");
         Assert.Equal(new object[] { "Design", "N/A", "N/A" }, new[] { design["TaskName"], design["StartBaseline"], design["FinishBaseline"] });
+        Assert.False((bool)design["EfortDriven"]); // Sample.xml's tasks are not effort driven
         var second = c.Packet("GetTaskFormPacket", new { taskID = 0, isNext = true, viewName = "Task Form" });
         Assert.Equal("Requirements", second["TaskName"]);
         Assert.Equal("01/08/2024", second["StartBaseline"]);
@@ -337,8 +340,8 @@ namespace ProjectViewer.Tests
         Assert.Equal("Invalid id", c.Packet("TaskProperties", new { taskId = 99 })["ErrorMessage"]);
         Assert.Equal("Works part time.", c.Packet("ResourceProperties", new { resourceId = 1 })["Notes"]);
         Assert.Equal("Invalid id", c.Packet("ResourceProperties", new { resourceId = 99 })["ErrorMessage"]);
-        // Ids: the unassigned tasks from 0, then each resource's assignments after them from 1.
-        Assert.Equal("Status meeting 1", c.Packet("AssignmentProperties", new { assigmnetId = 0 })["Task"]);
+        // Ids from 1: the unassigned tasks, then each resource's assignments after them.
+        Assert.Equal("Status meeting 1", c.Packet("AssignmentProperties", new { assigmnetId = 1 })["Task"]);
         var assignment = c.Packet("AssignmentProperties", new { assigmnetId = 3 });
         Assert.Equal(new object[] { "Review", "Carol", "Carol leads the review." }, new[] { assignment["Task"], assignment["Resource"], assignment["Notes"] });
         Assert.Equal(new object[] { "03/06/2024", "NA", "NA" }, new[] { assignment["Start"], assignment["ActualStart"], assignment["ActualFinish"] });

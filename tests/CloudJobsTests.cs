@@ -18,7 +18,7 @@ namespace ProjectViewer.Tests
   /// </summary>
   public sealed class CloudStorageFixture : IDisposable
   {
-    public readonly string Url = XDocument.Load(Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "web.config")).Descendants("add")
+    public readonly string Url = XDocument.Load(Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "web.config")).Descendants("add")
       .First(e => (string)e.Attribute("key") == "CloudStorageServer").Attribute("value").Value;
     public readonly string Plans = Path.Combine(Path.GetTempPath(), "CloudJobsTests-" + Guid.NewGuid().ToString("N"));
     private readonly Process _server;

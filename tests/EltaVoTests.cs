@@ -16,7 +16,7 @@ namespace ProjectViewer.Tests
     private static Lang English()
     {
       var lang = new Lang();
-      using (var s = File.OpenRead(Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "Languages", "English.lang")))
+      using (var s = File.OpenRead(Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "Languages", "English.lang")))
         lang.LoadLangFile(s);
       return lang;
     }

@@ -34,7 +34,7 @@ namespace ProjectViewer.Tests
 
       public MailSink()
       {
-        var config = XDocument.Load(Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "web.config"));
+        var config = XDocument.Load(Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "web.config"));
         int port = int.Parse(config.Descendants("add").First(e => (string)e.Attribute("key") == "SMTPServerPort").Attribute("value").Value);
         _server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + port + " -c aiosmtpd.handlers.Mailbox " + _dir) { UseShellExecute = false });
         Listening(port, 100);

@@ -199,7 +199,7 @@ namespace ProjectViewer.Tests
     private static string Described(Stream plan)
     {
       var lang = new Lang();
-      using (var s = File.OpenRead(Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "Languages", "English.lang")))
+      using (var s = File.OpenRead(Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "Languages", "English.lang")))
         lang.LoadLangFile(s);
       var file = new MPPFile(plan, "plan.xml", lang, false);
       return string.Join("\n", file.AllTasks.Cast<Task>().Where(t => !t.IsNull).Select(t => string.Join("|", t.UniqueID, t.Name, t.Start, t.Finish, t.Duration, t.Work, t.Cost, t.PercentComplete, t.Predecessors, t.ResourceNames))

@@ -18,7 +18,7 @@ namespace ProjectViewer.Tests
     private readonly SiteFixture _site;
     private readonly ProjectServerFixture _server;
     private static readonly string Data = Path.Combine(SiteFixture.Root, "tests", "data");
-    private static readonly string WebConfig = Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "web.config");
+    private static readonly string WebConfig = Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "web.config");
 
     public ServerJobsTests(SiteFixture site, ProjectServerFixture server) { _site = site; _server = server; }
 

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ProjectViewer.Tests
 {
-  /// <summary>Starts the site with 003_VelvarioWeb/run (already built) on a free port, once for all tests.</summary>
+  /// <summary>Starts the site with Velvario.Web/run (already built) on a free port, once for all tests.</summary>
   public sealed class SiteFixture : IDisposable
   {
     /// <summary>The PIN that WithSettings asks for (SiteClient.WithPin).</summary>
@@ -23,7 +23,7 @@ namespace ProjectViewer.Tests
     {
       int port = 18000 + new Random().Next(1000);
       BaseUrl = "http://127.0.0.1:" + port + "/";
-      var psi = new ProcessStartInfo("bash", Path.Combine(Root, "003_VelvarioWeb", "run")) { UseShellExecute = false };
+      var psi = new ProcessStartInfo("bash", Path.Combine(Root, "Velvario.Web", "run")) { UseShellExecute = false };
       psi.EnvironmentVariables["NO_BUILD"] = "1";
       psi.EnvironmentVariables["PORT"] = port.ToString();
       _site = Process.Start(psi);
@@ -48,7 +48,7 @@ namespace ProjectViewer.Tests
     /// </summary>
     public void WithSettings(Action body, params string[] settings)
     {
-      string config = Path.Combine(Root, "003_VelvarioWeb", "src", "web.config");
+      string config = Path.Combine(Root, "Velvario.Web", "src", "web.config");
       string original = File.ReadAllText(config), text = original;
       settings = new[] { "PINRequired", "Yes", "PIN", Pin }.Concat(settings).ToArray();
       string added = "";

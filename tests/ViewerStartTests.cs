@@ -174,7 +174,7 @@ namespace ProjectViewer.Tests
         Assert.Equal("Incorrect password!", soapUpload("down"));
         string id = soapUpload("up");
         // UploaderCache YES: the plan is kept on disk, in the folder the site ships.
-        string kept = Path.Combine(SiteFixture.Root, "003_VelvarioWeb", "src", "Files", "Mpp", id);
+        string kept = Path.Combine(SiteFixture.Root, "Velvario.Web", "src", "Files", "Mpp", id);
         Assert.True(File.Exists(kept), id);
         using (var viewer = new SiteClient(_site).WithPin())
         {

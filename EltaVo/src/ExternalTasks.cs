@@ -122,7 +122,7 @@ namespace EltaVo {
 				}
 			}
 
-			//61557356. I think we also have to do the local tasks that link to the external tasks.
+			// I think we also have to do the local tasks that link to the external tasks.
 			Task externalTask;
 			// Second pass: it finds links in each opened external file that point back to this
 			// file but have no matching entry yet.
@@ -161,7 +161,7 @@ namespace EltaVo {
 				XfileToBeDisposed.Dispose();
 			}
 
-			//1.1: check whether automatic accept of external changes; if yes, accept the differences
+			// check whether automatic accept of external changes; if yes, accept the differences
 			//this has to be done after ExternalLinkedTasks are computed
 			if (file.ProjectHeader.AutoAcceptExternalChanges) {
 				file.AcceptAllDifferences();

@@ -32,13 +32,13 @@ namespace Velvario.Web.Print
 					{
 						throw new Exception("mpp.ActiveViewData is null. Refresh the browser`s window");
 					}
-					jsOnStart = "window.document.title = 'Print preview - " + JsEncode(Request["mppfile"].Replace("'", "")) + " - " + JsEncode(mpp.ActiveViewData.Name.Replace("'", "")) + "'";
+					jsOnStart = "window.document.title = 'Print preview - " + HttpUtility.JavaScriptStringEncode(Request["mppfile"].Replace("'", "")) + " - " + HttpUtility.JavaScriptStringEncode(mpp.ActiveViewData.Name.Replace("'", "")) + "'";
 				}
 				else
 				{
 					if (Request["ReportName"] == null)
 						throw new Exception("ReportName is null.");
-					jsOnStart = "window.document.title = 'Print preview - " + JsEncode(Request["mppfile"].Replace("'", "")) + " - " + JsEncode(Request["ReportName"].Replace("'", "")) + "'";
+					jsOnStart = "window.document.title = 'Print preview - " + HttpUtility.JavaScriptStringEncode(Request["mppfile"].Replace("'", "")) + " - " + HttpUtility.JavaScriptStringEncode(Request["ReportName"].Replace("'", "")) + "'";
 				}
 
 			}
@@ -48,19 +48,6 @@ namespace Velvario.Web.Print
 				String msg = Utils.LangValue(lang, "kFRMMain_MessageNoDataPrint");
 				jsOnStart = @"alert(' " + msg.Replace("'", "\\'").Replace("\n", "\\n").Replace("\r", " ") + " ' );closeprint();";
 			}
-		}
-
-		private static string JsEncode(string s)
-		{
-			System.Text.StringBuilder sb = new System.Text.StringBuilder(s.Length);
-			foreach (char c in s)
-			{
-				if (char.IsLetterOrDigit(c) || c == ' ')
-					sb.Append(c);
-				else
-					sb.Append("\\u").Append(((int)c).ToString("x4"));
-			}
-			return sb.ToString();
 		}
 
 		#region Web Form Designer generated code

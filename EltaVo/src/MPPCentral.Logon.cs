@@ -396,7 +396,7 @@ namespace EltaVo {
 				HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(URI);
 				System.Net.CookieContainer jar = new System.Net.CookieContainer();
 				req.CookieContainer = jar;
-				req.Credentials = (credCache != null && Username != string.Empty) ? (ICredentials)credCache : CredentialCache.DefaultCredentials;
+				req.Credentials = (credCache != null && Username != string.Empty) ? credCache : CredentialCache.DefaultCredentials;
 				HttpWebResponse res = (HttpWebResponse)req.GetResponse();
 				XmlDocument xmldoc = new XmlDocument();
 				xmldoc.Load(res.GetResponseStream());

@@ -69,19 +69,20 @@ public partial class Print_headerpreview : System.Web.UI.Page
                 sHeaderRight = rtb.Rtf;
             }
 
-            // isReport picks which settings object, rb or sc, supplies the page settings and file
-            // for drawing.
-            if (ps != null && ps.isReport)
+            if (ps == null)
             {
-                ps.rb.PageSettings.DrawHF(bitmap, ps.rb.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
-            }
-            else if (ps != null) {
-                ps.sc.PageSettings.DrawHF(bitmap, ps.sc.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
-            }        
-            else {
                 // Without printer settings (session expired) the preview is left blank, as DrawHF leaves an empty part.
                 using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.White);
             }
+            // isReport picks which settings object, rb or sc, supplies the page settings and file
+            // for drawing.
+            else if (ps.isReport)
+            {
+                ps.rb.PageSettings.DrawHF(bitmap, ps.rb.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
+            }
+            else {
+                ps.sc.PageSettings.DrawHF(bitmap, ps.sc.PageSettings.mFile, sHeaderLeft, sHeaderCenter, sHeaderRight, iWidth, iHeight, true);
+            }        
             
             bitmap.Save(Response.OutputStream, System.Drawing.Imaging.ImageFormat.Jpeg);
 

@@ -219,9 +219,10 @@ namespace Velvario.Web.HReports {
 			int iBase = 0;
 			for (int i = 0; i < this.mFile.Calendars.Count; i++) {
 				this.FillCalendars(i);
-				if ((int)pageInfo.GridRowsIndexes[0] < iBase + this.mBaseCalendar.Count + this.mExceptions.Count + 6 || i == this.mFile.Calendars.Count)
+				int calendarRows = this.mBaseCalendar.Count + this.mExceptions.Count + 6;
+				if ((int)pageInfo.GridRowsIndexes[0] < iBase + calendarRows || i == this.mFile.Calendars.Count)
 					break;
-				iBase += this.mBaseCalendar.Count + this.mExceptions.Count + 6;
+				iBase += calendarRows;
 			}
 			if ((int)pageInfo.GridRowsIndexes[0] == iBase) {
 				g.DrawLine(Pens.Black, pCurrent.X, pCurrent.Y, pCurrent.X + AvailablePageSize.Width, pCurrent.Y);

@@ -59,7 +59,8 @@ namespace Velvario.Web
 
 		public void OnLoadJS()
 		{
-			if (Request["onload"] != null)
+			// Only a call of one of the page's own functions, such as parent.PagesCounted(), is run.
+			if (Request["onload"] != null && System.Text.RegularExpressions.Regex.IsMatch(Request["onload"], @"^[A-Za-z_$][\w$.]*\(\);?$"))
 			{
 				Response.Write("<SCRIPT language=javascript type=text/javascript>" + Request["onload"] + "</SCRIPT>");
 			}

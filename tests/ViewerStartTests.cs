@@ -255,6 +255,11 @@ namespace ProjectViewer.Tests
           Assert.False((bool)viewer.Packet("OpenMppFile", new { path = plan })["Error"]);
           Assert.Equal("01/24/2024", FinishDate(viewer));
           Assert.True((bool)viewer.Packet("OpenMppFile", new { path = Path.Combine(folder, "Gone.mpp") })["Error"]);
+          foreach (string page in new[] { "tViews.aspx", "Views.aspx" }) // nothing outside the server links
+          {
+            Assert.Equal("The path is not in a server folder: " + Path.GetTempPath(), ((Dictionary<string, object>)viewer.Call(page, "BrowseMppFolder", new { path = Path.GetTempPath() }))["ErrorMessage"]);
+            Assert.Equal("The path is not in a server folder: " + Data("Sample.xml"), ((Dictionary<string, object>)viewer.Call(page, "OpenMppFile", new { path = Data("Sample.xml") }))["ErrorMessage"]);
+          }
         }
       }, "ServerLink1", folder, "ServerLink2", plan);
     }

@@ -40,6 +40,7 @@ namespace Velvario.Web
             MppFolderPacket packet = new MppFolderPacket();
             try
             {
+                if (!InitMppFolderPathPacket.IsServerLinkPath(path)) throw new UnauthorizedAccessException("The path is not in a server folder: " + path);
                 String[] arrayDirectories = Directory.GetDirectories(path);
                 String[] arrayFiles = Directory.GetFiles(path);
 

@@ -219,6 +219,7 @@ namespace Velvario.Web
 
             try
             {
+                if (!InitMppFolderPathPacket.IsServerLinkPath(path)) throw new UnauthorizedAccessException("The path is not in a server folder: " + path);
                 fs = new StreamReader(path).BaseStream;
               
                 Lang lang = Utils.LoadLanguage();

@@ -453,6 +453,7 @@ namespace Velvario.Web
             string matchStr = "";
             try
             {
+                if (!InitMppFolderPathPacket.IsServerLinkPath(path)) throw new UnauthorizedAccessException("The path is not in a server folder: " + path);
                 stream = new StreamReader(path).BaseStream;
                 Lang l = Utils.LoadLanguage();
                 Utils.OpenMppFile(stream, fileName, matchStr, l);

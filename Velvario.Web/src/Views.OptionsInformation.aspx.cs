@@ -287,6 +287,7 @@ namespace Velvario.Web
 
             try
             {
+                if (!InitMppFolderPathPacket.IsServerLinkPath(path)) throw new UnauthorizedAccessException("The path is not in a server folder: " + path);
                 string[] directories = System.IO.Directory.GetDirectories(path);
                 string[] files = System.IO.Directory.GetFiles(path);
 

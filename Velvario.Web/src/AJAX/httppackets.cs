@@ -135,6 +135,27 @@ namespace Velvario.Web.AJAX
         }
 
         /// <summary>
+        /// True when path is one of the ServerLink entries above or lies inside a ServerLink folder,
+        /// so the server folder dialog reaches only what the settings offer.
+        /// </summary>
+        public static bool IsServerLinkPath(string path)
+        {
+            string full = Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar));
+            foreach (System.Configuration.KeyValueConfigurationElement kvc in System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration("~").AppSettings.Settings)
+            {
+                if (kvc.Key.Contains("ServerLink") && !kvc.Key.Contains("kFile_"))
+                {
+                    string link = Path.GetFullPath(kvc.Value.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar);
+                    if (string.Equals(full, link, StringComparison.OrdinalIgnoreCase) || full.StartsWith(link + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Sums the byte length of every file in p and, recursively, in all of its subfolders.
         /// Directory.GetFiles and GetDirectories throw on a missing or unreadable path, and nothing
         /// here catches that. An empty folder returns 0.

@@ -181,7 +181,7 @@ namespace Velvario.Web
                 int close = path.IndexOf(')');
                 return OpenOdbcProject(path, int.Parse(path.Substring(5, close - 5), CultureInfo.InvariantCulture), "DSN=" + path.Substring(close + 1), password, lang);
             }
-            Stream stream = HttpContext.Current == null ? null : HttpContext.Current.Application[path] as MemoryStream;
+            Stream stream = HttpContext.Current == null ? null : (HttpContext.Current.Application[path] ?? HttpContext.Current.Cache[path]) as MemoryStream;
             if (stream == null && File.Exists(SitePath(Path.Combine("Files", "Mpp", path))))
             {
                 stream = StreamUtils.GetReadStream(SitePath(Path.Combine("Files", "Mpp", path)));

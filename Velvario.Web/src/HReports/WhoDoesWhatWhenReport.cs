@@ -513,13 +513,12 @@ namespace Velvario.Web.HReports
             m_TasksWidth = (int)TasksWidth * Zoom.X / 100;
 
             int RowsPerPage;
-            // The page height is scaled by the zoom and then divided by a row height that is
-            // already zoomed, so the zoom is applied twice.
-            RowsPerPage = PageSize.Height * Zoom.Y / (m_ItemHeight * 100);
+            // The row height is already zoomed, and rows are drawn on the page as it is.
+            RowsPerPage = PageSize.Height / m_ItemHeight;
 
-            // The number of day columns that fit beside the task column; this must be at least 1,
-            // or the division below fails.
-            int ColumnsPerPage = (PageSize.Width * Zoom.X / 100 - m_TasksWidth) / (m_DateColumnWidth * Zoom.X / 100);
+            // The number of day columns that fit beside the (zoomed) task column, at the width the
+            // day columns are drawn; this must be at least 1, or the division below fails.
+            int ColumnsPerPage = (PageSize.Width - m_TasksWidth) / m_DateColumnWidth;
             
 
             

@@ -137,6 +137,8 @@ namespace Velvario.Web.Handlers
             drawTimescale.Draw(timescaleGraphics, true);
             context.Response.ContentType = "image/png";
             Utils.SaveImageStream(timescaleBitmap, context.Response.OutputStream);
+            timescaleGraphics.Dispose();
+            timescaleBitmap.Dispose();
             context.Response.Flush();
         }
 

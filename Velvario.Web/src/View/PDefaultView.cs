@@ -94,13 +94,11 @@ namespace Velvario.Web.View
 					try
 					{
 						Task t = file.getTaskByID(Convert.ToInt32(gr.Cells[0].Content));
-						// If lang is null, this call throws. The catch then calls lang again and
-						// throws a second time, outside the try.
-						gr.Cells[3].Content = (bool)t.Summary ? lang.ValueForKey("PVP_NoResourceSummaryTask") : lang.ValueForKey("PVP_NoResourceAssigned") ;
+						gr.Cells[3].Content = (bool)t.Summary ? Utils.LangValue(lang, "PVP_NoResourceSummaryTask") : Utils.LangValue(lang, "PVP_NoResourceAssigned") ;
 					}
 					catch
 					{
-						gr.Cells[3].Content = lang.ValueForKey("PVP_NoResourceAssigned");
+						gr.Cells[3].Content = Utils.LangValue(lang, "PVP_NoResourceAssigned");
 					}
 				}
 			}

@@ -177,6 +177,7 @@ namespace ProjectViewer.Tests
         link = (string)client.Call("tViews.aspx", "ShareLink");
         Assert.Equal(_site.BaseUrl + "tViews.aspx?mppFile=Dropbox://%2FSample.xml", link);
         client.Call("tViews.aspx", "SignOut", new { cloudService = "dropbox" });
+        Assert.Equal("", client.Call("tViews.aspx", "SignOut", new { cloudService = "onedrive" })); // not signed in there
         Assert.Equal("Links cannot be shared for files opened from this location.", client.Call("tViews.aspx", "ShareLink"));
       }
       using (var client = Browser(link.Substring(_site.BaseUrl.Length)))

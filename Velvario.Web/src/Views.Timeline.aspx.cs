@@ -300,7 +300,8 @@ namespace Velvario.Web
 			}
 			else
 				signInConsumer = System.Web.HttpContext.Current.Session[cloudService.ToLower() + "Consumer"] as DorvaTix.CloudStorageConsumer;
-			string requestUriToSignOut = signInConsumer.GetLogOutEndpoint();
+			// Nobody signed in to that service (an expired session, an unknown name): there is nothing to sign out of.
+			string requestUriToSignOut = signInConsumer == null ? "" : signInConsumer.GetLogOutEndpoint();
 			return requestUriToSignOut;
 		}
 

@@ -179,6 +179,7 @@ namespace ProjectViewer.Tests
     {
       using (var c = Open())
       {
+        Assert.True((bool)c.Packet("ViewHasZoom", new { viewName = "Network Diagram" })["HasZoomOut"]); // no percent kept yet: 100
         var has = c.Packet("ViewHasZoom", new { viewName = Gantt });
         Assert.False((bool)has["HasZoomIn"]);
         Assert.True((bool)has["HasZoomOut"]);

@@ -138,12 +138,11 @@ namespace Velvario.Web
                 // below runs only for other views.
                 if (viewName == "Network Diagram")
                 {
-                    // The stored percent is read only for a step in or out. Unboxing throws when
-                    // "Zoom" is not yet in session; the catch then reports the exception message
-                    // as the packet error.
+                    // The stored percent is read only for a step in or out. With no "Zoom" in
+                    // session yet it is 100, as the network diagram view starts.
                     zoom = 0;
                     if (zoomIn != zoomOut)
-                        zoom = (int)HttpContext.Current.Session["Zoom"];
+                        zoom = (int)(HttpContext.Current.Session["Zoom"] ?? 100);
 
                     if (zoomIn && !zoomOut)
                     {
@@ -314,8 +313,8 @@ namespace Velvario.Web
                 {
                     // For the network diagram, the limits follow the session percent, with 200 as
                     // the upper end and 25 as the lower end.
-                    case ScreenTypes.NetworkDiagramList: zoomPacket.HasZoomIn = ((int)HttpContext.Current.Session["Zoom"]) < 200;
-                        zoomPacket.HasZoomOut = ((int)HttpContext.Current.Session["Zoom"]) > 25;
+                    case ScreenTypes.NetworkDiagramList: zoomPacket.HasZoomIn = ((int)(HttpContext.Current.Session["Zoom"] ?? 100)) < 200;
+                        zoomPacket.HasZoomOut = ((int)(HttpContext.Current.Session["Zoom"] ?? 100)) > 25;
                         break;
                     case ScreenTypes.GanttList:
                     case ScreenTypes.Gantt:

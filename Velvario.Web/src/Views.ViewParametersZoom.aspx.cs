@@ -367,12 +367,11 @@ namespace Velvario.Web
 
                 if (viewName == "Network Diagram")
                 {
-                    // The stored zoom is read only for a step in or out. Unboxing throws when no
-                    // zoom is stored in the session yet. The catch below turns that into an
-                    // error packet.
+                    // The stored zoom is read only for a step in or out. With no zoom stored in
+                    // the session yet it is 100, as the network diagram view starts.
                     zoomFlag = 0;
                     if (zoomIn != zoomOut)
-                        zoomFlag = (int)HttpContext.Current.Session["Zoom"];
+                        zoomFlag = (int)(HttpContext.Current.Session["Zoom"] ?? 100);
                     if (zoomIn == true && zoomOut == false)
                     {
                         // Zoom in moves to the next step on the ladder 50, 75, 100, 150, 200. A
@@ -586,10 +585,9 @@ namespace Velvario.Web
                 {
                     case ScreenTypes.Network:
                         // The limits 200 and 25 match the ends of the network ladder in ZoomTo.
-                        // This also throws when no zoom is stored in the session, and the catch
-                        // returns an error packet.
-                        packet.HasZoomIn = (int)HttpContext.Current.Session["Zoom"] < 200;
-                        packet.HasZoomOut = (int)HttpContext.Current.Session["Zoom"] > 25;
+                        // No zoom stored in the session counts as 100.
+                        packet.HasZoomIn = (int)(HttpContext.Current.Session["Zoom"] ?? 100) < 200;
+                        packet.HasZoomOut = (int)(HttpContext.Current.Session["Zoom"] ?? 100) > 25;
                         break;
                     case ScreenTypes.Gantt:
                     case ScreenTypes.TaskUsage:

@@ -91,6 +91,12 @@ namespace ProjectViewer.Tests
         string bars = (string)c.Call("tViews.aspx", "GetTaskbars", new { viewname = "Gantt Chart" });
         Assert.Equal(7, bars.Split(new[] { "DrawTaskbarHandler.ashx?" }, System.StringSplitOptions.None).Length - 1);
         Assert.Contains("TaskId=2&Width=163&Height=21&Rows=1&RowHeight=21&Offset=0", bars);
+        Assert.Contains("left:-5px", bars);
+        foreach (string page in new[] { "tViews.aspx", "Views.aspx" }) // one bar refreshed where the whole chart put it
+        {
+          var bar = D(c.Call(page, "GetTaskbar", new { viewname = "Gantt Chart", taskId = 2 }));
+          Assert.Equal(new object[] { 163, 0, -5 }, new[] { bar["Width"], bar["DrawOffset"], bar["Offset"] });
+        }
         string links = (string)c.Call("tViews.aspx", "GetLinks", new { viewname = "Gantt Chart" });
         Assert.Contains("class='GanttLink'", links);
         Assert.Contains("class='GanttLinkArrow'", links);

@@ -335,6 +335,26 @@ namespace Velvario.Web
         // they are used to widen the bar.
         task.LeftBarTextLength = task.RightBarTextLength = -1;
         DrawTask.ComputeBarTextLength(task, mppFile, graphics, new SizeF(pixelsPerDay, (float)currentView.GLayout.BarHeight), mppFile.OptionsViewDate.Default, currentView.Name, true, cultureInfo, new Point(100, 100), null);
+        graphics.Dispose();
+        bitmap.Dispose();
+        // The bar is placed as GetTaskbars places it, so a refreshed bar stays where the full render drew it.
+        if (currentView.GLayout.RoundBars && (int)currentView.Timescale.BottomTier.Units >= 2 && !(startDateWithoutText == endDateWithoutText))
+        {
+          if (!task.Milestone.Bool || task.Summary.Bool)
+          {
+            if (startDateWithoutText.Hour == mppFile.DateTimeSettings.DefaultStartTimeAsDate.Hour || startDateWithoutText.Hour == mppFile.DateTimeSettings.DefaultStartTimeAsDate.Hour - 1)
+            {
+              if (startDateWithoutText.Minute == mppFile.DateTimeSettings.DefaultStartTimeAsDate.Minute)
+              {
+                startDateWithoutText = startDateWithoutText.AddHours(-1 * startDateWithoutText.Hour);
+              }
+            }
+          }
+        }
+        if (task.Milestone.Bool)
+        {
+          startDateWithoutText = endDateWithoutText;
+        }
         startDateWithoutText = startDateWithoutText.AddDays(-(leftBarTextDistanceThreshold + task.LeftBarTextLength) / pixelsPerDay);
         if (viewStartDate > startDateWithoutText)
         {
@@ -348,11 +368,10 @@ namespace Velvario.Web
           weeks = viewDateRange;
         }
         barWidth = Convert.ToInt32((float)barWidth + (pixelsPerDay * weeks) + 1);
-        leftOffsetInPixels = Utils.GetDistanceInPixels(viewStartDate, startDateWithoutText, pixelsPerDay);
+        leftOffsetInPixels = Utils.GetDistanceInPixels(viewStartDate, startDateWithoutText, pixelsPerDay) - 5;
 
-        // Unlike GetTaskbars, this offset is measured from the raw project start time, not from
-        // midnight.
-        taskbarLocation = (int)((startDateWithoutText - start).TotalDays * pixelsPerDay);
+        // As in GetTaskbars, this offset is measured from midnight of the project start day.
+        taskbarLocation = (int)((startDateWithoutText - start.AddHours(-1 * start.Hour)).TotalDays * pixelsPerDay);
       }
       StringBuilder toolTip = new StringBuilder("");
       toolTip.Append(" ");
@@ -394,8 +413,7 @@ namespace Velvario.Web
 
       DateTime start = mppFile.ProjectHeader.StartDate;
 
-      // Midnight of the project start day. This path measures the draw offset from here, while
-      // GetTaskbar measures it from the raw start.
+      // Midnight of the project start day. The draw offset is measured from here.
       DateTime startDate = start.AddHours(-1 * mppFile.ProjectHeader.StartDate.Hour);
       int leftOffsetInPixels = 0;
       int barWidth = 0;

@@ -478,6 +478,23 @@ namespace Velvario.Web
                 // afterwards come from this computation and not from an earlier call.
                 task.LeftBarTextLength = task.RightBarTextLength = -1;
                 DrawTask.ComputeBarTextLength(task, mppFile, g, new SizeF(stepW, (float)viewData.GLayout.BarHeight), mppFile.OptionsViewDate.Default, viewData.Name, true, L, new Point(100, 100), (Font)null);
+                g.Dispose();
+                b.Dispose();
+                // The bar is placed as GetTaskbars places it, so a refreshed bar stays where the
+                // full render drew it.
+                if (viewData.GLayout.RoundBars && timescale.BottomTier.Units >= TimescaleUnits.Days && t0 != t1)
+                {
+                    if (!task.Milestone.Bool || task.Summary.Bool)
+                    {
+                        if (t0.Hour == mppFile.DateTimeSettings.DefaultStartTimeAsDate.Hour ||
+                            t0.Hour == (mppFile.DateTimeSettings.DefaultStartTimeAsDate.Hour - 1))
+                        {
+                            if (t0.Minute == mppFile.DateTimeSettings.DefaultStartTimeAsDate.Minute)
+                                t0 = t0.AddHours(-1 * t0.Hour);
+                        }
+                    }
+                }
+                if (task.Milestone.Bool) t0 = t1;
                 // Widen the image leftward by the left bar text plus 30 pixels, converted to days
                 // by dividing by stepW; with stepW 20 and text of 70 pixels the start moves back 5
                 // days.
@@ -496,10 +513,11 @@ namespace Velvario.Web
                 if (n > 7)
                     n = 7;
                 w = Convert.ToInt32(w + stepW * n + 1f);
-                xo = Utils.GetDistanceInPixels(viewStart, t0, stepW);
-                // DrawOffset is measured from the project start, not from viewStart, so it can
-                // differ from Offset when the view start was adjusted by CorrectStartDate.
-                o = (int)((t0 - taskStart).TotalDays * stepW);
+                xo = Utils.GetDistanceInPixels(viewStart, t0, stepW) - 5;
+                // DrawOffset is measured from midnight of the project start day, not from
+                // viewStart, so it can differ from Offset when the view start was adjusted by
+                // CorrectStartDate.
+                o = (int)((t0 - taskStart.AddHours(-1 * taskStart.Hour)).TotalDays * stepW);
             }
             StringBuilder sb = new StringBuilder("");
             //make a tooltip
@@ -546,7 +564,7 @@ namespace Velvario.Web
             viewStart = Utils.CorrectStartDate(mppFile.ProjectHeader.StartDate, viewData.Timescale);
             DateTime taskStart = mppFile.ProjectHeader.StartDate;
             // Strip the hour from the project start so DrawOffset values are measured from
-            // midnight of the start day; GetTaskbar does not do this.
+            // midnight of the start day.
             taskStart = taskStart.AddHours(-1 * mppFile.ProjectHeader.StartDate.Hour);
             int xo = 0;
             int w = 0;
@@ -733,8 +751,7 @@ namespace Velvario.Web
                         n = 7;
 
                     w = Convert.ToInt32(w + stepW * n + 1f);
-                    // The image is shifted 5 pixels left of the computed position; GetTaskbar does
-                    // not apply this shift.
+                    // The image is shifted 5 pixels left of the computed position.
                     xo = Utils.GetDistanceInPixels(viewStart, t0, stepW) - 5;
 
                     o = (int)((t0 - taskStart).TotalDays * stepW);

@@ -185,7 +185,8 @@ namespace ViewerCentral
         _DE = new System.DirectoryServices.DirectoryEntry(_Path);
         _DE.RefreshCache();
         /* Read _FL */
-        _FL = _DE.Properties["FilterLoadOrder"].Value.ToString();
+        // A site with no filters yet has no load order: it is taken as empty.
+        _FL = Convert.ToString(_DE.Properties["FilterLoadOrder"].Value);
         /* Modify _FL in _FLs Scope */
         if (_Install0)
         {

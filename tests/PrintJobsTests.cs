@@ -190,6 +190,8 @@ namespace ProjectViewer.Tests
         Assert.Equal("The start date must be earlier than the finish date!", Action(c, "querynumberofpages&timescale=1,0,2024,1,19,2024,1,15"));
         Assert.InRange(int.Parse(Action(c, "querynumberofpages&timescale=1,1,2024,1,15,2024,1,19")), 1, 2);
         Assert.DoesNotContain("alert(", c.GetText("Actions.aspx?action=clearprintcache"));
+        Assert.Contains(">parent.CacheCleared()</SCRIPT>", c.GetText("Actions.aspx?action=clearprintcache&onload=parent.CacheCleared()"));
+        Assert.DoesNotContain("<SCRIPT", c.GetText("Actions.aspx?action=clearprintcache&onload=" + Uri.EscapeDataString("alert('done')")));
         Assert.Contains("alert('Unknown action')", c.GetText("Actions.aspx?action=print"));
         // Pages out of range are left out; copies not collated repeat each page.
         Assert.Contains("var pages = [3, 3, 2, 2, 1, 1];", c.GetText("Print/PrintImages.aspx?totalpages=4&pages=3-1,9&copies=2&collate=0"));
@@ -272,6 +274,15 @@ namespace ProjectViewer.Tests
             Assert.True(Dark(page, new Rectangle(96, 96, 601, 200)) > 500, report + " " + i);
           }
         }
+        // At 400 % the day columns beside the wider task column need a third page; no day is left out.
+        string whoDoesWhat = "Print/PrintFrames.aspx" + Plan("Sample.xml") + "&Report=1&ReportName=" + Uri.EscapeDataString(reports[1]);
+        c.GetText(whoDoesWhat);
+        var setup = Fields(c.GetText("Print/PageSetup.aspx" + Plan("Sample.xml")));
+        setup["TextBoxScaling"] = "400";
+        setup["ButtonOk"] = "OK";
+        Post(c, "Print/PageSetup.aspx" + Plan("Sample.xml"), setup);
+        c.GetText(whoDoesWhat);
+        Image(c, "Print/PrintPage.aspx?index=3", "image/gif");
         Assert.Contains("alert(' There is no data to print. ' )", c.GetText("Print/PrintFrames.aspx" + Plan("Sample.xml") + "&Report=1&ReportName=Gantt"));
       }
     }

@@ -28,7 +28,7 @@ namespace Velvario.Web.Files
             MemoryStream file = new MemoryStream();
             context.Request.InputStream.CopyTo(file);
             file.Seek(0, SeekOrigin.Begin);
-            // Kept while it is used, as long as an idle session lasts, and dropped sooner when memory runs low.
+            // Kept until 20 minutes after its last use (the site's default session timeout), or dropped sooner when memory runs low.
             context.Cache.Insert(uid, file, null, System.Web.Caching.Cache.NoAbsoluteExpiration, TimeSpan.FromMinutes(20));
             context.Response.Write(uid);
 
